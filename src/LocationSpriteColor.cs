@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class LocationSpriteColor : MonoBehaviour
+{
+    [SerializeField]
+    Color[] colors;
+
+    void Start()
+    {
+        int f = LevelManager.inst.locationBySelectLevel;
+        // Locations past the end of the colour list keep the sprite's own colour.
+        if (f < colors.Length)
+        {
+            SpriteRenderer sprite = GetComponent<SpriteRenderer>();
+            if (sprite)
+            {
+                sprite.color = colors[f];
+            }
+        }
+    }
+}

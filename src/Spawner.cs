@@ -1,0 +1,256 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+public class Spawner : MonoBehaviour
+{
+	[Serializable]
+	public class ObjectPool
+	{
+		public GameObject Prefab;
+
+		public int size;
+
+		public bool isDynamic = true;
+
+		private List<GameObject> objects = new List<GameObject>();
+
+		/// <summary>
+		/// True when none of the first size objects is inactive, meaning Take would have to create
+		/// a new one.
+		/// </summary>
+		public bool IsEmpty
+		{
+			get
+			{
+				for (int i = 0; i < size; i++)
+				{
+					if (!objects[i].activeSelf)
+					{
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+		public void Initialize()
+		{
+			objects.Clear();
+			for (int i = 0; i < size; i++)
+			{
+				InstantiateObject(i);
+			}
+		}
+
+		public GameObject Take()
+		{
+			for (int i = 0; i < size; i++)
+			{
+				GameObject gameObject = objects[i];
+				if (!gameObject.activeSelf)
+				{
+					return gameObject;
+				}
+			}
+			// A dynamic pool grows by one; a fixed pool returns an untracked copy that Destroy
+			// will really destroy.
+			return isDynamic ? InstantiateObject(size++) : UnityEngine.Object.Instantiate(Prefab);
+		}
+
+		public void Remove(GameObject obj)
+		{
+			objects.Remove(obj);
+		}
+
+		private GameObject InstantiateObject(int id)
+		{
+			GameObject gameObject = UnityEngine.Object.Instantiate(Prefab);
+			// Requires Spawner.inst to be set, which Awake does before initializing pools.
+			gameObject.transform.parent = Spawner.inst.storage;
+			gameObject.SetActive(value: false);
+			// The index is appended to the prefab clone name, e.g. Bullet(Clone)3.
+			gameObject.name += id;
+			objects.Add(gameObject);
+			// ids holds every pooled object so Destroy can tell pooled from plain instances.
+			Spawner.inst.ids.Add(gameObject.GetInstanceID(), gameObject);
+			return gameObject;
+		}
+	}
+
+	[SerializeField]
+	private ObjectPool[] pool;
+
+	[SerializeField]
+	private Transform storage;
+
+	public Assets assets;
+
+	private Dictionary<int, GameObject> ids = new Dictionary<int, GameObject>();
+
+	/// <summary>
+	/// Static map, keyed by prefab asset, cleared when the spawner is disabled.
+	/// </summary>
+	private static Dictionary<GameObject, ObjectPool> objectsMap = new Dictionary<GameObject, ObjectPool>();
+
+	public static Spawner inst
+	{
+		get;
+		private set;
+	}
+
+	private void Awake()
+	{
+		if (inst != null)
+		{
+			Debug.LogError("Spawnner.Awake inst != null");
+			return;
+		}
+		inst = this;
+		if (assets == null)
+		{
+			assets = GetComponent<Assets>();
+		}
+		if (storage == null)
+		{
+			storage = base.transform;
+		}
+		int i = 0;
+		for (int num = pool.Length; i < num; i++)
+		{
+			ObjectPool objectPool = pool[i];
+			objectPool.Initialize();
+			objectsMap.Add(objectPool.Prefab, objectPool);
+		}
+		// Pools live on in objectsMap; the array is not used after setup.
+		pool = null;
+	}
+
+	private void OnDisable()
+	{
+		inst = null;
+		objectsMap.Clear();
+	}
+
+	public static bool IsEmpty(GameObject Prefab)
+	{
+		if (inst == null)
+		{
+			Debug.LogError("Spawnner.Instantiate inst == null");
+			return false;
+		}
+		ObjectPool objectPool = GetObjectPool(Prefab);
+		return objectPool.IsEmpty;
+	}
+
+	public static GameObject Instantiate(string assetName, Transform storage = null)
+	{
+		if (inst == null)
+		{
+			Debug.LogError("Spawnner.Instantiate inst == null");
+			return null;
+		}
+		if (inst.assets == null)
+		{
+			Debug.LogError("Spawnner.Instantiate assets == null");
+			return null;
+		}
+		GameObject prefab = inst.assets.GetPrefab(assetName);
+		return Instantiate(prefab, storage);
+	}
+
+	public static GameObject Instantiate(GameObject Prefab, Transform storage = null)
+	{
+		if (Prefab == null)
+		{
+			Debug.LogError("Spawner.Instantiate - Prefab == null");
+			return null;
+		}
+		if (inst == null)
+		{
+			Debug.LogError("Spawnner.Instantiate - inst == null");
+			return UnityEngine.Object.Instantiate(Prefab);
+		}
+		ObjectPool objectPool = GetObjectPool(Prefab);
+		GameObject gameObject = objectPool.Take();
+		if (storage != null)
+		{
+			gameObject.transform.parent = storage;
+		}
+		// The transform is reset before activation, and Reset is sent so components can
+		// reinitialize.
+		gameObject.transform.position = Vector3.zero;
+		gameObject.transform.rotation = Quaternion.identity;
+		gameObject.transform.localScale = Vector3.one;
+		gameObject.SetActive(value: true);
+		gameObject.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
+		return gameObject;
+	}
+
+	public static void Erase(GameObject obj)
+	{
+		if (inst == null)
+		{
+			Debug.LogError("Spawnner.Instantiate inst == null");
+			return;
+		}
+		// Erase drops the object from pool tracking; the object itself is not destroyed.
+		inst.ids.Remove(obj.GetInstanceID());
+		foreach (KeyValuePair<GameObject, ObjectPool> item in objectsMap)
+		{
+			item.Value.Remove(obj);
+		}
+	}
+
+	public static void Destroy(GameObject obj)
+	{
+		if (inst == null)
+		{
+			Debug.LogError("Spawnner.Instantiate inst == null");
+			UnityEngine.Object.Destroy(obj);
+			return;
+		}
+		// Pooled objects are deactivated and reparented for reuse instead of destroyed.
+		if (inst.ids.ContainsKey(obj.GetInstanceID()))
+		{
+			obj.SetActive(value: false);
+			obj.transform.parent = inst.storage;
+		}
+		else
+		{
+			UnityEngine.Object.Destroy(obj);
+		}
+	}
+
+	public static GameObject FindObjectOfID(int id)
+	{
+		if (inst == null)
+		{
+			Debug.LogError("Spawnner.Instantiate inst == null");
+			return null;
+		}
+		GameObject value = null;
+		// An inactive pooled object counts as not found.
+		if (inst.ids.TryGetValue(id, out value) && value.activeSelf)
+		{
+			return value;
+		}
+		return null;
+	}
+
+	private static ObjectPool GetObjectPool(GameObject Prefab)
+	{
+		ObjectPool value = null;
+		if (objectsMap.TryGetValue(Prefab, out value))
+		{
+			return value;
+		}
+		value = new ObjectPool();
+		value.Prefab = Prefab;
+		// Unknown prefabs get a one-object dynamic pool on first use.
+		value.size = 1;
+		value.Initialize();
+		objectsMap.Add(Prefab, value);
+		return value;
+	}
+}

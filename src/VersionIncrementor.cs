@@ -1,0 +1,43 @@
+using System;
+
+[Serializable]
+public struct VersionIncrementor
+{
+	public int major;
+
+	public int minor;
+
+	public int build;
+
+	public void IncrementVersion(int majorIncr, int minorIncr, int buildIncr)
+	{
+		major += majorIncr;
+		minor += minorIncr;
+		build += buildIncr;
+	}
+
+	public override string ToString()
+	{
+		return $"{major}.{minor}.{build}";
+	}
+
+	/// <summary>
+	/// Any failure returns zeros or the parts parsed so far, e.g. "2.5" yields 2.5.0.
+	/// </summary>
+	public static VersionIncrementor Parse(string str)
+	{
+		VersionIncrementor result = default(VersionIncrementor);
+		try
+		{
+			string[] array = str.Split('.');
+			result.major = int.Parse(array[0]);
+			result.minor = int.Parse(array[1]);
+			result.build = int.Parse(array[2]);
+			return result;
+		}
+		catch
+		{
+			return result;
+		}
+	}
+}
