@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LOGIC_BASE;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

@@ -1,0 +1,198 @@
+// The start: does the engine's part for the game. Loads scene 0 (or the named scene), runs frames, takes typed
+// commands one a line and shows the screen as text. Tests drive the game through the same Player.Execute.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Player
+{
+	static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+	public static void Main(string[] args)
+	{
+		int seed = 0, level = -1;
+		string scene = null;
+		for (int i = 0; i + 1 < args.Length; i++)
+		{
+			if (args[i] == "--seed")
+				seed = int.Parse(args[++i], Inv);
+			else if (args[i] == "--scene")
+				scene = args[++i];
+			else if (args[i] == "--level")
+				level = int.Parse(args[++i], Inv);
+		}
+		Start(seed, scene, level);
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+			var output = Execute(line);
+			if (output.Length > 0)
+				Console.WriteLine(output);
+		}
+	}
+
+	/// <summary>Starts the game as the Unity player does (scene 0), or as the editor's Play on an open scene.</summary>
+	public static void Start(int seed, string scene = null, int level = -1)
+	{
+		Engine.Reset();
+		UnityEngine.Random.InitState(seed);
+		Scenes.Register();
+		Scenes.selectLevel = level;
+		Engine.LoadNow(scene ?? Engine.scenes[0].Key);
+		Engine.Frame();
+	}
+
+	/// <summary>Runs one command as a user gives it; returns what it prints.</summary>
+	public static string Execute(string line)
+	{
+		var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		var cmd = words[0];
+		try
+		{
+			switch (cmd)
+			{
+				case "look":
+					return Look();
+				case "wait":
+					Run(float.Parse(words[1], Inv));
+					return "";
+				case "tap":
+					return Tap(words[1]);
+				case "type":
+					return Type(words[1], string.Join(" ", words.Skip(2)));
+				case "set":
+					return Set(words[1], words[2]);
+				case "key":
+					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+					Engine.Frame();
+					return "";
+				case "screen":
+					Screen.width = int.Parse(words[1], Inv);
+					Screen.height = int.Parse(words[2], Inv);
+					Engine.Frame();
+					return "";
+				default:
+					return "unknown command: " + cmd;
+			}
+		}
+		catch (IndexOutOfRangeException)
+		{
+			return "missing argument: " + line;
+		}
+	}
+
+	/// <summary>Runs frames for that much game time (at least one).</summary>
+	public static void Run(float seconds)
+	{
+		int frames = Math.Max(1, (int)Math.Ceiling(seconds / Time.step - 0.001));
+		for (int i = 0; i < frames; i++)
+			Engine.Frame();
+	}
+
+	public static string PathOf(Transform t)
+	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	public static GameObject Find(string path)
+	{
+		return Engine.AllObjects().FirstOrDefault(go => go.activeInHierarchy && PathOf(go.transform) == path);
+	}
+
+	static string Tap(string path)
+	{
+		var go = Find(path);
+		if (go == null)
+			return "nothing at " + path;
+		var toggle = go.GetComponent<Toggle>();
+		var button = go.GetComponent<Button>();
+		if (toggle != null && toggle.enabled && toggle.interactable)
+			toggle.isOn = !toggle.isOn;
+		else if (button != null && button.enabled && button.interactable)
+			button.onClick.Invoke();
+		else
+			return "not a button: " + path;
+		Engine.Frame();
+		return "";
+	}
+
+	static string Type(string path, string text)
+	{
+		var field = Find(path)?.GetComponent<InputField>();
+		if (field == null)
+			return "no input field at " + path;
+		field.text = text;
+		field.onEndEdit.Invoke(text);
+		Engine.Frame();
+		return "";
+	}
+
+	static string Set(string path, string value)
+	{
+		var go = Find(path);
+		var slider = go?.GetComponent<Slider>();
+		var dropdown = go?.GetComponent<Dropdown>();
+		if (slider != null)
+			slider.value = float.Parse(value, Inv);
+		else if (dropdown != null)
+			dropdown.value = int.Parse(value, Inv);
+		else
+			return "no slider or dropdown at " + path;
+		Engine.Frame();
+		return "";
+	}
+
+	/// <summary>The screen as text: scene, focused panel, visible texts, images and controls, then what was heard and seen.</summary>
+	public static string Look()
+	{
+		var sb = new StringBuilder();
+		sb.Append("scene: ").Append(Engine.activeSceneName).Append('\n');
+		if (PanelManager.focus)
+			sb.Append("focus: ").Append(PathOf(PanelManager.focus.transform)).Append('\n');
+		foreach (var go in Engine.AllObjects().Where(o => o.activeInHierarchy).ToList())
+		{
+			var path = PathOf(go.transform);
+			var text = go.GetComponent<Text>();
+			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+				sb.Append("text ").Append(path).Append(": ").Append(text.text.Replace("\n", " | ")).Append('\n');
+			var image = go.GetComponent<Image>();
+			if (image != null && image.enabled && image.sprite != null && image.sprite.texture != null)
+				sb.Append("image ").Append(path).Append(": ").Append(image.sprite.texture.width).Append('x').Append(image.sprite.texture.height)
+					.Append(" alpha ").Append(image.color.a.ToString("0.00", Inv)).Append('\n');
+			var controls = Controls(go);
+			if (controls != null)
+				sb.Append(controls).Append(' ').Append(path).Append('\n');
+		}
+		foreach (var e in Engine.happened)
+			sb.Append("heard/seen: ").Append(e).Append('\n');
+		Engine.happened.Clear();
+		return sb.ToString().TrimEnd('\n');
+	}
+
+	static string Controls(GameObject go)
+	{
+		var toggle = go.GetComponent<Toggle>();
+		if (toggle != null && toggle.enabled)
+			return "[toggle " + (toggle.isOn ? "on" : "off") + (toggle.interactable ? "" : ", disabled") + "]";
+		var button = go.GetComponent<Button>();
+		if (button != null && button.enabled)
+			return button.interactable ? "[button]" : "[button, disabled]";
+		var field = go.GetComponent<InputField>();
+		if (field != null && field.enabled)
+			return "[input \"" + field.text + "\"]";
+		var slider = go.GetComponent<Slider>();
+		if (slider != null && slider.enabled)
+			return "[slider " + slider.value.ToString("0.##", Inv) + " of " + slider.minValue.ToString(Inv) + ".." + slider.maxValue.ToString(Inv) + "]";
+		var dropdown = go.GetComponent<Dropdown>();
+		if (dropdown != null && dropdown.enabled)
+			return "[dropdown " + dropdown.value + ": " + string.Join(", ", dropdown.options.Select(o => o.text)) + "]";
+		return null;
+	}
+}

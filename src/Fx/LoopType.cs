@@ -1,0 +1,7 @@
+namespace Fx {
+    public enum LoopType {
+        Once,
+        Loop,
+        PingPong
+    }
+}

@@ -1,0 +1,15 @@
+// Skeleton: a generated placeholder with empty bodies, to be replaced by the real type at its own path.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+namespace Match3
+{
+public class HPTile : MonoBehaviour
+{
+	public int hp;
+	public bool Damage() { return default(bool); }
+	public void TurnCurr(int hp) { }
+}
+}

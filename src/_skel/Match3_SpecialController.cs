@@ -1,0 +1,15 @@
+// Skeleton: a generated placeholder with empty bodies, to be replaced by the real type at its own path.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+namespace Match3
+{
+public class SpecialController : MonoBehaviour
+{
+	public void Init(GameField gf, LevelManager.LevelData data) { }
+	public void SetSpecial(int idx, bool value) { }
+	public void SpecialDestroyJewel(int itr) { }
+}
+}

@@ -1,0 +1,14 @@
+// Skeleton: a generated placeholder with empty bodies, to be replaced by the real type at its own path.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using Match3;
+public class UIPlayerDataText : MonoBehaviour
+{
+	public string dataName;
+	public string text { get; set; }
+	protected virtual void OnEnable() { }
+	protected virtual void RefreshLabel(float value) { }
+}

@@ -1,0 +1,11 @@
+// Skeleton: a generated placeholder with empty bodies, to be replaced by the real type at its own path.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using Match3;
+public class UIRequirement : MonoBehaviour
+{
+	public static void AddBugIcons(Image icon) { }
+}

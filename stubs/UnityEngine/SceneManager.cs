@@ -1,0 +1,31 @@
+// Stand-in for Unity's SceneManager: the load happens at the end of the frame (Engine).
+namespace UnityEngine.SceneManagement
+{
+	public static class SceneManager
+	{
+		public static void LoadScene(string sceneName) { Engine.RequestLoad(sceneName); }
+
+		public static void LoadScene(int sceneBuildIndex) { Engine.RequestLoad(Engine.SceneName(sceneBuildIndex)); }
+
+		public static AsyncOperation LoadSceneAsync(string sceneName)
+		{
+			Engine.RequestLoad(sceneName);
+			return new AsyncOperation { isDone = true };
+		}
+
+		public static Scene GetActiveScene() { return new Scene(Engine.activeSceneName, Engine.activeSceneIndex); }
+	}
+
+	public struct Scene
+	{
+		public Scene(string name, int buildIndex)
+		{
+			this.name = name;
+			this.buildIndex = buildIndex;
+		}
+
+		public string name { get; }
+
+		public int buildIndex { get; }
+	}
+}

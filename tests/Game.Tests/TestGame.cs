@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>Starts the game as the player does, with saved data in a fresh temp file.</summary>
+	public static class TestGame
+	{
+		public static void Start(string scene = null, int level = -1, int seed = 0)
+		{
+			NewSave();
+			Player.Start(seed, scene, level);
+		}
+
+		public static void NewSave()
+		{
+			Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json"));
+			PlayerPrefs.Reload();
+		}
+
+		public static string Do(params string[] commands)
+		{
+			string last = "";
+			foreach (var c in commands)
+				last = Player.Execute(c);
+			return last;
+		}
+	}
+}
