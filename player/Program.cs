@@ -69,6 +69,8 @@ public static class Player
 					return Type(words[1], string.Join(" ", words.Skip(2)));
 				case "set":
 					return Set(words[1], words[2]);
+				case "swipe":
+					return Swipe(words[1], float.Parse(words[2], Inv), float.Parse(words[3], Inv));
 				case "key":
 					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
 					Engine.Frame();
@@ -145,6 +147,30 @@ public static class Player
 			dropdown.value = int.Parse(value, Inv);
 		else
 			return "no slider or dropdown at " + path;
+		Engine.Frame();
+		return "";
+	}
+
+	/// <summary>Drags a UI object by (dx, dy) screen units: begin drag, drag, drop, end drag, as the event system sends them.</summary>
+	static string Swipe(string path, float dx, float dy)
+	{
+		var triggers = Find(path)?.GetComponents<UnityEngine.EventSystems.EventTrigger>();
+		if (triggers == null || triggers.Length == 0)
+			return "nothing to drag at " + path;
+		var data = new UnityEngine.EventSystems.PointerEventData { position = Input.mousePosition };
+		foreach (var t in triggers)
+			t.OnBeginDrag(data);
+		Engine.Frame();
+		data.delta = new Vector2(dx, dy);
+		data.position += data.delta;
+		foreach (var t in triggers)
+			t.OnDrag(data);
+		Engine.Frame();
+		foreach (var t in triggers)
+		{
+			t.OnDrop(data);
+			t.OnEndDrag(data);
+		}
 		Engine.Frame();
 		return "";
 	}

@@ -1,6 +1,7 @@
 // What each Unity scene holds: objects, components, the inspector references the code dereferences, and the
 // Buttons' bindings a scene would hold. Build index order: 0 Splash, 1 Map, then Game, EditorScene, Bot, BotGraph.
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -20,9 +21,112 @@ public static class Scenes
 		Add("BotGraph", () => { });
 	}
 
+	/// <summary>
+	/// A scene's builder. Every scene begins with the persistent services (made once: the Unity build starts in
+	/// Splash, the editor's Play may start in any scene).
+	/// </summary>
 	static void Add(string name, Action build)
 	{
-		Engine.scenes.Add(new System.Collections.Generic.KeyValuePair<string, Action>(name, build));
+		Engine.scenes.Add(new System.Collections.Generic.KeyValuePair<string, Action>(name, () =>
+		{
+			Persistent();
+			build();
+		}));
+	}
+
+	static void SetField(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	static Sprite PlaceholderSprite(string name)
+	{
+		var sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+		sprite.name = name;
+		return sprite;
+	}
+
+	/// <summary>Sound names the game plays (Sounds.inst.Play); each gets a placeholder clip.</summary>
+	static readonly string[] SoundNames =
+	{
+		"bee_appear", "bee_fly_away", "bee_hop", "beetle_destroyed", "beetle_move", "big_pie_in_pieces", "bonus_bomb",
+		"bonus_drill", "bonus_firework", "bonus_line_collapse", "bonus_mech_hand", "bonus_select_key_popup",
+		"bonus_shuffle", "bonus_sweep", "cake_break", "cookie_pad_cracked", "fireworks", "get_star", "girl_funny",
+		"grid_break", "indeaman_step", "jelly_pyramid", "level_complete_phase1", "level_failed_field_explosion",
+		"rope_squeak", "saw_working", "tile_collapse", "tile_collapse_and_bonus", "tile_fall", "tile_swap",
+		"totem_step", "turns_over", "witch_got_hit", "witch_knocking", "witch_use_magic"
+	};
+
+	/// <summary>
+	/// The object "Services" that lives across scenes (DontDestroyOnLoad), made once per process with what its
+	/// inspector holds.
+	/// </summary>
+	public static void Persistent()
+	{
+		if (UnityEngine.Object.FindObjectOfType<GameController>() != null)
+			return;
+		var go = new GameObject("Services", typeof(Assets), typeof(GameController), typeof(GameSave), typeof(GameStatistic),
+			typeof(Params), typeof(TutorialMan), typeof(ItemManager), typeof(ProcessDelay), typeof(AudioSource), typeof(Sounds));
+		UnityEngine.Object.DontDestroyOnLoad(go);
+
+		// Assets: the icons and prefabs the code asks GameController.assets for, as placeholders.
+		var assets = new System.Collections.Generic.List<Assets.Asset>();
+		var fx = new GameObject("NewLevelFx");
+		fx.transform.SetParent(go.transform, false);
+		fx.SetActive(false);
+		assets.Add(new Assets.Asset { name = "NewLevelFx", data = fx });
+		foreach (var name in new[] { "SawIcon", "t_downElem", "t_score", "t_matchElem", "t_matchElems", "t_matchFreeze",
+			"t_matchUnder", "t_box", "t_matchBrick", "t_bag", "t_special", "t_stars", "t_steps" })
+			assets.Add(new Assets.Asset { name = name, data = PlaceholderSprite(name) });
+		foreach (var reward in new[] { "None", "Coins", "UnlockChest", "UnlockRoulette", "Life", "LifeUnlim", "Steps", "Twist",
+			"Mix", "Firework", "Del", "Broom", "Boer", "Bomb", "FireworkGame" })
+			assets.Add(new Assets.Asset { name = reward + "_icon", data = PlaceholderSprite(reward + "_icon") });
+		SetField(go.GetComponent<Assets>(), "assets", assets.ToArray());
+
+		var save = go.GetComponent<GameSave>();
+		save.startPrem = 100;
+		save.lifeRestoreMinutes = 30f;
+
+		var p = go.GetComponent<Params>();
+		p.hintTime = 5f;
+		p.showOutStepDelay = 1f;
+		p.priceSteps = 9;
+		p.stepsAddOfBuy = 5;
+		p.newLevelFxDelay = 0.5f;
+		p.unlockLevelChest = 10;
+		p.unlockLevelRoulette = 15;
+		p.priceFirstUnlock = 5;
+		p.priceUnlockNext = 5;
+		p.chestTimeSpawnFree = 240f;
+		p.fadingSoundTimeFx = 1f;
+		p.doubleBubbleCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1.2f), new Keyframe(0.6f, 0.9f),
+			new Keyframe(0.8f, 1.05f), new Keyframe(1f, 1f));
+
+		var items = go.GetComponent<ItemManager>();
+		items.items.Add(Item(ItemManager.ItemType.Del, 20, 3));
+		items.items.Add(Item(ItemManager.ItemType.Broom, 25, 3));
+		items.items.Add(Item(ItemManager.ItemType.Boer, 25, 3));
+		items.items.Add(Item(ItemManager.ItemType.Firework, 30, 3));
+		items.items.Add(Item(ItemManager.ItemType.FireworkGame, 30, 3));
+		items.items.Add(Item(ItemManager.ItemType.Mix, 15, 3));
+
+		var clips = new AudioClip[SoundNames.Length];
+		for (int i = 0; i < clips.Length; i++)
+			clips[i] = new AudioClip { name = SoundNames[i] };
+		SetField(go.GetComponent<Sounds>(), "audioClips", clips);
+	}
+
+	static ItemManager.ItemData Item(ItemManager.ItemType type, int price, int buyCount)
+	{
+		return new ItemManager.ItemData
+		{
+			type = type,
+			name = "Item/" + type,
+			description = "Item/" + type + "_Desc",
+			price = price,
+			buyCount = buyCount,
+			icon = PlaceholderSprite(type + "_icon")
+		};
 	}
 
 	static GameObject Make(string name, Transform parent = null, params Type[] components)

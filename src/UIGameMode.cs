@@ -13,8 +13,8 @@ public class UIGameMode : MonoBehaviour {
 		}else{
 			m = (int)LevelManager.inst.selectLevelData.mode;
 		}
-		if(m == (int)LevelData.Mode.WarpTime)
-			m = (int)LevelData.Mode.Standart;
+		if(m == (int)Match3LevelMode.WarpTime)
+			m = (int)Match3LevelMode.Standart;
 
 		// Exactly one non-null entry, the one at index m, ends up active.
 		for(int i=0; i < mods.Length; ++i){

@@ -43,7 +43,11 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var go in _objects.ToArray())
+			{
 				go._destroyed = true;
+				foreach (var c in go._components)
+					c._destroyed = true;
+			}
 			_objects.Clear();
 			_behaviours.Clear();
 			_awoken.Clear();
@@ -431,6 +435,8 @@ namespace UnityEngine
 			foreach (var go in _objects.Where(o => o._transform._parent == null && !o._keepOnLoad).ToList())
 				DestroyNow(go);
 			_pendingDestroy.RemoveAll(p => !p.Key);
+			if (activeSceneIndex >= 0 && SceneManagement.SceneManager.sceneUnloaded != null)
+				SceneManagement.SceneManager.sceneUnloaded(SceneManagement.SceneManager.GetActiveScene());
 			activeSceneName = scene;
 			activeSceneIndex = index;
 			int first = _objects.Count;

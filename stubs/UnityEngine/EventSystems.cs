@@ -15,14 +15,36 @@ namespace UnityEngine.EventSystems
 		public Vector2 delta { get; set; }
 	}
 
+	public enum EventTriggerType { PointerExit, BeginDrag, Drag, Drop, EndDrag }
+
+	/// <summary>Calls the entries bound (in the scene) to each pointer or drag event.</summary>
 	public class EventTrigger : MonoBehaviour
 	{
-		public virtual void OnBeginDrag(PointerEventData eventData) { }
+		public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
 
-		public virtual void OnDrag(PointerEventData eventData) { }
+		public class Entry
+		{
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
 
-		public virtual void OnEndDrag(PointerEventData eventData) { }
+		public System.Collections.Generic.List<Entry> triggers = new System.Collections.Generic.List<Entry>();
 
-		public virtual void OnPointerExit(PointerEventData eventData) { }
+		void Execute(EventTriggerType id, BaseEventData eventData)
+		{
+			foreach (var entry in triggers)
+				if (entry.eventID == id)
+					entry.callback.Invoke(eventData);
+		}
+
+		public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
+
+		public virtual void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
+
+		public virtual void OnDrop(PointerEventData eventData) { Execute(EventTriggerType.Drop, eventData); }
+
+		public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
+
+		public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
 	}
 }

@@ -3,6 +3,9 @@ namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
 	{
+		/// <summary>Raised when a scene's objects are gone, before the next scene is built.</summary>
+		public static Events.UnityAction<Scene> sceneUnloaded;
+
 		public static void LoadScene(string sceneName) { Engine.RequestLoad(sceneName); }
 
 		public static void LoadScene(int sceneBuildIndex) { Engine.RequestLoad(Engine.SceneName(sceneBuildIndex)); }
