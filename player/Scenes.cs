@@ -142,6 +142,30 @@ public static class Scenes
 		return Make(name, null, typeof(RectTransform), typeof(Canvas)).transform;
 	}
 
+	static Text Label(Transform parent, string name, string text = "")
+	{
+		var label = Make(name, parent, typeof(Text)).GetComponent<Text>();
+		label.text = text;
+		return label;
+	}
+
+	/// <summary>A Button whose onClick calls what the scene binds to it.</summary>
+	static Button Btn(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
+	{
+		var button = Make(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+		if (onClick != null)
+			button.onClick.AddListener(onClick);
+		return button;
+	}
+
+	/// <summary>A component on a new object under parent, made inactive when it starts hidden.</summary>
+	static T Add<T>(Transform parent, string name, bool active = true) where T : Component
+	{
+		var go = Make(name, parent, typeof(RectTransform));
+		go.SetActive(active);
+		return go.AddComponent<T>();
+	}
+
 	static void Splash()
 	{
 		var canvas = Canvas("Canvas");
