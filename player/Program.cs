@@ -88,6 +88,15 @@ public static class Player
 		{
 			return "missing argument: " + line;
 		}
+		catch (FormatException)
+		{
+			return "not a number: " + line;
+		}
+		catch (Exception e)
+		{
+			Engine.LogException(e);
+			return "";
+		}
 	}
 
 	/// <summary>Runs frames for that much game time (at least one).</summary>
@@ -116,7 +125,11 @@ public static class Player
 		var toggle = go.GetComponent<Toggle>();
 		var button = go.GetComponent<Button>();
 		if (toggle != null && toggle.enabled && toggle.interactable)
-			toggle.isOn = !toggle.isOn;
+		{
+			// A click leaves the one toggle that is on in a group that must keep one on.
+			if (!toggle.isOn || toggle.group == null || toggle.group.allowSwitchOff)
+				toggle.isOn = !toggle.isOn;
+		}
 		else if (button != null && button.enabled && button.interactable)
 			button.onClick.Invoke();
 		else

@@ -59,6 +59,7 @@ namespace UnityEngine
 			_pendingScene = null;
 			_building = 0;
 			happened.Clear();
+			errors.Clear();
 			activeSceneName = "";
 			activeSceneIndex = -1;
 			Time.Reset();
@@ -197,9 +198,18 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException ex)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+				LogException(ex.InnerException);
 			}
 			return true;
+		}
+
+		/// <summary>Exceptions thrown by scripts since the last look: logged and survived, as in Unity.</summary>
+		public static readonly List<Exception> errors = new List<Exception>();
+
+		public static void LogException(Exception e)
+		{
+			errors.Add(e);
+			Debug.LogError(e);
 		}
 
 		// ---------- invoke and coroutines ----------
@@ -248,7 +258,17 @@ namespace UnityEngine
 		{
 			if (co.done)
 				return;
-			if (!co.routine.MoveNext())
+			bool more;
+			try
+			{
+				more = co.routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+				more = false;
+			}
+			if (!more)
 			{
 				co.done = true;
 				_coroutines.Remove(co);
