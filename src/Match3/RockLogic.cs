@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Match3 {
+    /// <summary>
+    /// Marks a Rock level; added by GameField.LoadLevel.
+    /// </summary>
+    public class RockLogic : MonoBehaviour {
+    }
+}

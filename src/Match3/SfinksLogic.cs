@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Match3 {
+    /// <summary>
+    /// Marks a Sfinks level; added by GameField.LoadLevel.
+    /// </summary>
+    public class SfinksLogic : MonoBehaviour {
+    }
+}

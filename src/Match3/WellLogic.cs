@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Match3 {
+    /// <summary>
+    /// Marks a Well level; added by GameField.LoadLevel.
+    /// </summary>
+    public class WellLogic : MonoBehaviour {
+    }
+}
