@@ -69,6 +69,10 @@ public static class Player
 					return Type(words[1], string.Join(" ", words.Skip(2)));
 				case "set":
 					return Set(words[1], words[2]);
+				case "click":
+					return Click(int.Parse(words[1], Inv), int.Parse(words[2], Inv));
+				case "swap":
+					return Swap(int.Parse(words[1], Inv), int.Parse(words[2], Inv), int.Parse(words[3], Inv), int.Parse(words[4], Inv));
 				case "swipe":
 					return Swipe(words[1], float.Parse(words[2], Inv), float.Parse(words[3], Inv));
 				case "key":
@@ -209,6 +213,9 @@ public static class Player
 			if (controls != null)
 				sb.Append(controls).Append(' ').Append(path).Append('\n');
 		}
+		var board = Board();
+		if (board != null)
+			sb.Append(board);
 		foreach (var e in Engine.happened)
 			sb.Append("heard/seen: ").Append(e).Append('\n');
 		Engine.happened.Clear();
@@ -233,5 +240,141 @@ public static class Player
 		if (dropdown != null && dropdown.enabled)
 			return "[dropdown " + dropdown.value + ": " + string.Join(", ", dropdown.options.Select(o => o.text)) + "]";
 		return null;
+	}
+
+	static GameField Field()
+	{
+		return UnityEngine.Object.FindObjectOfType<GameField>();
+	}
+
+	/// <summary>Puts the mouse on a cell's centre, through the field's own cell-to-position mapping.</summary>
+	static void MouseAt(GameField gf, int i, int j)
+	{
+		Input.mousePosition = gf.IndexToGlobalPoint(new Match3.Index { i = i, j = j });
+	}
+
+	/// <summary>Taps a board cell: mouse down on it, then up (a frame each).</summary>
+	static string Click(int i, int j)
+	{
+		var gf = Field();
+		if (gf == null)
+			return "no board";
+		MouseAt(gf, i, j);
+		Input.SetMouseButton(0, true);
+		gf.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+		Engine.Frame();
+		gf.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+		Input.SetMouseButton(0, false);
+		Engine.Frame();
+		return "";
+	}
+
+	/// <summary>Drags a piece onto another cell: mouse down on the first, drag to the second, up (a frame each).</summary>
+	static string Swap(int i, int j, int i2, int j2)
+	{
+		var gf = Field();
+		if (gf == null)
+			return "no board";
+		MouseAt(gf, i, j);
+		Input.SetMouseButton(0, true);
+		gf.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+		Engine.Frame();
+		MouseAt(gf, i2, j2);
+		gf.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+		Engine.Frame();
+		gf.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+		Input.SetMouseButton(0, false);
+		Engine.Frame();
+		return "";
+	}
+
+	const string BoardLegend = "(cell: type 0-9 a b or . empty; bonus H V C(ross) B(omb) D(ouble bomb) S(uper); tile i I ice, x X box, w wood, s stone, u U backing, t bailer, e bee, # block, blank cells shown as '   '; * animating)";
+
+	/// <summary>The board as drawn: each piece where its object is (nearest cell centre), tiles from the cells' flags.</summary>
+	public static string Board()
+	{
+		var gf = Field();
+		if (gf == null || gf.GetAllJewels() == null)
+			return null;
+		var field = gf.field;
+		int cols = field.cols, rows = field.rows;
+		var cells = new Match3.Jewel[cols, rows];
+		Vector2 origin = gf.IndexToWorldPoint(new Match3.Index { i = 0, j = 0 });
+		foreach (var jewel in gf.GetAllJewels())
+		{
+			if (!jewel || !jewel.gameObject.activeInHierarchy)
+				continue;
+			var graphics = jewel.GetGraphics();
+			if (graphics != null && !graphics.activeSelf)
+				continue;
+			Vector2 p = jewel.transform.localPosition;
+			int i = (int)Math.Floor((p.x - origin.x) / GameField.QUAD_SIZE + 0.5f);
+			int j = (int)Math.Floor((origin.y - p.y) / GameField.QUAD_SIZE + 0.5f);
+			if (i >= 0 && j >= 0 && i < cols && j < rows)
+				cells[i, j] = jewel;
+		}
+		var sb = new StringBuilder();
+		sb.Append("board ").Append(cols).Append('x').Append(rows).Append(' ').Append(BoardLegend).Append('\n');
+		sb.Append("   ");
+		for (int i = 0; i < cols; i++)
+			sb.Append(" ").Append(i.ToString(Inv).PadRight(4));
+		sb.Append('\n');
+		for (int j = 0; j < rows; j++)
+		{
+			sb.Append(j.ToString(Inv).PadLeft(2)).Append(' ');
+			for (int i = 0; i < cols; i++)
+			{
+				int itr = field.IndexToItr(new Match3.Index { i = i, j = j });
+				var flag = field.cells[itr].flag;
+				var jewel = cells[i, j];
+				var fx = jewel == null ? null : jewel.GetComponent<Fx.EffectProc>();
+				sb.Append(fx != null && fx.haveFx ? '*' : ' ');
+				if (jewel == null && (flag & (Match3.CellFlag.Blank | Match3.CellFlag.SpecialBlank)) != 0 && (flag & Match3.CellFlag.Box) == 0)
+				{
+					sb.Append("   ");
+					continue;
+				}
+				sb.Append(jewel == null ? '.' : TypeChar(jewel.type));
+				sb.Append(jewel == null ? ' ' : BonusChar(jewel.bonusType));
+				sb.Append(TileChar(flag));
+			}
+			sb.Append('\n');
+		}
+		return sb.ToString();
+	}
+
+	static char TypeChar(int type)
+	{
+		return type < 10 ? (char)('0' + type) : (char)('a' + type - 10);
+	}
+
+	static char BonusChar(Match3.BonusType bonus)
+	{
+		switch (bonus)
+		{
+			case Match3.BonusType.HLine: return 'H';
+			case Match3.BonusType.VLine: return 'V';
+			case Match3.BonusType.Cross: return 'C';
+			case Match3.BonusType.Bomb: return 'B';
+			case Match3.BonusType.Bomb2: return 'D';
+			case Match3.BonusType.Super: return 'S';
+			default: return ' ';
+		}
+	}
+
+	static char TileChar(Match3.CellFlag flag)
+	{
+		if ((flag & Match3.CellFlag.Block) != 0) return '#';
+		if ((flag & Match3.CellFlag.Box2) != 0) return 'X';
+		if ((flag & Match3.CellFlag.Box) != 0) return 'x';
+		if ((flag & Match3.CellFlag.Wood) != 0) return 'w';
+		if ((flag & Match3.CellFlag.Stone) != 0) return 's';
+		if ((flag & Match3.CellFlag.Freeze2) != 0) return 'I';
+		if ((flag & Match3.CellFlag.Freeze) != 0) return 'i';
+		if ((flag & Match3.CellFlag.Backing2) != 0) return 'U';
+		if ((flag & Match3.CellFlag.Backing) != 0) return 'u';
+		if ((flag & Match3.CellFlag.Bailer) != 0) return 't';
+		if ((flag & Match3.CellFlag.Bee) != 0) return 'e';
+		return ' ';
 	}
 }

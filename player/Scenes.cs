@@ -1,7 +1,9 @@
 // What each Unity scene holds: objects, components, the inspector references the code dereferences, and the
 // Buttons' bindings a scene would hold. Build index order: 0 Splash, 1 Map, then Game, EditorScene, Bot, BotGraph.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using Match3;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,7 +17,7 @@ public static class Scenes
 		Engine.scenes.Clear();
 		Add("Splash", Splash);
 		Add("Map", Map);
-		Add("Game", () => { });
+		Add("Game", Game);
 		Add("EditorScene", () => { });
 		Add("Bot", () => { });
 		Add("BotGraph", () => { });
@@ -114,6 +116,12 @@ public static class Scenes
 		for (int i = 0; i < clips.Length; i++)
 			clips[i] = new AudioClip { name = SoundNames[i] };
 		SetField(go.GetComponent<Sounds>(), "audioClips", clips);
+
+		var levels = go.AddComponent<LevelManager>();
+		var files = new TextAsset[4];
+		for (int i = 0; i < files.Length; i++)
+			files[i] = Resources.Load<TextAsset>("levels" + i);
+		SetField(levels, "_levelFiles", files);
 	}
 
 	static ItemManager.ItemData Item(ItemManager.ItemType type, int price, int buyCount)
@@ -178,5 +186,112 @@ public static class Scenes
 	static void Map()
 	{
 		Canvas("Canvas");
+	}
+
+	static Assets MakeAssets(GameObject go, Dictionary<string, UnityEngine.Object> data)
+	{
+		var assets = go.AddComponent<Assets>();
+		var list = new List<Assets.Asset>();
+		foreach (var pair in data)
+			list.Add(new Assets.Asset { name = pair.Key, data = pair.Value });
+		SetField(assets, "assets", list.ToArray());
+		return assets;
+	}
+
+	/// <summary>A placeholder prefab: a template kept under the inactive "Prefabs" object, so copies come out active.</summary>
+	static GameObject Prefab(Transform prefabs, string name, params Type[] components)
+	{
+		return Make(name, prefabs, components);
+	}
+
+	static readonly Color[] JewelColors = { Color.red, Color.green, new Color(0, 0, 1, 1), new Color(1, 1, 0, 1), new Color(1, 0.5f, 0, 1), new Color(0.6f, 0, 1, 1), Color.white };
+
+	static GameObject JewelPrefab(Transform prefabs, string name, int type, params Type[] extra)
+	{
+		var go = Prefab(prefabs, name, typeof(Jewel));
+		foreach (var t in extra)
+			go.AddComponent(t);
+		var jewel = go.GetComponent<Jewel>();
+		jewel.type = type;
+		jewel.color = type < JewelColors.Length ? JewelColors[type] : Color.white;
+		var graphics = Make("graphics", go.transform, typeof(SpriteRenderer));
+		graphics.GetComponent<SpriteRenderer>().sprite = PlaceholderSprite(name);
+		SetField(jewel, "graphics", graphics);
+		return go;
+	}
+
+	static void Game()
+	{
+		if (selectLevel >= 0)
+		{
+			SetField(UnityEngine.Object.FindObjectOfType<LevelManager>(), "_selectLevel", selectLevel);
+			selectLevel = -1;
+		}
+		Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
+		var canvas = Canvas("Canvas");
+		Make("Score", canvas, typeof(Text), typeof(UITextStat)).GetComponent<UITextStat>().statName = "t_score";
+
+		var prefabs = Make("Prefabs");
+		prefabs.SetActive(false);
+		var spawnerData = new Dictionary<string, UnityEngine.Object>();
+		for (int type = 0; type < Algorithm.COUNT_TYPES; type++)
+		{
+			var jewel = JewelPrefab(prefabs.transform, "Jewel" + type, type);
+			if (Algorithm.IsJewelBrickType(type))
+				jewel.AddComponent<HPTile>().hp = type - Algorithm.JEWEL_BRICK_TYPE + 1;
+			spawnerData["Jewel" + type] = jewel;
+		}
+		spawnerData["JewelSaw"] = JewelPrefab(prefabs.transform, "JewelSaw", Algorithm.JEWEL_DOWN_TYPE);
+		spawnerData["Ladybug"] = JewelPrefab(prefabs.transform, "Ladybug", 0, typeof(Bug));
+		spawnerData["Bee"] = Prefab(prefabs.transform, "Bee", typeof(Bee), typeof(SpriteRenderer));
+		spawnerData["DownArrow"] = Prefab(prefabs.transform, "DownArrow", typeof(SpriteRenderer));
+		foreach (var name in new[] { "JewelExplos", "special", "damage", "stepToBonus", "grannyAttack", "IndiaManAttack", "endSelect",
+			"TwisterBorn", "BonusBornCircle", "TwisterLine", "Claw", "Broom", "Boer", "FireworkIcon",
+			"totemLaser0", "totemLaser1", "totemLaser2", "totemLaser3" })
+			spawnerData[name] = Prefab(prefabs.transform, name, typeof(SpriteRenderer));
+		foreach (var name in new[] { "JewelExplosPS", "bombPS", "bomb2PS", "linePS", "firework", "fireworkPart", "partFly" })
+			spawnerData[name] = Prefab(prefabs.transform, name, typeof(ParticleSystem));
+		foreach (BonusType bonus in Enum.GetValues(typeof(BonusType)))
+			if (bonus != BonusType.None)
+				spawnerData[bonus.ToString()] = Prefab(prefabs.transform, bonus.ToString(), typeof(SpriteRenderer));
+
+		var tiles = new Dictionary<string, UnityEngine.Object>();
+		foreach (CellFlag flag in Enum.GetValues(typeof(CellFlag)))
+		{
+			if (flag == CellFlag.None)
+				continue;
+			var tile = Prefab(prefabs.transform, flag.ToString(), typeof(SpriteRenderer));
+			if (flag == CellFlag.Freeze2 || flag == CellFlag.Backing)
+				tile.AddComponent<HPTile>().hp = 2;
+			tiles[flag.ToString()] = tile;
+		}
+
+		var spawnerGo = Make("Spawner");
+		var spawnerAssets = MakeAssets(spawnerGo, spawnerData);
+		spawnerGo.AddComponent<Spawner>();
+		Make("FxManager").AddComponent<Fx.FxManager>().assets = spawnerAssets;
+		Make("Level").AddComponent<Level>();
+
+		var fieldGo = Make("Field");
+		var gf = fieldGo.AddComponent<GameField>();
+		fieldGo.AddComponent<Match3Logic>();
+		fieldGo.AddComponent<Match3Analize>();
+		fieldGo.AddComponent<Match3Hint>();
+		fieldGo.AddComponent<Match3EndGame>();
+		fieldGo.AddComponent<DiggerLogic>();
+		gf.assets = MakeAssets(Make("Tiles", fieldGo.transform), tiles);
+		gf.fieldBG = Make("FieldBG", fieldGo.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		gf.fieldBG2 = Make("FieldBG2", fieldGo.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		gf._frameMask = new Texture2D(64, 64);
+		gf._tileMask = new Texture2D(76, 76);
+		gf._tileMask2 = new Texture2D(76, 76);
+		gf._tileSnakeH = new Texture2D(76, 76);
+		gf._tileSnakeC = new Texture2D(76, 76);
+		var select = Make("JewelSelect", fieldGo.transform).AddComponent<JewelSelectFx>();
+		select.leftTop = Make("LeftTop", select.transform, typeof(SpriteRenderer)).transform;
+		select.rightTop = Make("RightTop", select.transform, typeof(SpriteRenderer)).transform;
+		select.leftBottom = Make("LeftBottom", select.transform, typeof(SpriteRenderer)).transform;
+		select.rightBottom = Make("RightBottom", select.transform, typeof(SpriteRenderer)).transform;
+		gf.jewelSelect = select.transform;
 	}
 }
