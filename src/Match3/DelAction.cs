@@ -5,12 +5,12 @@ namespace Match3
 {
 	/// <summary>
 	/// The Del booster: the dragged icon (UIBonusDragAndDrop.TakeObject) goes to the cell, then the
-	/// cell takes a bonus hit and the icon is put away.
+	/// cell takes a bonus hit and the icon is put away. Boer and Broom hit a column or a row instead.
 	/// </summary>
 	public class DelAction : TimeJewelAction
 	{
-		GameField gf;
-		Index index;
+		protected GameField gf;
+		protected Index index;
 		GameObject icon;
 		bool fired;
 
@@ -33,10 +33,15 @@ namespace Match3
 			if (!fired && timer >= time)
 			{
 				fired = true;
-				gf.m3Logic.OnMatchJewel(itr, MatchType.Bonus);
+				Hit();
 				if (icon)
 					Spawner.Destroy(icon);
 			}
+		}
+
+		protected virtual void Hit()
+		{
+			gf.m3Logic.OnMatchJewel(itr, MatchType.Bonus);
 		}
 
 		public override bool IsComplete()
