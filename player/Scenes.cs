@@ -18,7 +18,7 @@ public static class Scenes
 		Add("Splash", Splash);
 		Add("Map", Map);
 		Add("Game", Game);
-		Add("EditorScene", () => { });
+		Add("EditorScene", EditorScene);
 		Add("Bot", () => { });
 		Add("BotGraph", () => { });
 	}
@@ -222,14 +222,25 @@ public static class Scenes
 
 	static void Game()
 	{
+		var canvas = Canvas("Canvas");
+		Make("Score", canvas, typeof(Text), typeof(UITextStat)).GetComponent<UITextStat>().statName = "t_score";
+		Board(false);
+		EditGamePanel(canvas);
+	}
+
+	/// <summary>
+	/// What the Game and EditorScene scenes share: the level picked on the command line, the camera, the prefabs the
+	/// spawner and the field ask for, and the field itself. The editor's field holds EditorField (before GameField,
+	/// so GameField sees it in Awake) and no play logic.
+	/// </summary>
+	static GameField Board(bool editor)
+	{
 		if (selectLevel >= 0)
 		{
 			SetField(UnityEngine.Object.FindObjectOfType<LevelManager>(), "_selectLevel", selectLevel);
 			selectLevel = -1;
 		}
 		Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
-		var canvas = Canvas("Canvas");
-		Make("Score", canvas, typeof(Text), typeof(UITextStat)).GetComponent<UITextStat>().statName = "t_score";
 
 		var prefabs = Make("Prefabs");
 		prefabs.SetActive(false);
@@ -270,15 +281,22 @@ public static class Scenes
 		var spawnerAssets = MakeAssets(spawnerGo, spawnerData);
 		spawnerGo.AddComponent<Spawner>();
 		Make("FxManager").AddComponent<Fx.FxManager>().assets = spawnerAssets;
-		Make("Level").AddComponent<Level>();
+		if (!editor)
+			Make("Level").AddComponent<Level>();
 
 		var fieldGo = Make("Field");
+		if (editor)
+			fieldGo.AddComponent<EditorField>();
 		var gf = fieldGo.AddComponent<GameField>();
-		fieldGo.AddComponent<Match3Logic>();
+		// The editor's board does not play: its logic component is switched off, as GameField is by EditorField.
+		fieldGo.AddComponent<Match3Logic>().enabled = !editor;
 		fieldGo.AddComponent<Match3Analize>();
-		fieldGo.AddComponent<Match3Hint>();
-		fieldGo.AddComponent<Match3EndGame>();
-		fieldGo.AddComponent<DiggerLogic>();
+		if (!editor)
+		{
+			fieldGo.AddComponent<Match3Hint>();
+			fieldGo.AddComponent<Match3EndGame>();
+			fieldGo.AddComponent<DiggerLogic>();
+		}
 		gf.assets = MakeAssets(Make("Tiles", fieldGo.transform), tiles);
 		gf.fieldBG = Make("FieldBG", fieldGo.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 		gf.fieldBG2 = Make("FieldBG2", fieldGo.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
@@ -293,5 +311,249 @@ public static class Scenes
 		select.leftBottom = Make("LeftBottom", select.transform, typeof(SpriteRenderer)).transform;
 		select.rightBottom = Make("RightBottom", select.transform, typeof(SpriteRenderer)).transform;
 		gf.jewelSelect = select.transform;
+		return gf;
+	}
+	// ---------- Level editor (EditorScene) and the Game scene's debug panel ----------
+
+	static InputField EdInput(Transform parent, string name, string text = "")
+	{
+		var field = Make(name, parent, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
+		field.text = text;
+		return field;
+	}
+
+	static Slider EdSlider(Transform parent, string name, float min, float max, bool whole)
+	{
+		var slider = Make(name, parent, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
+		slider.minValue = min;
+		slider.maxValue = max;
+		slider.wholeNumbers = whole;
+		return slider;
+	}
+
+	static Toggle EdToggle(Transform parent, string name)
+	{
+		return Make(name, parent, typeof(RectTransform), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+	}
+
+	static Dropdown EdDropdown(Transform parent, string name)
+	{
+		return Make(name, parent, typeof(RectTransform), typeof(Image), typeof(Dropdown)).GetComponent<Dropdown>();
+	}
+
+	/// <summary>Requirement stats the settings panel has an input for (the input's name is the stat).</summary>
+	static readonly string[] EditorStats =
+	{
+		"t_steps", "t_score", "t_stars", "t_matchElem0", "t_matchElem1", "t_matchElem2", "t_matchElem3", "t_matchElem4",
+		"t_matchElem5", "t_matchElem6", "t_matchElems", "t_matchFreeze", "t_matchUnder", "t_box", "t_matchBrick", "t_bag",
+		"t_special", "t_downElem"
+	};
+
+	static void EditorScene()
+	{
+		var canvas = Canvas("Canvas");
+		var gf = Board(true);
+		var editor = gf.GetComponent<EditorField>();
+		editor.numLevelLabel = Label(canvas, "LevelNum");
+		EditorPalette(canvas, editor);
+		EditorTools(canvas, editor);
+		EditorCounters(canvas);
+		EditorSettings(canvas);
+		EditorLevelPicker(canvas);
+	}
+
+	/// <summary>What a click on a cell puts there: jewels, tiles, bonuses, ladybugs, specials, or delete.</summary>
+	static void EditorPalette(Transform canvas, EditorField editor)
+	{
+		var palette = Make("Palette", canvas, typeof(RectTransform)).transform;
+		for (int type = 0; type < Algorithm.COUNT_TYPES; type++)
+		{
+			int t = type;
+			Btn(palette, "Jewel" + type, () => editor.OnSelectJewel(t));
+		}
+		foreach (CellFlag flag in Enum.GetValues(typeof(CellFlag)))
+		{
+			// The flags the editor's field draws as tiles (GameField.IsValidFlag).
+			if (flag == CellFlag.None || flag == CellFlag.Bee || flag == CellFlag.Brick || flag == CellFlag.Brick2)
+				continue;
+			int f = (int)flag;
+			Btn(palette, "Tile" + flag, () => editor.OnSelectFlag(f));
+		}
+		foreach (BonusType bonus in Enum.GetValues(typeof(BonusType)))
+		{
+			if (bonus == BonusType.None)
+				continue;
+			int b = (int)bonus;
+			Btn(palette, "Bonus" + bonus, () => editor.OnSelectBonus(b));
+		}
+		for (int type = 0; type < GameStatistic.ElemTypes; type++)
+		{
+			int t = type;
+			Btn(palette, "Ladybug" + type, () => editor.OnSelectBug(t));
+		}
+		Btn(palette, "Special", editor.OnSelectSpecial);
+		Btn(palette, "Delete", editor.OnDelSelect);
+	}
+
+	static void EditorTools(Transform canvas, EditorField editor)
+	{
+		var tools = Make("Tools", canvas, typeof(RectTransform)).transform;
+		Btn(tools, "Fill", editor.FillField);
+		Btn(tools, "Clear", editor.OnClearDown);
+		Btn(tools, "Save", editor.Save);
+		Btn(tools, "Play", editor.PlayGame);
+		Btn(tools, "Bot", editor.StartBot);
+		Btn(tools, "Prev", editor.EditPrevLevel);
+		Btn(tools, "Next", editor.EditNextLevel);
+		Btn(tools, "Reload", editor.ResetField);
+		Btn(tools, "Map", editor.GotoMap);
+		Btn(tools, "ClearSave", editor.ClearSave);
+		var move = EdInput(tools, "MoveTo");
+		move.onEndEdit.AddListener(text => editor.SubmitMoveLevel(move));
+	}
+
+	/// <summary>How many of each jewel type and each tile the board holds; the row and column numbers.</summary>
+	static void EditorCounters(Transform canvas)
+	{
+		var counts = Make("Counts", canvas, typeof(RectTransform)).transform;
+		for (int type = 0; type < Algorithm.COUNT_TYPES; type++)
+			Make("Jewel" + type, counts, typeof(RectTransform), typeof(Text), typeof(UIElemCount)).GetComponent<UIElemCount>().typeJewel = type;
+		foreach (CellFlag flag in Enum.GetValues(typeof(CellFlag)))
+		{
+			if (flag == CellFlag.None || flag == CellFlag.Bee || flag == CellFlag.Brick || flag == CellFlag.Brick2)
+				continue;
+			var counter = Make("Tile" + flag, counts, typeof(RectTransform), typeof(Text), typeof(UIElemCount)).GetComponent<UIElemCount>();
+			counter.flag = flag;
+		}
+		foreach (var line in new[] { "Cols", "Rows" })
+		{
+			var nums = Make(line, canvas, typeof(RectTransform), typeof(UIEditNumCells)).transform;
+			for (int i = 0; i < 9; i++)
+				Make(i.ToString(), nums, typeof(RectTransform), typeof(Text));
+		}
+	}
+
+	/// <summary>The level's settings: UISettingLevelPanel and the widgets it looks up by name.</summary>
+	static void EditorSettings(Transform canvas)
+	{
+		var go = Make("Settings", canvas, typeof(RectTransform));
+		var panel = go.AddComponent<UISettingLevelPanel>();
+		var root = go.transform;
+
+		panel.levelModeDropdown = EdDropdown(root, "Mode");
+		panel.levelModeDropdown.onValueChanged.AddListener(panel.OnChangedLevelMode);
+		panel.awardDropdown = EdDropdown(root, "Award");
+
+		panel.ReqInputs = Make("Goals", root, typeof(RectTransform)).transform;
+		foreach (var stat in EditorStats)
+			EdInput(panel.ReqInputs, stat, "0");
+		panel.StartsInputs = Make("Stars", root, typeof(RectTransform)).transform;
+		for (int i = 1; i <= 3; i++)
+			EdInput(panel.StartsInputs, "Star" + i);
+
+		// One row a jewel type: the toggle lets its slider count (ApplySettings keeps interactable sliders), the tick
+		// shows the type is on the board.
+		panel.ChanceSliders = Make("Chances", root, typeof(RectTransform)).transform;
+		for (int type = 0; type < GameStatistic.ElemTypes; type++)
+		{
+			var row = Make("Type" + type, panel.ChanceSliders, typeof(RectTransform)).transform;
+			var slider = EdSlider(row, type.ToString(), 0, 100, true);
+			slider.interactable = false;
+			var use = EdToggle(row, "Use");
+			use.onValueChanged.AddListener(on => slider.interactable = on);
+			Make("tick", row, typeof(RectTransform), typeof(Image)).GetComponent<Image>().sprite = PlaceholderSprite("tick");
+		}
+
+		panel.complexity = EdSlider(root, "Complexity", 0, 1, false);
+		panel.complexityMin = EdSlider(root, "ComplexityMin", 0, 1, false);
+		panel.inputNumTry = EdInput(root, "ComplexityTries", "1");
+		panel.inputComment = EdInput(root, "Comment");
+
+		panel.numDJBySJВ = EdInput(root, "DropEvery", "0");
+		panel.minNumJewelDown = EdInput(root, "DropMax", "1");
+		panel.specialChance = EdInput(root, "SpecialChance", "0");
+		panel.beeMinCount = EdInput(root, "BeeMin", "0");
+		panel.beeMaxCount = EdInput(root, "BeeMax", "0");
+
+		panel.bugsNumNext = EdInput(root, "LadybugNext", "0");
+		panel.bugsMaxCount = EdInput(root, "LadybugMax", "1");
+		panel.BugTypes = Make("LadybugTypes", root, typeof(RectTransform)).transform;
+		for (int type = 0; type < GameStatistic.ElemTypes; type++)
+			EdToggle(panel.BugTypes, type.ToString());
+
+		// The battle settings: shown for the battle mode (their parent is hidden for the others).
+		var battle = Make("Battle", root, typeof(RectTransform)).transform;
+		panel.battleComplexity = EdSlider(battle, "Complexity", 0, 1, false);
+		panel.battleStepChance = new InputField[4];
+		for (int i = 0; i < panel.battleStepChance.Length; i++)
+			panel.battleStepChance[i] = EdInput(battle, "Chance" + i, "100");
+
+		var garbage = Make("Garbage", root, typeof(RectTransform)).transform;
+		panel.garbageChance = EdSlider(garbage, "Chance", 0, 1, false);
+		panel.garbageRandTwo = EdSlider(garbage, "RandTwo", 0, 1, false);
+		panel.garbageMinCh = EdSlider(garbage, "MinChance", 0, 1, false);
+		panel.garbageMaxPercent = EdSlider(garbage, "MaxPercent", 0, 1, false);
+
+		var rewardEx = Make("RewardEx", root, typeof(RectTransform)).AddComponent<UIEditRewardExPanel>();
+		rewardEx.coeff = EdInput(rewardEx.transform, "Coeff", "0.25");
+		rewardEx.count = EdInput(rewardEx.transform, "Count", "-1");
+		rewardEx.coins = EdInput(rewardEx.transform, "Coins", "50");
+		panel.rewardExPanel = rewardEx;
+		panel.rewardPanel = EditorRewardPanel(root);
+	}
+
+	/// <summary>The reward tries list (hidden by the settings panel): a try template holding an item template.</summary>
+	static UIEditRewardPanel EditorRewardPanel(Transform root)
+	{
+		var panel = Make("Reward", root, typeof(RectTransform)).AddComponent<UIEditRewardPanel>();
+		panel.List = Make("List", panel.transform, typeof(RectTransform)).transform;
+		var tryList = Make("Try", panel.List, typeof(RectTransform)).AddComponent<UIEditRewardTryList>();
+		tryList.numText = Label(tryList.transform, "Num");
+		tryList.List = Make("Items", tryList.transform, typeof(RectTransform), typeof(ContentSizeFitter)).transform;
+		Btn(tryList.transform, "Add", tryList.AddItem);
+		Btn(tryList.transform, "Del", tryList.OnDelClick);
+		var item = Make("Item", tryList.List, typeof(RectTransform)).AddComponent<UIEditRewardItem>();
+		item.inputCount = EdInput(item.transform, "Count", "0");
+		item.dropdownType = EdDropdown(item.transform, "Type");
+		item.dropdownType.AddOptions(new List<string> { "coins", "life", "steps", "Del", "Broom", "Boer", "Firework", "FireworkGame", "Mix" });
+		Btn(item.transform, "Del", item.OnDelClick);
+		tryList.Prefab = item;
+		panel.Prefab = tryList;
+		Btn(panel.transform, "AddTry", panel.AddTryItem);
+		return panel;
+	}
+
+	/// <summary>The level picker: a button a level and "+" (first child) that adds one.</summary>
+	static void EditorLevelPicker(Transform canvas)
+	{
+		var panel = Make("Levels", canvas, typeof(RectTransform)).AddComponent<UILevelPanel>();
+		panel.container = (RectTransform)Make("Container", panel.transform, typeof(RectTransform)).transform;
+		Btn(panel.container, "Plus", panel.OnPlusClick);
+		Btn(canvas.Find("Tools"), "Levels", () => panel.gameObject.SetActive(true));
+
+		var prefabs = Make("EditorPrefabs");
+		prefabs.SetActive(false);
+		var item = Make("LevelItem", prefabs.transform, typeof(RectTransform), typeof(Image), typeof(Button), typeof(UILevelNumItem));
+		item.GetComponent<Button>().onClick.AddListener(item.GetComponent<UILevelNumItem>().OnClick);
+		Label(item.transform, "Num");
+		panel.ItemPrefab = item;
+	}
+
+	/// <summary>The Game scene's debug panel (hidden at start; the "EditGame" button shows or hides it).</summary>
+	static void EditGamePanel(Transform canvas)
+	{
+		var panel = Add<UIEditGame>(canvas, "EditGame");
+		var root = panel.transform;
+		panel.numLevelText = Label(root, "Level");
+		var speed = EdSlider(root, "Speed", 0, 4, false);
+		speed.value = 1;
+		speed.onValueChanged.AddListener(panel.SliderValueChanged);
+		panel.sliderComplexity = EdSlider(root, "Complexity", 0, 1, false);
+		panel.sliderComplexity.onValueChanged.AddListener(panel.DefSliderValueChanged);
+		Btn(root, "Edit", panel.EditCurLevel);
+		Btn(root, "Next", panel.EditNextLevel);
+		Btn(root, "Prev", panel.EditPrevLevel);
+		Btn(root, "Replay", panel.EditReplayLevel);
+		Btn(canvas, "EditGameBtn", () => panel.gameObject.SetActive(!panel.gameObject.activeSelf));
 	}
 }

@@ -8,7 +8,7 @@ using Match3;
 public class AwardManager
 {
 	public static AwardManager.Type newAward;
-	public static List<string> typeItems;
+	public static List<string> typeItems = new List<string>(Enum.GetNames(typeof(Type)));
 	public static bool HasAward(string name) { return default(bool); }
 	public enum Type { None }
 }

@@ -615,9 +615,12 @@ namespace UnityEngine
 
 		static object CloneValue(object v, Dictionary<object, object> map, bool engineOwned)
 		{
+			object mapped;
+			// As Unity re-points a copied listener (a persistent call) to the copy of its target object.
+			if (v is Delegate d && d.Target is Object && d.GetInvocationList().Length == 1 && map.TryGetValue(d.Target, out mapped))
+				return Delegate.CreateDelegate(d.GetType(), mapped, d.Method);
 			if (v == null || v is string || v is Delegate || v.GetType().IsPrimitive || v.GetType().IsEnum)
 				return v;
-			object mapped;
 			if (v is Object)
 				return map.TryGetValue(v, out mapped) ? mapped : v;
 			var t = v.GetType();
