@@ -288,7 +288,7 @@ public static class Player
 		return "";
 	}
 
-	const string BoardLegend = "(cell: type 0-9 a b or . empty; bonus H V C(ross) B(omb) D(ouble bomb) S(uper); tile i I ice, x X box, w wood, s stone, u U backing, t bailer, e bee, # block, blank cells shown as '   '; * animating)";
+	const string BoardLegend = "(cell: type 0-9 a b or . empty; bonus H V C(ross) B(omb) D(ouble bomb) S(uper), else ! special, L ladybug; tile i I ice, x X box, w wood, s stone, u U backing, t bailer, e bee, # block, blank cells shown as '   '; * animating)";
 
 	/// <summary>The board as drawn: each piece where its object is (nearest cell centre), tiles from the cells' flags.</summary>
 	public static string Board()
@@ -335,7 +335,7 @@ public static class Player
 					continue;
 				}
 				sb.Append(jewel == null ? '.' : TypeChar(jewel.type));
-				sb.Append(jewel == null ? ' ' : BonusChar(jewel.bonusType));
+				sb.Append(jewel == null ? ' ' : BonusChar(jewel));
 				sb.Append(TileChar(flag));
 			}
 			sb.Append('\n');
@@ -348,9 +348,9 @@ public static class Player
 		return type < 10 ? (char)('0' + type) : (char)('a' + type - 10);
 	}
 
-	static char BonusChar(Match3.BonusType bonus)
+	static char BonusChar(Match3.Jewel jewel)
 	{
-		switch (bonus)
+		switch (jewel.bonusType)
 		{
 			case Match3.BonusType.HLine: return 'H';
 			case Match3.BonusType.VLine: return 'V';
@@ -358,7 +358,7 @@ public static class Player
 			case Match3.BonusType.Bomb: return 'B';
 			case Match3.BonusType.Bomb2: return 'D';
 			case Match3.BonusType.Super: return 'S';
-			default: return ' ';
+			default: return jewel.isSpecial ? '!' : jewel.GetComponent<Match3.Bug>() != null ? 'L' : ' ';
 		}
 	}
 
