@@ -185,7 +185,71 @@ public static class Scenes
 
 	static void Map()
 	{
-		Canvas("Canvas");
+		var canvas = Canvas("Canvas");
+		MapUsers(canvas);
+	}
+
+	/// <summary>
+	/// The players' part of the map: the current player's name, the button that opens the players' list, the list
+	/// (UIChangeUserPanel, rows cloned from its first row), the name entry, the delete confirmation and the choice
+	/// between the local save and the server's copy.
+	/// </summary>
+	static void MapUsers(Transform canvas)
+	{
+		Label(canvas, "UserName").gameObject.AddComponent<UITextUserName>();
+
+		var users = Add<UIChangeUserPanel>(canvas, "ChangeUserPanel", false);
+		var scroll = Make("Scroll", users.transform, typeof(RectTransform), typeof(ScrollRect));
+		var list = Make("Users", scroll.transform, typeof(RectTransform), typeof(ToggleGroup));
+		var row = Make("User", list.transform, typeof(RectTransform), typeof(Toggle), typeof(UIUserNameItem)).GetComponent<UIUserNameItem>();
+		row.textName = Label(row.transform, "Name");
+		row.toggle = row.GetComponent<Toggle>();
+		row.toggle.group = list.GetComponent<ToggleGroup>();
+		users.scroll = scroll.GetComponent<ScrollRect>();
+		users.users = list.transform;
+		users.createBtn = Btn(users.transform, "CreateBtn", users.OnClickCreatePlayerBtn);
+		users.deleteBtn = Btn(users.transform, "DeleteBtn", users.OnClickDeletePlayerBtn);
+		Btn(users.transform, "OkBtn", users.OnClickOkBtn);
+		Btn(users.transform, "CloseBtn", users.OnClickCloseBtn);
+		Btn(canvas, "UsersBtn", users.ShowQueue);
+
+		// Panels found by inst or by name are awake from the start: they start shown, and their animator's default
+		// state ends at once with OnHideComplete, which switches them off.
+		var enterName = Panel<UIEnterNamePanel>(canvas, "EnterNamePanel");
+		enterName.input = Make("Input", enterName.transform, typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
+		enterName.input.onValueChanged.AddListener(enterName.OnNameChanged);
+		enterName.okBtn = Btn(enterName.transform, "OkBtn", enterName.OnClickBtnOk);
+		enterName.closeBtn = Btn(enterName.transform, "CloseBtn", enterName.Hide);
+
+		var confirm = Panel<UIConfirmPanel>(canvas, "DeleteUserConfirmPanel");
+		confirm.textTile = Label(confirm.transform, "Title", "Delete player");
+		confirm.textBody = Label(confirm.transform, "Body");
+		confirm.textBody.gameObject.AddComponent<I2.Loc.Localize>().Term = "DeleteUserConfirm";
+		Btn(confirm.transform, "OkBtn", confirm.OnOkClick);
+		Btn(confirm.transform, "CancelBtn", confirm.OnCancelClick);
+
+		var choice = Panel<UIChoiceVersionData>(canvas, "ChoiceVersionPanel");
+		Label(choice.transform, "Title", "Which save do you keep?");
+		choice.localLevelText = Label(choice.transform, "LocalLevel");
+		choice.localDateText = Label(choice.transform, "LocalDate");
+		choice.serverLevelText = Label(choice.transform, "ServerLevel");
+		choice.serverDateText = Label(choice.transform, "ServerDate");
+		Btn(choice.transform, "LocalBtn", choice.OnLocalClick);
+		Btn(choice.transform, "ServerBtn", choice.OnServerClick);
+	}
+
+	/// <summary>
+	/// A panel with the show/hide animator: bool showing true ends with OnShowComplete, false with OnHideComplete;
+	/// the default state (closed) sends OnHideComplete at once.
+	/// </summary>
+	static T Panel<T>(Transform parent, string name) where T : UIBasePanel
+	{
+		var panel = Add<T>(parent, name);
+		panel.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
+			.State("closed", endEvent: "OnHideComplete")
+			.State("hidden", boolName: "showing", boolValue: false, length: 0.3f, endEvent: "OnHideComplete")
+			.State("showing", boolName: "showing", boolValue: true, length: 0.3f, endEvent: "OnShowComplete");
+		return panel;
 	}
 
 	static Assets MakeAssets(GameObject go, Dictionary<string, UnityEngine.Object> data)

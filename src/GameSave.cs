@@ -1,11 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// The player's save, kept in PlayerPrefs (key "GameSave", JSON): current level, per-level results, coins,
-/// lives, sound switches and free key/value data. Lives: at most MaxLife; while fewer, one comes back every
+/// The current player's save, kept in PlayerPrefs under the player's name (key "GameSave" + name, JSON; the server
+/// keeps a copy): current level, per-level results, coins, lives, sound switches and free key/value data. Lives: at most MaxLife; while fewer, one comes back every
 /// lifeRestoreMinutes on the GameController.timeNow clock (also while the game is closed). An unlimited-life
 /// period makes lives free until it ends.
 /// </summary>
@@ -14,6 +15,7 @@ public class GameSave : MonoBehaviour
 	public const int MaxLife = 5;
 	public const string ComicsKey = "comics";
 	const string SaveKey = "GameSave";
+	const string UserNameKey = "UserName";		// data: the player the save belongs to
 
 	/// <summary>Results of one level: tries lost, starts, completions (cc > 0: done), best stars.</summary>
 	[Serializable]
@@ -56,6 +58,7 @@ public class GameSave : MonoBehaviour
 	public float lifeRestoreMinutes;	// one life comes back after this
 
 	DataRoot _data = new DataRoot();
+	DataRoot _serverData;				// the server's copy while the player chooses between it and the local one
 
 	/// <summary>The level just unlocked by a win (the map shows its effect); -1 when none.</summary>
 	public int newLevelIndex { get; set; }
@@ -84,12 +87,33 @@ public class GameSave : MonoBehaviour
 	{
 		inst = this;
 		newLevelIndex = -1;
+		UsersController.OnChangeUserEvent -= OnChangeUser;
+		UsersController.OnChangeUserEvent += OnChangeUser;
 		LoadLocal();
 	}
 
 	void Update()
 	{
 		RestoreLives();
+		AskUserName();
+	}
+
+	/// <summary>Saves are kept under the player's name: while there is no player, the map asks for a name.</summary>
+	void AskUserName()
+	{
+		var panel = UIEnterNamePanel.inst;
+		if (panel && !panel.visible && UsersController.usersCount == 0 && !PanelManager.ContainsInQueue(panel))
+			panel.ShowQueue();
+	}
+
+	/// <summary>The save made before there was any player becomes the first player's.</summary>
+	static void OnChangeUser(string userName)
+	{
+		if (inst && GetData(UserNameKey, "") == "" && userName != "")
+		{
+			PlayerPrefs.SetString(UserSaveKey(userName), JsonUtility.ToJson(inst._data));
+			inst.LoadLocal();
+		}
 	}
 
 	// ---------- clock ----------
@@ -111,19 +135,61 @@ public class GameSave : MonoBehaviour
 
 	// ---------- load and save ----------
 
+	/// <summary>Where a player's save is kept ("" before the first player).</summary>
+	public static string UserSaveKey(string userName)
+	{
+		return SaveKey + userName;
+	}
+
+	/// <summary>
+	/// Loads the current player's save. A player new on this device gets the server's copy; when both exist and
+	/// differ, the player chooses one on the map.
+	/// </summary>
 	public void LoadLocal()
 	{
-		var json = PlayerPrefs.GetString(SaveKey, "");
+		var userName = UsersController.currentUserName;
+		var json = PlayerPrefs.GetString(UserSaveKey(userName), "");
+		var server = userName != "" ? ServerSaves.Download(userName) : null;
+		if (json == "" && server != null)
+			json = server;
 		_data = string.IsNullOrEmpty(json) ? NewData() : JsonUtility.FromJson<DataRoot>(json);
+		_serverData = server != null && server != json ? JsonUtility.FromJson<DataRoot>(server) : null;
+		StopAllCoroutines();
+		if (_serverData != null)
+			StartCoroutine(ChoiceVersion());
+		if (GetData(UserNameKey, "") != userName)
+			SetData(UserNameKey, userName);
 		RestoreLives();
 		Debug.Log(string.Format("GameSave: level {0}, coins {1}, lives {2}", _data.cl, _data.prem, _data.life));
 	}
 
+	/// <summary>A new save for the same player.</summary>
 	public void ResetSave()
 	{
+		var userName = GetData(UserNameKey, "");
 		_data = NewData();
 		newLevelIndex = -1;
+		SetData(UserNameKey, userName);
+	}
+
+	/// <summary>On the map the player picks the local save or the server's copy; the one chosen is kept on both.</summary>
+	IEnumerator ChoiceVersion()
+	{
+		// A scene load asked for now (the map again, after a player switch) happens after this frame.
+		yield return new WaitForEndOfFrame();
+		yield return null;
+		while (!UIChoiceVersionData.inst)
+			yield return null;
+		var panel = UIChoiceVersionData.inst;
+		yield return panel.ChoiseVersion(_serverData, _data);
+		Debug.Log("GameSave: the " + (panel.isLocal ? "local" : "server's") + " save is kept");
+		if (!panel.isLocal)
+			_data = _serverData;
+		_serverData = null;
+		RestoreLives();
 		Save();
+		if (!panel.isLocal)
+			GameController.GotoMap();
 	}
 
 	DataRoot NewData()
@@ -134,7 +200,11 @@ public class GameSave : MonoBehaviour
 	void Save()
 	{
 		_data.t = GameController.timeNow.ToString("o", CultureInfo.InvariantCulture);
-		PlayerPrefs.SetString(SaveKey, JsonUtility.ToJson(_data));
+		var userName = UsersController.currentUserName;
+		var json = JsonUtility.ToJson(_data);
+		PlayerPrefs.SetString(UserSaveKey(userName), json);
+		if (userName != "" && _serverData == null)
+			ServerSaves.Upload(userName, json);
 	}
 
 	// ---------- key/value data ----------
