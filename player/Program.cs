@@ -113,7 +113,18 @@ public static class Player
 
 	public static string PathOf(Transform t)
 	{
-		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		if (t.parent == null)
+			return t.name;
+		// Siblings of one name (rows cloned from a first one) are told apart by their place: "Row", "Row#2", ...
+		int same = 0;
+		foreach (Transform sibling in t.parent)
+		{
+			if (sibling == t)
+				break;
+			if (sibling.name == t.name)
+				same++;
+		}
+		return PathOf(t.parent) + "/" + t.name + (same > 0 ? "#" + (same + 1) : "");
 	}
 
 	public static GameObject Find(string path)

@@ -178,7 +178,8 @@ public class GameSave : MonoBehaviour
 		// A scene load asked for now (the map again, after a player switch) happens after this frame.
 		yield return new WaitForEndOfFrame();
 		yield return null;
-		while (!UIChoiceVersionData.inst)
+		// The panel is there when the map is, and it is free once it has closed.
+		while (!UIChoiceVersionData.inst || UIChoiceVersionData.inst.visible)
 			yield return null;
 		var panel = UIChoiceVersionData.inst;
 		yield return panel.ChoiseVersion(_serverData, _data);

@@ -39,9 +39,14 @@ namespace UnityEngine
 			public float repeat;
 		}
 
-		/// <summary>Forget every object and every static engine state (tests start from here).</summary>
+		/// <summary>
+		/// Forget every object and every static engine state (tests start from here). As when the game quits, every
+		/// object is destroyed first (OnDestroy runs, so static lists of live objects let go of them).
+		/// </summary>
 		public static void Reset()
 		{
+			foreach (var go in _objects.Where(o => o._transform._parent == null).ToList())
+				DestroyNow(go);
 			foreach (var go in _objects.ToArray())
 			{
 				go._destroyed = true;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Starts the game as the player does, with saved data in a fresh temp file.</summary>
+	/// <summary>Starts the game as the player does, with saved data (and the server's copies) in fresh temp files.</summary>
 	public static class TestGame
 	{
 		public static void Start(string scene = null, int level = -1, int seed = 0)
@@ -19,6 +19,7 @@ namespace Game.Tests
 		public static void NewSave()
 		{
 			Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json"));
+			Environment.SetEnvironmentVariable("GAME_SERVER", Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".json"));
 			PlayerPrefs.Reload();
 		}
 
