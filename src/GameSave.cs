@@ -5,10 +5,10 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// The current player's save, kept in PlayerPrefs under the player's name (key "GameSave" + name, JSON; the server
-/// keeps a copy): current level, per-level results, coins, lives, sound switches and free key/value data. Lives: at most MaxLife; while fewer, one comes back every
-/// lifeRestoreMinutes on the GameController.timeNow clock (also while the game is closed). An unlimited-life
-/// period makes lives free until it ends.
+/// The current player's save, kept in PlayerPrefs under the player's name (key "GameSave" + name, JSON; the game
+/// server keeps a copy): current level, per-level results, coins, lives, sound switches and free key/value data.
+/// Lives: at most MaxLife; while fewer, one comes back every lifeRestoreMinutes on the GameController.timeNow clock
+/// (also while the game is closed). An unlimited-life period makes lives free until it ends.
 /// </summary>
 public class GameSave : MonoBehaviour
 {
