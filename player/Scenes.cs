@@ -215,20 +215,20 @@ public static class Scenes
 
 		// Panels found by inst or by name are awake from the start: they start shown, and their animator's default
 		// state ends at once with OnHideComplete, which switches them off.
-		var enterName = Panel<UIEnterNamePanel>(canvas, "EnterNamePanel");
+		var enterName = AnimatedPanel<UIEnterNamePanel>(canvas, "EnterNamePanel");
 		enterName.input = Make("Input", enterName.transform, typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
 		enterName.input.onValueChanged.AddListener(enterName.OnNameChanged);
 		enterName.okBtn = Btn(enterName.transform, "OkBtn", enterName.OnClickBtnOk);
 		enterName.closeBtn = Btn(enterName.transform, "CloseBtn", enterName.Hide);
 
-		var confirm = Panel<UIConfirmPanel>(canvas, "DeleteUserConfirmPanel");
+		var confirm = AnimatedPanel<UIConfirmPanel>(canvas, "DeleteUserConfirmPanel");
 		confirm.textTile = Label(confirm.transform, "Title", "Delete player");
 		confirm.textBody = Label(confirm.transform, "Body");
 		confirm.textBody.gameObject.AddComponent<I2.Loc.Localize>().Term = "DeleteUserConfirm";
 		Btn(confirm.transform, "OkBtn", confirm.OnOkClick);
 		Btn(confirm.transform, "CancelBtn", confirm.OnCancelClick);
 
-		var choice = Panel<UIChoiceVersionData>(canvas, "ChoiceVersionPanel");
+		var choice = AnimatedPanel<UIChoiceVersionData>(canvas, "ChoiceVersionPanel");
 		Label(choice.transform, "Title", "Which save do you keep?");
 		choice.localLevelText = Label(choice.transform, "LocalLevel");
 		choice.localDateText = Label(choice.transform, "LocalDate");
@@ -242,7 +242,7 @@ public static class Scenes
 	/// A panel with the show/hide animator: bool showing true ends with OnShowComplete, false with OnHideComplete;
 	/// the default state (closed) sends OnHideComplete at once.
 	/// </summary>
-	static T Panel<T>(Transform parent, string name) where T : UIBasePanel
+	static T AnimatedPanel<T>(Transform parent, string name) where T : UIBasePanel
 	{
 		var panel = Add<T>(parent, name);
 		panel.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
