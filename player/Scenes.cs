@@ -15,7 +15,7 @@ public static class Scenes
 		Engine.scenes.Clear();
 		Add("Splash", Splash);
 		Add("Map", Map);
-		Add("Game", () => { });
+		Add("Game", () => SceneAudio(Canvas("Canvas"), "Game"));
 		Add("EditorScene", () => { });
 		Add("Bot", () => { });
 		Add("BotGraph", () => { });
@@ -114,6 +114,7 @@ public static class Scenes
 		for (int i = 0; i < clips.Length; i++)
 			clips[i] = new AudioClip { name = SoundNames[i] };
 		SetField(go.GetComponent<Sounds>(), "audioClips", clips);
+		PersistentMap(go);
 	}
 
 	static ItemManager.ItemData Item(ItemManager.ItemType type, int price, int buyCount)
@@ -177,6 +178,324 @@ public static class Scenes
 
 	static void Map()
 	{
-		Canvas("Canvas");
+		var canvas = Canvas("Canvas");
+		MapLevels(canvas);
+	}
+
+	// ---------- the Map scene (issue 8) ----------
+
+	/// <summary>Services the map needs on the persistent object: levels, the full-version check, ads, and the UI sounds.</summary>
+	static void PersistentMap(GameObject go)
+	{
+		if (go.GetComponent<LevelManager>() == null)
+		{
+			var levels = go.AddComponent<LevelManager>();
+			var files = new TextAsset[4];
+			for (int i = 0; i < files.Length; i++)
+				files[i] = Resources.Load<TextAsset>("levels" + i);
+			SetField(levels, "_levelFiles", files);
+			if (selectLevel >= 0)
+				SetField(levels, "_selectLevel", selectLevel);
+		}
+		if (go.GetComponent<ADManager>() == null)
+			go.AddComponent<ADManager>();
+		if (go.GetComponent<UnlockMobile>() == null)
+			go.AddComponent<UnlockMobile>();
+
+		// Clips and icons the map asks for by name, added to what the persistent object already lists.
+		var sounds = go.GetComponent<Sounds>();
+		var clips = new System.Collections.Generic.List<AudioClip>((AudioClip[])typeof(Sounds).GetField("audioClips",
+			BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sounds));
+		foreach (var name in new[] { "common_click", "panel_open", "panel_close", "button_draw", "buy" })
+			if (!clips.Exists(c => c.name == name))
+				clips.Add(new AudioClip { name = name });
+		SetField(sounds, "audioClips", clips.ToArray());
+		var assetsField = typeof(Assets).GetField("assets", BindingFlags.Instance | BindingFlags.NonPublic);
+		var assets = new System.Collections.Generic.List<Assets.Asset>((Assets.Asset[])assetsField.GetValue(go.GetComponent<Assets>()));
+		for (int i = 0; i < 7; i++)
+			if (!assets.Exists(a => a.name == "t_matchElem" + i))
+				assets.Add(new Assets.Asset { name = "t_matchElem" + i, data = PlaceholderSprite("t_matchElem" + i) });
+		assetsField.SetValue(go.GetComponent<Assets>(), assets.ToArray());
+	}
+
+	static Text MapText(Transform parent, string name, string text, bool active = true)
+	{
+		var label = Label(parent, name, text);
+		label.gameObject.SetActive(active);
+		return label;
+	}
+
+	static GameObject Group(Transform parent, string name, bool active = true)
+	{
+		var go = Make(name, parent, typeof(RectTransform));
+		go.SetActive(active);
+		return go;
+	}
+
+	static Image MapImage(Transform parent, string name, bool withSprite = true)
+	{
+		var image = Make(name, parent, typeof(Image)).GetComponent<Image>();
+		if (withSprite)
+			image.sprite = PlaceholderSprite(name);
+		return image;
+	}
+
+	static T Panel<T>(Transform canvas, string name, bool needBack = true) where T : UIBasePanel
+	{
+		var panel = Add<T>(canvas, name, false);
+		panel.needBack = needBack;
+		typeof(UIBasePanel).GetField("_canHideOnBack", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, true);
+		return panel;
+	}
+
+	/// <summary>A button that plays the click sound (PlaySoundOnClick) and calls onClick.</summary>
+	static Button MapBtn(Transform parent, string name, string text, UnityEngine.Events.UnityAction onClick)
+	{
+		var button = Btn(parent, name, onClick);
+		button.gameObject.AddComponent<PlaySoundOnClick>();
+		if (text != null)
+			Label(button.transform, "Label", text);
+		return button;
+	}
+
+	/// <summary>
+	/// The map: MapUI with the level buttons on the scrolling content and the location decor, the HUD,
+	/// the level start panel, the lives panels, the backdrop, the no-coins message, the pay wall, the
+	/// loading screen and the map music.
+	/// </summary>
+	static void MapLevels(Transform canvas)
+	{
+		var prefabs = Make("Prefabs").transform;
+		prefabs.gameObject.SetActive(false);
+
+		// ----- the map and its decor -----
+		var mapGo = Make("Map", canvas, typeof(RectTransform));
+		var map = mapGo.AddComponent<MapUI>();
+		mapGo.AddComponent<ChangeOrientation>();
+		var content = Make("Content", mapGo.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+		map.content = content;
+
+		var bg = Make("Background", content, typeof(RectTransform), typeof(SpriteRenderer), typeof(BGLocation));
+		var bgColor = bg.AddComponent<LocationSpriteColor>();
+		SetField(bgColor, "colors", new[] { Color.white, new Color(1f, 0.9f, 0.8f, 1f), new Color(0.8f, 0.9f, 1f, 1f), new Color(0.9f, 1f, 0.8f, 1f) });
+
+		var frame = Make("Frame", mapGo.transform, typeof(RectTransform)).AddComponent<ChangeOrientationSwith>();
+		frame.Portrait = MapImage(frame.transform, "Portrait").gameObject;
+		frame.Landscape = MapImage(frame.transform, "Landscape").gameObject;
+
+		var scenery = Group(content, "Scenery");
+		scenery.AddComponent<LocationSelectChild>();
+		for (int i = 1; i <= 4; i++)
+		{
+			var loc = Group(scenery.transform, "Location" + i);
+			Label(loc.transform, "Name", "location " + i);
+			Group(loc.transform, "Tree").AddComponent<TreeWind>();
+			var flowers = Group(loc.transform, "Flowers");
+			for (int f = 0; f < 3; f++)
+				Group(flowers.transform, "Flower" + f);
+			flowers.AddComponent<SelectRandomChild>();
+		}
+
+		var twist = Make("Twist", content, typeof(RectTransform), typeof(Animator), typeof(ParticleSystem), typeof(TwistAnim));
+		twist.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().State("idle").State("anim", length: 1f);
+
+		var girl = Make("Girl", content, typeof(RectTransform)).AddComponent<GirlHeadLocation>();
+		girl.hairs = new[] { Group(girl.transform, "Hair") };
+		girl.hats = new[] { Group(girl.transform, "Hat1"), Group(girl.transform, "Hat2"), Group(girl.transform, "Hat3") };
+		Make("GirlShadow", content, typeof(RectTransform)).AddComponent<CopyStartTransform>().target = girl.transform;
+
+		var levels = Make("Levels", content, typeof(RectTransform)).GetComponent<RectTransform>();
+		map.levels = levels;
+
+		// Crumbs on the path between two levels: they fly away when the level above them opens.
+		var cookies = Make("Cookies", content, typeof(RectTransform)).AddComponent<UIMapCookiesFx>();
+		cookies.levels = levels;
+		cookies.CoociPrefabPS = Make("CookiePS", prefabs, typeof(RectTransform), typeof(ParticleSystem)).transform;
+		for (int i = 1; i < 80; i++)
+		{
+			var cookie = MapImage(cookies.transform, "Cookie" + i, false);
+			((RectTransform)cookie.transform).anchoredPosition = new Vector2(0f, (i - 0.5f) * map.levelStep.y);
+		}
+
+		map.taskMarker = MapText(content, "TaskMarker", "task", false).gameObject;
+
+		// The level button: number, state (locked / current / stars), the glow of the current level.
+		var lb = Make("LevelButton", prefabs, typeof(RectTransform), typeof(Image), typeof(Button), typeof(PlaySoundOnClick));
+		var level = lb.AddComponent<UIMapLevel>();
+		level.numLabel = Label(lb.transform, "Num");
+		level.current = MapText(lb.transform, "Current", "current").gameObject;
+		var lockText = MapText(lb.transform, "Lock", "locked");
+		lockText.gameObject.AddComponent<Animator>().runtimeAnimatorController =
+			new RuntimeAnimatorController().State("locked").State("unlock", length: 1.66f);
+		level.disabled = lockText.gameObject;
+		level.star1 = MapText(lb.transform, "Stars1", "*").gameObject;
+		level.star2 = MapText(lb.transform, "Stars2", "**").gameObject;
+		level.star3 = MapText(lb.transform, "Stars3", "***").gameObject;
+		level.shane = MapImage(lb.transform, "Shine").gameObject;
+		level.reward = Group(lb.transform, "Reward");
+		var avatar = Group(lb.transform, "Avatar");
+		((RectTransform)avatar.transform).anchoredPosition = new Vector2(60f, 0f);
+		level.playerAvatar = MapImage(avatar.transform, "Photo", false);
+		map.levelPrefab = level;
+
+		// ----- things shown by level and version -----
+		var hint = MapText(canvas, "Hint", "Tap the shining level to play").gameObject.AddComponent<CurLevelBinding>();
+		hint.level = 1;
+		hint.turn = false;
+		MapText(canvas, "ChestLock", "chest: locked").gameObject.AddComponent<UILockBtn>().isChest = true;
+		MapText(canvas, "RouletteLock", "roulette: locked").gameObject.AddComponent<UILockBtn>().isRoulette = true;
+		var unlock = Group(canvas, "Unlock").AddComponent<CheckUnlockMobile>();
+		unlock.target = MapText(unlock.transform, "FullVersion", "Get the full version").gameObject;
+		var stores = Group(canvas, "Stores").AddComponent<PlatformEnabledObject>();
+		stores.android = MapText(stores.transform, "GooglePlay", "Google Play").gameObject;
+		stores.iOS = MapText(stores.transform, "AppStore", "App Store").gameObject;
+		MapText(canvas, "QA", "QA tools").gameObject.AddComponent<QAVisible>().visible = true;
+		Group(canvas, "Fraps").AddComponent<UIFraps>();
+
+		// ----- the HUD -----
+		var player = Add<UIPlayerPanel>(canvas, "PlayerPanel");
+		player.isModal = false;
+		var hudMove = player.gameObject.AddComponent<StartChangeTransform>();
+		hudMove.orient = ScreenOrient.Landscape;
+		hudMove.position = new Vector2(-400f, 0f);
+		player.coinsText = Label(player.transform, "Coins");
+		player.coinsIcon = player.coinsText.transform;
+		var lives = Group(player.transform, "Lives").AddComponent<UILifeBinding>();
+		lives.unlim = MapText(lives.transform, "Unlimited", "unlimited").gameObject;
+		player.livesText = Label(lives.transform, "Count");
+		lives.life = player.livesText.gameObject;
+		player.livesIcon = lives.transform;
+		Label(player.transform, "NextLife").gameObject.AddComponent<UIGotLifeTime>();
+		MapBtn(player.transform, "AddLives", "+", () => UILifesShopPanel.current.ShowQueue());
+
+		var back = Add<UIBackPanel>(canvas, "Back", false);
+		back.isModal = false;
+		back.gameObject.AddComponent<Image>().sprite = PlaceholderSprite("backdrop");
+
+		// ----- the level start panel -----
+		var lp = Panel<UIBasePanel>(canvas, "LevelPanel");
+		map.levelPanel = lp;
+		map.levelTitle = Label(lp.transform, "Title");
+		var goals = Make("Goals", lp.transform, typeof(RectTransform), typeof(GridLayoutGroup)).AddComponent<UITaskBar>();
+		var task = Make("TaskItem", prefabs, typeof(RectTransform)).AddComponent<UITaskItem>();
+		task.icon = MapImage(task.transform, "Icon", false);
+		task.num = Label(task.transform, "Num");
+		SetField(goals, "TaskPrefab", task);
+		var mode = Group(lp.transform, "Mode").AddComponent<UIGameMode>();
+		var modeNames = Enum.GetNames(typeof(Match3LevelMode));
+		mode.mods = new GameObject[modeNames.Length];
+		for (int i = 0; i < modeNames.Length; i++)
+			mode.mods[i] = MapText(mode.transform, modeNames[i], "mode: " + modeNames[i], false).gameObject;
+		map.gameMode = mode;
+
+		// Start boosters: chosen here, put on the board when the level starts (an unticked toggle is chosen).
+		var boosters = Group(lp.transform, "Boosters").transform;
+		var firework = Make("Firework", boosters, typeof(Image), typeof(Toggle), typeof(PlaySoundOnClick)).AddComponent<UIBonus>();
+		firework.itemType = ItemManager.ItemType.Firework;
+		firework.toggle = firework.GetComponent<Toggle>();
+		firework.toggle.onValueChanged.AddListener(firework.OnSelect);
+		firework.ActiveGr = Group(firework.transform, "Active");
+		firework.count = BonusCount(firework.ActiveGr.transform, ItemManager.ItemType.Firework);
+		firework.plus = MapText(firework.ActiveGr.transform, "Plus", "+").gameObject;
+		firework.tick = MapText(firework.ActiveGr.transform, "Tick", "chosen").gameObject;
+		firework.LockGr = MapText(firework.transform, "Lock", "locked").gameObject;
+		var mix = Make("Mix", boosters, typeof(Image), typeof(Toggle), typeof(PlaySoundOnClick)).AddComponent<UIBonusTip>();
+		mix.itemType = ItemManager.ItemType.Mix;
+		mix.count = BonusCount(mix.transform, ItemManager.ItemType.Mix);
+		mix.tick = MapText(mix.transform, "Tick", "chosen").gameObject;
+
+		// The boosters of the game itself: counts, "+" buys more.
+		var gameBoosters = Group(lp.transform, "GameBoosters").transform;
+		foreach (var type in new[] { ItemManager.ItemType.Del, ItemManager.ItemType.Broom, ItemManager.ItemType.Boer })
+		{
+			var info = Make(type.ToString(), gameBoosters, typeof(Image), typeof(Button), typeof(PlaySoundOnClick)).AddComponent<UIBonusInfo>();
+			info.itemType = type;
+			info.GetComponent<Button>().onClick.AddListener(info.OnClick);
+			info.ActiveGr = Group(info.transform, "Active");
+			info.count = BonusCount(info.ActiveGr.transform, type);
+			info.plus = MapText(info.ActiveGr.transform, "Plus", "+").gameObject;
+			info.LockGr = MapText(info.transform, "Lock", "locked").gameObject;
+		}
+		MapBtn(lp.transform, "Play", "Play", map.OnPlayClick);
+		MapBtn(lp.transform, "Close", "X", lp.Hide);
+
+		// ----- lives -----
+		var outPanel = Panel<UILifesOutPanel>(canvas, "LifesOutPanel");
+		Label(outPanel.transform, "Title", "No lives left");
+		Label(outPanel.transform, "NextLife").gameObject.AddComponent<UIGotLifeTime>();
+		MapBtn(outPanel.transform, "Buy", "Buy lives", outPanel.OnBuyClick);
+		MapBtn(outPanel.transform, "Wait", "Wait", outPanel.OnWaitClick);
+
+		var shop = Panel<UILifesShopPanel>(canvas, "LifesShopPanel");
+		Label(shop.transform, "Title", "Lives");
+		Label(shop.transform, "NextLife").gameObject.AddComponent<UIGotLifeTime>();
+		var one = MapBtn(shop.transform, "OneLife", "+1 life", shop.OnBuyClick);
+		shop.oneLifePrice = Label(one.transform, "Price", "20");
+		var refill = MapBtn(shop.transform, "Refill", "Refill to 5", shop.OnRefillClick);
+		shop.refillLifePrice = Label(refill.transform, "Price", "60");
+		shop.watchVideoBtn = MapBtn(shop.transform, "WatchVideo", "Watch a video: +1 life", shop.OnWatchVideoClick);
+		MapBtn(shop.transform, "Close", "X", shop.Hide);
+
+		var noCoins = Panel<UIConfirmPanel>(canvas, "MsgNoCoins");
+		noCoins.textBody = Label(noCoins.transform, "Body", "Not enough coins");
+		MapBtn(noCoins.transform, "Ok", "OK", noCoins.OnOkClick);
+
+		// ----- the pay wall of the free version (never shown while the full-version check says full) -----
+		var payWall = Panel<WndPayWALL>(canvas, "PayWall");
+		var attempt = Group(payWall.transform, "Attempts").AddComponent<UIAttempt>();
+		attempt.content = Group(attempt.transform, "Content");
+		attempt.countText = Label(attempt.content.transform, "Count");
+		attempt.timeText = Label(attempt.content.transform, "Time");
+		attempt.txtAdPlay = Label(attempt.content.transform, "AdPlay", "Watch a video to play");
+		attempt.texBtnNormal = new Texture2D(8, 8);
+		attempt.texBtnDisable = new Texture2D(8, 8);
+		attempt.adBtn = MapBtn(attempt.content.transform, "Ad", null, null);
+		attempt.adBtn.image.sprite = Sprite.Create(attempt.texBtnNormal, new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+		attempt.stockGroup = Group(payWall.transform, "Stock").transform;
+		for (int i = 0; i < 3; i++)
+			MapText(attempt.stockGroup, "Offer" + i, i == 0 ? "full version" : "sale " + i);
+		MapBtn(payWall.transform, "Close", "X", payWall.Hide);
+
+		SceneAudio(canvas, "Map");
+	}
+
+	static GameObject BonusCount(Transform parent, ItemManager.ItemType type)
+	{
+		var count = Label(parent, "Count");
+		count.gameObject.AddComponent<UIBonusText>().itemType = type;
+		return count.gameObject;
+	}
+
+	/// <summary>
+	/// The loading screen and the scene's music (Music with its Map or Game player, inactive until Music
+	/// turns it on). In the Game scene the player picks the level's track (PlayLevelMusic) and plays the
+	/// end-of-level jingles (EndGameSound) on a second source.
+	/// </summary>
+	static void SceneAudio(Transform canvas, string scene)
+	{
+		var loading = Add<UILoadingPanel>(canvas, "Loading");
+		loading.isModal = false;
+		Label(loading.transform, "Text", "Loading...");
+
+		var music = Make("Music").AddComponent<Music>();
+		loading.OnStartLoadScene.AddListener(music.OnStartLoadScene);
+		var player = Make(scene + "Music", music.transform, typeof(AudioSource), typeof(SceneMusic));
+		player.SetActive(false);
+		player.GetComponent<AudioSource>().clip = new AudioClip { name = "music_" + scene.ToLowerInvariant() };
+		if (scene == "Map")
+		{
+			music.Map = player;
+			return;
+		}
+		music.Game = player;
+		var levelMusic = player.AddComponent<PlayLevelMusic>();
+		for (int i = 0; i < 3; i++)
+			levelMusic.clips.Add(new AudioClip { name = "music_level_" + i });
+		var end = player.AddComponent<EndGameSound>();
+		end.preLevelComplitedClip = new AudioClip { name = "jingle_pre_level_complete" };
+		end.turnsOutClip = new AudioClip { name = "jingle_turns_out" };
+		end.levelCompleteClip = new AudioClip { name = "jingle_level_complete" };
+		end.levelFailClip = new AudioClip { name = "jingle_level_fail" };
+		end.otherMusicSource = Make("Jingle", player.transform, typeof(AudioSource)).GetComponent<AudioSource>();
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The loading screen: raises OnStartLoadScene (the music fades out) and loads the scene once the fade
+/// The loading screen: up while a scene starts, it goes once the scene runs; LoadScene raises OnStartLoadScene (the music fades out) and loads the scene once the fade
 /// (Params.fadingSoundTimeFx) is over.
 /// </summary>
 public class UILoadingPanel : UIBasePanel
@@ -17,6 +17,11 @@ public class UILoadingPanel : UIBasePanel
 	{
 		base.Awake();
 		inst = this;
+	}
+
+	void Start()
+	{
+		Hide();
 	}
 
 	public void LoadScene(string sceneName)
