@@ -240,9 +240,26 @@ public static class Scenes
 		return image;
 	}
 
+	/// <summary>
+	/// A panel's animator: "closed" (the default state, whose event turns the panel off once the scene
+	/// starts), "show" and "hide" on the bool "showing", with the events UIBasePanel waits for. Unscaled,
+	/// so panels open while the game is paused too.
+	/// </summary>
+	static void PanelAnimator(GameObject go)
+	{
+		var animator = go.AddComponent<Animator>();
+		animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+		animator.runtimeAnimatorController = new RuntimeAnimatorController()
+			.State("closed", endEvent: "OnHideComplete")
+			.State("show", boolName: "showing", boolValue: true, length: 0.2f, endEvent: "OnShowComplete")
+			.State("hide", boolName: "showing", boolValue: false, length: 0.2f, endEvent: "OnHideComplete");
+	}
+
+	/// <summary>A modal panel: up at the scene start (so it wakes, as in Unity), closed by its animator.</summary>
 	static T Panel<T>(Transform canvas, string name, bool needBack = true) where T : UIBasePanel
 	{
-		var panel = Add<T>(canvas, name, false);
+		var panel = Add<T>(canvas, name);
+		PanelAnimator(panel.gameObject);
 		panel.needBack = needBack;
 		typeof(UIBasePanel).GetField("_canHideOnBack", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, true);
 		return panel;
@@ -368,8 +385,9 @@ public static class Scenes
 		Label(player.transform, "NextLife").gameObject.AddComponent<UIGotLifeTime>();
 		MapBtn(player.transform, "AddLives", "+", () => UILifesShopPanel.current.ShowQueue());
 
-		var back = Add<UIBackPanel>(canvas, "Back", false);
+		var back = Add<UIBackPanel>(canvas, "Back");
 		back.isModal = false;
+		PanelAnimator(back.gameObject);
 		back.gameObject.AddComponent<Image>().sprite = PlaceholderSprite("backdrop");
 
 		// ----- the level start panel -----
@@ -393,6 +411,7 @@ public static class Scenes
 		var firework = Make("Firework", boosters, typeof(Image), typeof(Toggle), typeof(PlaySoundOnClick)).AddComponent<UIBonus>();
 		firework.itemType = ItemManager.ItemType.Firework;
 		firework.toggle = firework.GetComponent<Toggle>();
+		firework.toggle.isOn = true;
 		firework.toggle.onValueChanged.AddListener(firework.OnSelect);
 		firework.ActiveGr = Group(firework.transform, "Active");
 		firework.count = BonusCount(firework.ActiveGr.transform, ItemManager.ItemType.Firework);
@@ -401,6 +420,7 @@ public static class Scenes
 		firework.LockGr = MapText(firework.transform, "Lock", "locked").gameObject;
 		var mix = Make("Mix", boosters, typeof(Image), typeof(Toggle), typeof(PlaySoundOnClick)).AddComponent<UIBonusTip>();
 		mix.itemType = ItemManager.ItemType.Mix;
+		mix.GetComponent<Toggle>().isOn = true;
 		mix.count = BonusCount(mix.transform, ItemManager.ItemType.Mix);
 		mix.tick = MapText(mix.transform, "Tick", "chosen").gameObject;
 
