@@ -95,15 +95,6 @@ public class GameSave : MonoBehaviour
 	void Update()
 	{
 		RestoreLives();
-		AskUserName();
-	}
-
-	/// <summary>Saves are kept under the player's name: while there is no player, the map asks for a name.</summary>
-	void AskUserName()
-	{
-		var panel = UIEnterNamePanel.inst;
-		if (panel && !panel.visible && UsersController.usersCount == 0 && !PanelManager.ContainsInQueue(panel))
-			panel.ShowQueue();
 	}
 
 	/// <summary>The save made before there was any player becomes the first player's.</summary>
