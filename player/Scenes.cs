@@ -77,7 +77,8 @@ public static class Scenes
 		fx.transform.SetParent(go.transform, false);
 		fx.SetActive(false);
 		assets.Add(new Assets.Asset { name = "NewLevelFx", data = fx });
-		foreach (var name in new[] { "SawIcon", "t_downElem", "t_score", "t_matchElem", "t_matchElems", "t_matchFreeze",
+		foreach (var name in new[] { "SawIcon", "t_downElem", "t_score", "t_matchElem", "t_matchElems", "t_matchElem0", "t_matchElem1",
+			"t_matchElem2", "t_matchElem3", "t_matchElem4", "t_matchElem5", "t_matchElem6", "t_matchFreeze",
 			"t_matchUnder", "t_box", "t_matchBrick", "t_bag", "t_special", "t_stars", "t_steps" })
 			assets.Add(new Assets.Asset { name = name, data = PlaceholderSprite(name) });
 		foreach (var reward in new[] { "None", "Coins", "UnlockChest", "UnlockRoulette", "Life", "LifeUnlim", "Steps", "Twist",
@@ -293,5 +294,93 @@ public static class Scenes
 		select.leftBottom = Make("LeftBottom", select.transform, typeof(SpriteRenderer)).transform;
 		select.rightBottom = Make("RightBottom", select.transform, typeof(SpriteRenderer)).transform;
 		gf.jewelSelect = select.transform;
+		GameHud(canvas);
+	}
+
+	/// <summary>
+	/// The game's screens: goals bar, moves left, pause and its panels, the offer of more moves, the win banner and
+	/// panel, the lose screen, the flying reward and the analyser's readout.
+	/// </summary>
+	static void GameHud(Transform canvas)
+	{
+		var prefabs = Make("HudPrefabs");
+		prefabs.SetActive(false);
+
+		Label(canvas, "Steps").gameObject.AddComponent<UIStepsCounter>();
+		Make("Stars", canvas, typeof(Text), typeof(UITextCounter)).GetComponent<UITextCounter>().statName = "t_stars";
+		var goals = Add<UITaskBar>(canvas, "Goals");
+		SetField(goals, "TaskPrefab", TaskItemPrefab(prefabs.transform, "TaskItem", false));
+
+		var reqFx = Add<UILevelReqCompleteFx>(canvas, "ReqComplete");
+		SetField(reqFx, "endFx", Label(reqFx.transform, "AllGoalsMet", "All goals met!").gameObject);
+
+		var ui = Make("GameUI", canvas).AddComponent<GameUI>();
+		Btn(canvas, "PauseBtn", ui.OnPauseClick);
+
+		ui.PausePanel = Add<UIBasePanel>(canvas, "Pause", false);
+		Label(ui.PausePanel.transform, "Title", "Paused");
+		Btn(ui.PausePanel.transform, "Resume", ui.OnResumeClick);
+		Btn(ui.PausePanel.transform, "Quit", ui.OnQuitClick);
+
+		ui.loseLifePanel = Add<UILoseLifePanel>(canvas, "LoseLife", false);
+		Label(ui.loseLifePanel.transform, "Title", "Quit the level? You lose a life.");
+		Btn(ui.loseLifePanel.transform, "Ok", ui.loseLifePanel.OnOkClick);
+		Btn(ui.loseLifePanel.transform, "Cancel", ui.loseLifePanel.OnCancelClick);
+
+		ui.buyStepsPanel = Add<UIBasePanel>(canvas, "OutOfMoves", false);
+		Label(ui.buyStepsPanel.transform, "Title", "Out of moves!");
+		ui.buyStepsText = Label(ui.buyStepsPanel.transform, "Offer");
+		Btn(ui.buyStepsPanel.transform, "Buy", ui.OnBuyStepsClick);
+		Btn(ui.buyStepsPanel.transform, "No", ui.OnRefuseStepsClick);
+
+		var splash = Add<Animator>(canvas, "FinishSplash", false);
+		splash.runtimeAnimatorController = new RuntimeAnimatorController().State("show", length: 2f, endEvent: "OnAnimComplete");
+		ui.finishSplash = splash.gameObject.AddComponent<UIFinishSplash>();
+		Label(splash.transform, "Title", "Level complete!");
+
+		var summary = Make("Summary", canvas, typeof(RectTransform)).AddComponent<SummaryPanel>();
+		ui.SummaryPanel = summary;
+		var win = Add<UILevelResultWin>(summary.transform, "Win", false);
+		summary.winPanel = win;
+		var levelText = Label(win.transform, "Level");
+		SetField(levelText.gameObject.AddComponent<I2.Loc.Localize>(), "mTerm", "Game/Level");
+		SetField(win, "levelText", levelText);
+		var score = Label(Make("ScoreBox", win.transform).transform, "Score", "0");
+		score.gameObject.AddComponent<Fx.EffectProc>();
+		SetField(win, "scoreText", score);
+		var rewardBox = Make("RewardBox", win.transform).transform;
+		Label(rewardBox, "Title", "First win reward");
+		SetField(win, "rewardCountText", Label(rewardBox, "Reward"));
+		var stars = Make("Stars", win.transform).transform;
+		for (int i = 1; i <= 3; i++)
+			Label(stars, "Star" + i, "star " + i);
+		SetField(win, "stars", stars);
+		Btn(win.transform, "Close", win.OnClickCloseBtn);
+
+		var lose = Add<UIBasePanel>(summary.transform, "Lose", false);
+		summary.losePanel = lose;
+		Label(lose.transform, "Title", "Level failed");
+		SetField(Add<UITaskBar>(lose.transform, "Goals"), "TaskPrefab", TaskItemPrefab(prefabs.transform, "TaskResult", true));
+		Btn(lose.transform, "Close", summary.OnCloseClick);
+
+		var fly = Add<UIMigrateRewardPanel>(canvas, "RewardFly");
+		fly.amountText = Label(fly.transform, "Amount");
+
+		var readout = Add<UIAnalizeOut>(canvas, "Analize");
+		readout.outText = readout.gameObject.AddComponent<Text>();
+		readout.analizator = UnityEngine.Object.FindObjectOfType<Match3Analize>();
+	}
+
+	/// <summary>A goal item: icon, count, done mark (and a failed mark on the lose screen); it follows its goal.</summary>
+	static UITaskItem TaskItemPrefab(Transform prefabs, string name, bool withFail)
+	{
+		var item = Prefab(prefabs, name, typeof(RectTransform), typeof(UITaskItem), typeof(UIRequirement)).GetComponent<UITaskItem>();
+		item.icon = Make("Icon", item.transform, typeof(Image)).GetComponent<Image>();
+		item.num = Label(item.transform, "Num");
+		item.done = Label(item.transform, "Done", "done").gameObject;
+		item.done.SetActive(false);
+		if (withFail)
+			item.fail = Label(item.transform, "Fail", "failed").gameObject;
+		return item;
 	}
 }
