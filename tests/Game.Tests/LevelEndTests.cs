@@ -1,0 +1,192 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Goals, moves and the end of a level on the Game scene, with the player's own commands. Each test lays out level 0
+    /// (the 2x2 tiling of types 0..3, with two sets of three 5s one swap from a line: swap 2 3 2 4 and swap 2 6 2 7) with goals of its own.
+    /// </summary>
+    [Collection("game")]
+    public class LevelEndTests
+    {
+        static void Play(int steps, int fives, string starsScore = "1000;2000;3000", int firstReward = 50)
+        {
+            TestGame.NewSave();
+            Player.Start(1, "Game", 0);
+            var level = LevelManager.inst.selectLevelData;
+            var types = new string[81];
+            for (int i = 0; i < 9; i++)
+                for (int j = 0; j < 9; j++)
+                {
+                    int type = (i % 2) * 2 + j % 2;
+                    if ((j == 4 || j == 7) && i < 2 || (j == 3 || j == 6) && i == 2)
+                        type = 5;
+                    types[i * 9 + j] = (type + 1).ToString();
+                }
+            level.field.rows = level.field.cols = 9;
+            level.field.types = string.Join(" ", types);
+            level.field.flags = string.Join(" ", Enumerable.Repeat("0", 81));
+            level.field.bonuses = "";
+            level.typesChance = "0:100;1:100;2:100;3:100;4:100";
+            level.starsScore = starsScore;
+            level.rewardEx.coins = firstReward;
+            level.requirements.Clear();
+            level.requirements.Add(new LevelManager.RequirementData { stat = "t_steps", need = steps });
+            level.requirements.Add(new LevelManager.RequirementData { stat = "t_matchElem5", need = fives });
+            SceneManager.LoadScene("Game");
+            Player.Execute("wait 0.1");
+        }
+
+        static GameSave.ResultLevelData Result()
+        {
+            return GameSave.inst.GetResultLevelData(0);
+        }
+
+        [Fact]
+        public void GoalsBarCountsDownAndMovesGoDownPerMove()
+        {
+            Play(30, 12);
+            var look = TestGame.Do("look");
+            Assert.Contains("text Canvas/Goals/t_matchElem5/Num: 12", look);
+            Assert.Contains("text Canvas/Steps: 30", look);
+
+            look = TestGame.Do("swap 2 3 2 4", "wait 3", "look");
+            Assert.Contains("text Canvas/Goals/t_matchElem5/Num: 9", look);
+            Assert.Contains("text Canvas/Steps: 29", look);
+            // Each load of the level counts a start (the player's own start and the test's reload).
+            Assert.Equal(2, Result().sc);
+        }
+
+        [Fact]
+        public void WinningRunsTheEndThenBannerThenWinPanelAndSavesTheResult()
+        {
+            Play(10, 3, "10;20;1000000");
+            TestGame.Do("swap 2 3 2 4", "wait 1");
+            // Leftover moves become bonuses (at most 4), each taking a move.
+            Assert.Contains("text Canvas/ReqComplete/AllGoalsMet: All goals met!", TestGame.Do("look"));
+            string look = "";
+            for (int t = 0; t < 40 && !look.Contains("Canvas/FinishSplash/Title"); t++)
+                look = TestGame.Do("wait 0.5", "look");
+            Assert.Contains("text Canvas/FinishSplash/Title: Level complete!", look);
+            Assert.Contains("text Canvas/Steps: 0", look);
+            Assert.DoesNotContain("Canvas/Summary/Win", look);
+
+            look = TestGame.Do("wait 3", "look");
+            Assert.DoesNotContain("Canvas/FinishSplash", look);
+            Assert.Contains("text Canvas/Summary/Win/Level: Level 1", look);
+            Assert.Contains("text Canvas/Summary/Win/RewardBox/Reward: 50", look);
+            Assert.Contains("text Canvas/Summary/Win/Stars/Star1", look);
+            Assert.Contains("text Canvas/Summary/Win/Stars/Star2", look);
+            Assert.DoesNotContain("Star3", look);
+            Assert.Equal(1, Result().cc);
+            Assert.Equal(2, Result().st);
+            Assert.Equal(1, GameSave.inst.currentLevel);
+            Assert.Equal(150, GameSave.inst.prem);
+
+            TestGame.Do("tap Canvas/Summary/Win/Close");
+            Assert.Contains("scene: Map", TestGame.Do("look"));
+        }
+
+        [Fact]
+        public void WinPanelCountsTheScoreUpWhenThereIsNoReward()
+        {
+            Play(1, 3, "10;20;1000000", firstReward: 0);
+            TestGame.Do("swap 2 3 2 4");
+            string look = "";
+            for (int t = 0; t < 80 && !look.Contains("Canvas/Summary/Win/ScoreBox"); t++)
+                look = TestGame.Do("wait 0.1", "look");
+            int score = (int)GameStatistic.inst.GetStatValue("t_score");
+            int shown = int.Parse(look.Split('\n').First(l => l.StartsWith("text Canvas/Summary/Win/ScoreBox/Score: ")).Split(' ').Last());
+            Assert.True(shown < score, shown + " of " + score);
+            Assert.DoesNotContain("RewardBox", look);
+            Assert.Contains("text Canvas/Summary/Win/ScoreBox/Score: " + score, TestGame.Do("wait 1.5", "look"));
+        }
+
+        [Fact]
+        public void OutOfMovesShiversThenMoreMovesForCoinsPlayOn()
+        {
+            Play(1, 30);
+            TestGame.Do("swap 2 3 2 4", "wait 2");
+            var look = TestGame.Do("look");
+            Assert.Contains("*", look.Split(new[] { "board 9x9" }, StringSplitOptions.None)[1]);
+            Assert.Contains("text Canvas/Steps: 0", look);
+            look = TestGame.Do("wait 1", "look");
+            Assert.Contains("text Canvas/OutOfMoves/Offer: +5 moves for 9 coins (you have 100)", look);
+
+            look = TestGame.Do("tap Canvas/OutOfMoves/Buy", "wait 1", "look");
+            Assert.DoesNotContain("OutOfMoves", look);
+            Assert.Contains("text Canvas/Steps: 5", look);
+            Assert.Equal(91, GameSave.inst.prem);
+            // Plays on: the board takes moves again.
+            var score = GameStatistic.inst.GetStatValue("t_steps");
+            TestGame.Do("swap 2 6 2 7", "wait 1");
+            Assert.Equal(score + 1, GameStatistic.inst.GetStatValue("t_steps"));
+            Assert.Equal(0, Result().tc);
+        }
+
+        [Fact]
+        public void RefusingMoreMovesShowsTheLoseScreenAndCountsTheTry()
+        {
+            Play(1, 30);
+            TestGame.Do("swap 2 3 2 4", "wait 3");
+            var look = TestGame.Do("tap Canvas/OutOfMoves/No", "look");
+            Assert.Contains("text Canvas/Summary/Lose/Title: Level failed", look);
+            Assert.Contains("text Canvas/Summary/Lose/Goals/t_matchElem5/Num: 27", look);
+            Assert.Contains("text Canvas/Summary/Lose/Goals/t_matchElem5/Fail: failed", look);
+            Assert.Equal(1, Result().tc);
+            Assert.Equal(0, Result().cc);
+            TestGame.Do("tap Canvas/Summary/Lose/Close");
+            Assert.Contains("scene: Map", TestGame.Do("look"));
+        }
+
+        [Fact]
+        public void WithoutCoinsBuyingMovesShowsTheLoseScreen()
+        {
+            Play(1, 30);
+            GameSave.inst.TrySpendPrem(GameSave.inst.prem - 5);
+            TestGame.Do("swap 2 3 2 4", "wait 3");
+            var look = TestGame.Do("tap Canvas/OutOfMoves/Buy", "look");
+            Assert.Contains("text Canvas/Summary/Lose/Title: Level failed", look);
+            Assert.Equal(5, GameSave.inst.prem);
+            Assert.Equal(1, Result().tc);
+        }
+
+        [Fact]
+        public void PauseStopsBoardAndTimeResumeGoesOn()
+        {
+            Play(30, 12);
+            TestGame.Do("wait 1", "tap Canvas/PauseBtn");
+            var time = GameStatistic.inst.GetStatValue("t_time");
+            var look = TestGame.Do("swap 2 3 2 4", "wait 2", "look");
+            Assert.Contains("text Canvas/Pause/Title: Paused", look);
+            Assert.Contains("text Canvas/Steps: 30", look);
+            Assert.Equal(time, GameStatistic.inst.GetStatValue("t_time"));
+
+            look = TestGame.Do("tap Canvas/Pause/Resume", "swap 2 3 2 4", "wait 3", "look");
+            Assert.DoesNotContain("Canvas/Pause/", look);
+            Assert.Contains("text Canvas/Steps: 29", look);
+            Assert.True(GameStatistic.inst.GetStatValue("t_time") > time);
+        }
+
+        [Fact]
+        public void QuittingAsksToLoseALifeAndGoesToTheMap()
+        {
+            Play(30, 12);
+            var look = TestGame.Do("tap Canvas/PauseBtn", "tap Canvas/Pause/Quit", "look");
+            Assert.Contains("text Canvas/LoseLife/Title", look);
+            look = TestGame.Do("tap Canvas/LoseLife/Cancel", "look");
+            Assert.Contains("text Canvas/Pause/Title: Paused", look);
+            Assert.Equal("Game", GameController.currentSceneName);
+
+            TestGame.Do("tap Canvas/Pause/Quit", "tap Canvas/LoseLife/Ok", "wait 0.1");
+            Assert.Equal("Map", GameController.currentSceneName);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(1, Result().tc);
+        }
+    }
+}
