@@ -14,7 +14,7 @@ namespace Game.Tests
     [Collection("game")]
     public class LevelEndTests
     {
-        static void Play(int steps, int fives, string starsScore = "1000;2000;3000", int firstReward = 50)
+        static void Play(int steps, int fives, string starsScore = "1000;2000;3000", int firstReward = 50, string bonuses = "")
         {
             TestGame.NewSave();
             Player.Start(1, "Game", 0);
@@ -31,7 +31,7 @@ namespace Game.Tests
             level.field.rows = level.field.cols = 9;
             level.field.types = string.Join(" ", types);
             level.field.flags = string.Join(" ", Enumerable.Repeat("0", 81));
-            level.field.bonuses = "";
+            level.field.bonuses = bonuses;
             level.typesChance = "0:100;1:100;2:100;3:100;4:100";
             level.starsScore = starsScore;
             level.rewardEx.coins = firstReward;
@@ -65,7 +65,8 @@ namespace Game.Tests
         [Fact]
         public void WinningRunsTheEndThenBannerThenWinPanelAndSavesTheResult()
         {
-            Play(10, 3, "10;20;1000000");
+            Play(10, 3, "10;20;1000000", bonuses: "80:VLine");
+            Assert.Contains(" 0V ", TestGame.Do("look"));
             TestGame.Do("swap 2 3 2 4", "wait 1");
             // Leftover moves become bonuses (at most 4), each taking a move.
             Assert.Contains("text Canvas/ReqComplete/AllGoalsMet: All goals met!", TestGame.Do("look"));
@@ -75,6 +76,9 @@ namespace Game.Tests
             Assert.Contains("text Canvas/FinishSplash/Title: Level complete!", look);
             Assert.Contains("text Canvas/Steps: 0", look);
             Assert.DoesNotContain("Canvas/Summary/Win", look);
+            // Every bonus on the board has fired.
+            var rows = look.Split(new[] { "board 9x9" }, StringSplitOptions.None)[1].Split('\n').Skip(2);
+            Assert.DoesNotContain(rows, r => r.IndexOfAny("HVCBDS".ToCharArray()) >= 0);
 
             look = TestGame.Do("wait 3", "look");
             Assert.DoesNotContain("Canvas/FinishSplash", look);
