@@ -154,7 +154,6 @@ public class MapUI : MonoBehaviour
 			UILifesOutPanel.current.ShowQueue();
 			return;
 		}
-		GameSave.inst.OnLevelStart(level);
 		levelPanel.Hide();
 		UILoadingPanel.inst.LoadScene("Game");
 	}

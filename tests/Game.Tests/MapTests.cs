@@ -112,11 +112,11 @@ namespace Game.Tests
 			NewGame();
 			var look = TestGame.Do("tap " + Levels + "Level1", "wait 0.3", "tap " + Panel + "Play", "look");
 			Assert.Equal(4, Save.numLife);
-			Assert.Equal(1, Save.GetResultLevelData(0).sc);
 			Assert.Contains("text Canvas/Loading/Text: Loading...", look);
 			Assert.Contains("text Canvas/PlayerPanel/Lives/Count: 4", look);
 			look = TestGame.Do("wait 1.5", "look");
 			Assert.Contains("scene: Game", look);
+			Assert.Equal(1, Save.GetResultLevelData(0).sc);
 			Assert.Contains("heard/seen: music music_level_0", look);
 			Assert.Equal(0, LevelManager.inst.selectLevel);
 		}
@@ -229,6 +229,7 @@ namespace Game.Tests
 			Assert.InRange(music.volume, 0.01f, 0.99f);
 			look = TestGame.Do("wait 1", "look");
 			Assert.Contains("scene: Game", look);
+			Assert.Equal(1, Save.GetResultLevelData(0).sc);
 			Assert.Contains("heard/seen: music music_level_0", look);
 		}
 
