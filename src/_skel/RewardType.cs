@@ -1,8 +1,0 @@
-// Skeleton: a generated placeholder with empty bodies, to be replaced by the real type at its own path.
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.Events;
-using Match3;
-public enum RewardType { None, Coins, Life, LifeUnlim, Steps, Bomb, Boer, Broom, Del, Mix, Twist, Firework, FireworkGame, UnlockChest, UnlockRoulette }
