@@ -381,7 +381,7 @@ public static class Scenes
 		var chestBtn = Btn(bar, "Chest", chest.ShowSwap).transform;
 		var timer = Make("Timer", chestBtn, typeof(RectTransform));
 		var timerText = timer.AddComponent<Text>();
-		var hunt = timer.AddComponent<UIBonusHuntText>();
+		var hunt = chestBtn.gameObject.AddComponent<UIBonusHuntText>();
 		SetField(hunt, "text", timerText);
 		SetField(hunt, "container", timer);
 		var tasksBtn = Btn(bar, "Tasks", tasks.ShowSwap).transform;

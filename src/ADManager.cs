@@ -46,9 +46,8 @@ public class ADManager : MonoBehaviour {
 
 		if (_disableADs)
 		{
-			// Cancels every pending Invoke on this component, which stops both scheduled load
-			// calls.
-			CancelInvoke();
+			// Only interstitials go: rewarded videos are the player's choice and stay.
+			CancelInvoke("LoadInterstitialAd");
 		}
 		else
 		{
@@ -102,7 +101,7 @@ public class ADManager : MonoBehaviour {
 
 	private void LoadInterstitialAd()
 	{
-		if (!HasInterstitial ()) {
+		if (!HasInterstitial () && !_disableADs) {
 			Debug.Log ("AdManager.LoadInterstitialAd");
 			InterstitialRequester.Create()
 			.Request();

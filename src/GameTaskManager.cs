@@ -42,6 +42,7 @@ public class GameTaskManager : MonoBehaviour
 	public List<TaskData> tasks = new List<TaskData>();
 
 	/// <summary>The task just done by winning a level, whose completion the task panel shows once.</summary>
+	[NonSerialized]
 	public TaskData taskComplete;
 
 	public Action RefreshTaskEvent;

@@ -40,9 +40,9 @@ public class UIAwardPanel : MonoBehaviour
 		panelTransform = panel.GetComponent<RectTransform>();
 		startPos = panelTransform.anchoredPosition;
 		endPos = startPos;
-		// The open position takes its x from the panel's own width. Only y is clamped while
+		// The open position is the panel's own height below the start. Only y is clamped while
 		// dragging, between endPos.y and startPos.y.
-		endPos.x = panelTransform.sizeDelta.x;
+		endPos.y -= panelTransform.sizeDelta.y;
 
 		Canvas canvas = GetComponentInParent<Canvas>();
 		// Pointer deltas come in screen pixels. Dividing by the canvas scale turns them into

@@ -1,0 +1,280 @@
+using System.Reflection;
+using FyberPlugin;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Shops, ads, the chest, map tasks and awards, played on the map as a new user.</summary>
+	[Collection("game")]
+	public class ShopsTests
+	{
+		const string Panels = "Canvas/Shops/Panels/";
+		const string Bar = "Canvas/Shops/Bar/";
+
+		static GameSave Save { get { return GameSave.inst; } }
+
+		static string Do(params string[] commands) { return TestGame.Do(commands); }
+
+		/// <summary>
+		/// A new game in this process: the statics that outlive the engine's reset (the ads' callbacks, ADManager's
+		/// cached instance, the store's controller, PanelManager's panels) are cleared as a new process has them.
+		/// </summary>
+		static void Start()
+		{
+			FyberCallback.AdAvailable = null;
+			FyberCallback.AdNotAvailable = null;
+			FyberCallback.RequestFail = null;
+			FyberCallback.AdStarted = null;
+			FyberCallback.AdFinished = null;
+			FyberCallback.NativeError = null;
+			var flags = BindingFlags.Static | BindingFlags.NonPublic;
+			typeof(ADManager).GetField("_inst", flags).SetValue(null, null);
+			typeof(InAppPurchase).GetField("m_StoreController", flags).SetValue(null, null);
+			typeof(InAppPurchase).GetField("m_StoreExtensionProvider", flags).SetValue(null, null);
+			((System.Collections.Generic.HashSet<UIBasePanel>)typeof(PanelManager).GetField("_panels", flags).GetValue(null)).Clear();
+			PanelManager.ResetFocus();
+			PanelManager.ClearQueue();
+			TestGame.Start("Map");
+		}
+
+		/// <summary>What the Map helper's part of the scene gives these panels, when it is not there: a "MsgNoCoins" message and the HUD.</summary>
+		static void MapParts()
+		{
+			if (PanelManager.GetPanel("MsgNoCoins") == null)
+				new GameObject("MsgNoCoins", typeof(RectTransform)).AddComponent<UIBasePanel>().gameObject.SetActive(false);
+			if (UIPlayerPanel.current == null)
+			{
+				var hud = new GameObject("HUD", typeof(RectTransform)).AddComponent<UIPlayerPanel>();
+				if (UIPlayerPanel.current == null)
+					SetStatic(typeof(UIPlayerPanel), "current", hud);
+			}
+		}
+
+		static void SetStatic(System.Type type, string name, object value)
+		{
+			var flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+			var field = type.GetField(name, flags);
+			if (field != null)
+				field.SetValue(null, value);
+			else
+				type.GetProperty(name, flags).SetValue(null, value);
+		}
+
+		[Fact]
+		public void CoinsShop_ShowsPacks_BuyingShowsWaitThenFailedAndNoCoins()
+		{
+			Start();
+			var screen = Do("tap " + Bar + "Coins", "look");
+			Assert.Contains("CoinsShop/Pack1/Amount: 16", screen);
+			Assert.Contains("CoinsShop/Pack1/Price: 0.99$", screen);
+			Assert.Contains("CoinsShop/Pack5/Amount: 300", screen);
+			bool waitShown = false;
+			var onShow = (UnityEngine.Events.UnityEvent)typeof(UIBasePanel).GetField("OnShowEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UIWaitPanel.inst);
+			onShow.AddListener(() => waitShown = true);
+
+			screen = Do("tap " + Panels + "CoinsShop/Pack2/Buy", "look");
+			Assert.True(waitShown);
+			Assert.Contains("focus: " + Panels + "MsgBuyFailPanel", screen);
+			Assert.Contains("The purchase did not go through.", screen);
+			Assert.DoesNotContain("WaitPanel", screen);
+			Assert.Equal(100, Save.prem);
+		}
+
+		[Fact]
+		public void CoinsShop_PaidStore_ServerCreditsThePackOnce()
+		{
+			Start();
+			StandInStore.paid = true;
+			try
+			{
+				var screen = Do("tap " + Bar + "Coins", "tap " + Panels + "CoinsShop/Pack2/Buy", "wait 0.5", "look");
+				Assert.Equal(136, Save.prem);
+				Assert.Contains("focus: " + Panels + "MsgBuySeccessPanel", screen);
+				Do("wait 1");
+				Assert.Equal(136, Save.prem);
+				// A receipt the store never issued is refused.
+				SweetHouseServer.inst.VerifyBuyItem("{\"TransactionID\":\"X\"}", false);
+				Do("wait 0.5");
+				Assert.Equal(136, Save.prem);
+			}
+			finally
+			{
+				StandInStore.paid = false;
+			}
+		}
+
+		[Fact]
+		public void Video_GivesOneCoin_MutedWhilePlaying()
+		{
+			Start();
+			Do("wait 6");
+			bool musicMuted = false, sfxMuted = false;
+			System.Action<Ad> started = ad => { musicMuted = Save.musicMute; sfxMuted = Save.sfxMute; };
+			FyberCallback.AdStarted += started;
+			try
+			{
+				var screen = Do("tap " + Bar + "Coins", "tap " + Panels + "CoinsShop/Video", "wait 0.1", "look");
+				Assert.Contains("heard/seen: ad REWARDED_VIDEO", screen);
+			}
+			finally
+			{
+				FyberCallback.AdStarted -= started;
+			}
+			Assert.True(musicMuted && sfxMuted);
+			Assert.False(Save.musicMute || Save.sfxMute);
+			Assert.Equal(101, Save.prem);
+		}
+
+		[Fact]
+		public void BuyBooster_WithCoins_NotEnough_ByVideo()
+		{
+			Start();
+			MapParts();
+			var screen = Do("tap " + Bar + "BuyBroom", "look");
+			Assert.Contains("BuyBoosterPanel/Name: Broom", screen);
+			Assert.Contains("BuyBoosterPanel/Price: 25", screen);
+			Do("tap " + Panels + "BuyBoosterPanel/Buy");
+			Assert.Equal(3, ItemManager.inst.GetCount(ItemManager.ItemType.Broom));
+			Assert.Equal(75, Save.prem);
+
+			Assert.True(Save.TrySpendPrem(70));
+			screen = Do("tap " + Bar + "BuyBroom", "tap " + Panels + "BuyBoosterPanel/Buy", "wait 0.1", "look");
+			Assert.Contains("focus: MsgNoCoins", screen);
+			Assert.Equal(3, ItemManager.inst.GetCount(ItemManager.ItemType.Broom));
+			Assert.Equal(5, Save.prem);
+
+			Do("wait 6", "tap " + Bar + "BuyDel", "tap " + Panels + "BuyBoosterPanel/Video", "wait 0.1");
+			Assert.Equal(1, ItemManager.inst.GetCount(ItemManager.ItemType.Del));
+			Assert.False(ItemManager.inst.IsLock(ItemManager.ItemType.Del));
+		}
+
+		[Fact]
+		public void LivesShop_ALifeByVideo()
+		{
+			Start();
+			MapParts();
+			var shop = UILifesShopPanel.current;
+			if (shop == null)
+			{
+				shop = new GameObject("LifesShop", typeof(RectTransform)).AddComponent<UILifesShopPanel>();
+				shop.watchVideoBtn = new GameObject("Video", typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>();
+			}
+			Assert.True(Save.TrySpendLife());
+			Do("wait 6");
+			shop.Show();
+			shop.OnWatchVideoClick();
+			Do("wait 0.1");
+			Assert.Equal(5, Save.numLife);
+		}
+
+		[Fact]
+		public void Chest_FirstOpenFreeGivesPrize_ThenTimerAndRisingPrice()
+		{
+			Start();
+			MapParts();
+			var screen = Do("tap " + Bar + "Chest", "tap " + Panels + "ChestPanel/Open", "look");
+			Assert.Contains("ChestPanel/PrizeName: ", screen);
+			Assert.Contains("image " + Panels + "ChestPanel/Prize/Prize", screen);
+			Assert.Equal(1f, GameStatistic.inst.GetStatValue("t_openBox"));
+			int given = Save.prem - 100 + Save.numLife - 5 + ItemManager.inst.GetCount(ItemManager.ItemType.Del);
+			Assert.True(given > 0 || Save.numLife == 5);
+
+			screen = Do("tap " + Panels + "ChestPanel/Take", "look");
+			Assert.Contains("ChestPanel/Unlock/Cost: 5", screen);
+			Assert.DoesNotContain("ChestPanel/Open", screen);
+			Assert.Matches(@"Bar/Chest/Timer: 0[34]:\d\d:\d\d", screen);
+
+			int coins = Save.prem;
+			screen = Do("tap " + Panels + "ChestPanel/Unlock", "tap " + Panels + "ChestPanel/Take", "look");
+			Assert.True(Save.prem <= coins - 5 + 5);
+			Assert.Contains("ChestPanel/Unlock/Cost: 10", screen);
+		}
+
+		[Fact]
+		public void Tasks_ListWithProgress_BadgeAndRewards()
+		{
+			Start();
+			MapParts();
+			var screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
+			Assert.Contains("List/Task/Description: Win level 1", screen);
+			Assert.Contains("List/Task/Description: Open the chest", screen);
+			Assert.Contains("List/Task/Progress: 0/1", screen);
+			Assert.DoesNotContain("Reward/Get", screen);
+			Assert.DoesNotContain("Bar/Tasks/Badge", screen);
+
+			// The chest's first open finishes a task: the badge shows; its life is collected.
+			Assert.True(Save.TrySpendLife());
+			screen = Do("tap " + Panels + "TasksPanel/Close", "tap " + Bar + "Chest", "tap " + Panels + "ChestPanel/Open",
+				"tap " + Panels + "ChestPanel/Take", "tap " + Panels + "ChestPanel/Close", "wait 0.1", "look");
+			Assert.Contains("Bar/Tasks/Badge: !", screen);
+			int lives = Save.numLife;
+			screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
+			Assert.Contains("List/Task/Progress: 1/1", screen);
+			Do("tap " + Panels + "TasksPanel/List/Task/Reward/Get", "wait 1");
+			Assert.Equal(System.Math.Min(5, lives + 1), Save.numLife);
+			Assert.False(GameTaskManager.inst.isNotify);
+
+			Do("tap " + Panels + "TasksPanel/Close");
+			// Levels 1 to 3 won: coins for level 1, the Broom unlocked through the unlock panel.
+			for (int i = 0; i < 3; i++)
+				Save.OnLevelEnd(i, true, 3);
+			int coins = Save.prem;
+			screen = Do("tap " + Bar + "Tasks", "wait 0.5", "look");
+			GameTaskManager.inst.taskComplete = null;
+			Assert.Contains("List/Task/Reward/Get", screen);
+			Do("tap " + Panels + "TasksPanel/List/Task/Reward/Get", "wait 1");
+			Assert.Equal(coins + 10, Save.prem);
+			Assert.True(ItemManager.inst.IsLock(ItemManager.ItemType.Broom));
+			screen = Do("tap " + Bar + "Tasks", "wait 0.5", "tap " + Panels + "TasksPanel/List/Task/Reward/Get", "wait 1", "look");
+			Assert.Contains("focus: " + Panels + "UnlockBoosterPanel", screen);
+			Assert.Contains("UnlockBoosterPanel/Name: Broom", screen);
+			Assert.False(ItemManager.inst.IsLock(ItemManager.ItemType.Broom));
+			Assert.Equal(1, ItemManager.inst.GetCount(ItemManager.ItemType.Broom));
+			Do("tap " + Panels + "UnlockBoosterPanel/Ok");
+			Assert.False(GameTaskManager.inst.isNotify);
+		}
+
+		[Fact]
+		public void Awards_OwnedShow_NewFliesIn_TapAndSwipeOpenAndClose()
+		{
+			Start();
+			AwardManager.AddAward(AwardManager.Type.Cupcake);
+			Player.Start(0, "Map");
+			var drawer = (RectTransform)Player.Find("Canvas/Shops/Awards/Drawer").transform;
+			var screen = Do("wait 4", "look");
+			Assert.Contains("Drawer/List/Cupcake/Owned: Cupcake", screen);
+			Assert.DoesNotContain("Drawer/List/Cookie/Owned", screen);
+			Assert.Equal(AwardManager.Type.None, AwardManager.newAward);
+			Assert.True(drawer.anchoredPosition.y < -400);	// the fly-in opened the drawer
+
+			Do("tap Canvas/Shops/Awards/Drawer/BtnAward", "wait 0.5");
+			Assert.Equal(0f, drawer.anchoredPosition.y);
+			Do("tap Canvas/Shops/Awards/Drawer/BtnAward", "wait 0.5");
+			Assert.True(drawer.anchoredPosition.y < -400);
+			Do("tap Canvas/Shops/Awards/Drawer/BtnAward", "wait 0.5");
+			Assert.Equal(0f, drawer.anchoredPosition.y);
+
+			Do("swipe Canvas/Shops/Awards/Drawer/BtnAward 0 -200", "wait 0.5");
+			Assert.True(drawer.anchoredPosition.y < -400);
+			Do("swipe Canvas/Shops/Awards/Drawer/BtnAward 0 200", "wait 0.5");
+			Assert.Equal(0f, drawer.anchoredPosition.y);
+		}
+
+		[Fact]
+		public void InterstitialAds_StayOffInTheFullVersion()
+		{
+			Start();
+			var services = GameController.inst.gameObject;
+			if (services.GetComponent<UnlockMobile>() == null)
+				services.AddComponent<UnlockMobile>();
+			Do("wait 6");
+			Assert.True(UnlockMobile.mobileIsFullVersion);
+			Assert.False(ADManager.inst.HasInterstitial());
+			Assert.True(ADManager.inst.HasRewardedVideo());
+			UnlockMobile.ShowInterstitialAd();
+			Assert.DoesNotContain("heard/seen: ad INTERSTITIAL", Do("look"));
+		}
+	}
+}
