@@ -18,9 +18,7 @@ namespace Game.Tests
 		/// <summary>A new player who has given a name, from the splash (no splash images: straight to the map).</summary>
 		static string NewGame()
 		{
-			TestGame.NewSave();
-			UsersController.CreateUser("Ann");
-			Player.Start(0);
+			TestGame.Start(player: "Ann");
 			return TestGame.Do("wait 6", "look");
 		}
 
@@ -64,8 +62,8 @@ namespace Game.Tests
 			Assert.Contains("text " + Panel + "Title: Level 1", look);
 			Assert.Contains("text " + Panel + "Mode/Standart: mode: Standart", look);
 			// Level 1: score 1000 and 12 pieces of colour 1 (the moves are not a goal).
-			Assert.Contains("text " + Panel + "Goals/TaskItem/Num: 1000", look);
-			Assert.Contains("text " + Panel + "Goals/TaskItem/Num: 12", look);
+			Assert.Matches("text " + Panel + "Goals/TaskItem[^/]*/Num: 1000\n", look);
+			Assert.Matches("text " + Panel + "Goals/TaskItem[^/]*/Num: 12\n", look);
 			var icons = Player.Find(Panel + "Goals").GetComponentsInChildren<UITaskItem>().Select(i => i.icon.sprite.name).ToArray();
 			Assert.Equal(new[] { "t_score", "t_matchElem1" }, icons);
 			Assert.Equal(0, LevelManager.inst.selectLevel);

@@ -23,43 +23,18 @@ namespace Game.Tests
 		/// </summary>
 		static void Start()
 		{
-			FyberCallback.AdAvailable = null;
-			FyberCallback.AdNotAvailable = null;
-			FyberCallback.RequestFail = null;
-			FyberCallback.AdStarted = null;
-			FyberCallback.AdFinished = null;
-			FyberCallback.NativeError = null;
+			// The store connection and the ad manager are static (they outlive scenes): a new game makes them anew.
 			var flags = BindingFlags.Static | BindingFlags.NonPublic;
 			typeof(ADManager).GetField("_inst", flags).SetValue(null, null);
 			typeof(InAppPurchase).GetField("m_StoreController", flags).SetValue(null, null);
 			typeof(InAppPurchase).GetField("m_StoreExtensionProvider", flags).SetValue(null, null);
-			((System.Collections.Generic.HashSet<UIBasePanel>)typeof(PanelManager).GetField("_panels", flags).GetValue(null)).Clear();
-			PanelManager.ResetFocus();
-			PanelManager.ClearQueue();
-			TestGame.Start("Map");
+			TestGame.Start("Map", player: "Ann");
 		}
 
-		/// <summary>What the Map helper's part of the scene gives these panels, when it is not there: a "MsgNoCoins" message and the HUD.</summary>
-		static void MapParts()
+		/// <summary>The path of the first task whose reward can be taken (copied rows are numbered: Task#2, Task#3, ...).</summary>
+		static string ReadyTask(string screen)
 		{
-			if (PanelManager.GetPanel("MsgNoCoins") == null)
-				new GameObject("MsgNoCoins", typeof(RectTransform)).AddComponent<UIBasePanel>().gameObject.SetActive(false);
-			if (UIPlayerPanel.current == null)
-			{
-				var hud = new GameObject("HUD", typeof(RectTransform)).AddComponent<UIPlayerPanel>();
-				if (UIPlayerPanel.current == null)
-					SetStatic(typeof(UIPlayerPanel), "current", hud);
-			}
-		}
-
-		static void SetStatic(System.Type type, string name, object value)
-		{
-			var flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-			var field = type.GetField(name, flags);
-			if (field != null)
-				field.SetValue(null, value);
-			else
-				type.GetProperty(name, flags).SetValue(null, value);
+			return System.Text.RegularExpressions.Regex.Match(screen, @"\S*TasksPanel/List/Task[^/\s]*/Reward/Get").Value;
 		}
 
 		[Fact]
@@ -131,7 +106,6 @@ namespace Game.Tests
 		public void BuyBooster_WithCoins_NotEnough_ByVideo()
 		{
 			Start();
-			MapParts();
 			var screen = Do("tap " + Bar + "BuyBroom", "look");
 			Assert.Contains("BuyBoosterPanel/Name: Broom", screen);
 			Assert.Contains("BuyBoosterPanel/Price: 25", screen);
@@ -141,11 +115,11 @@ namespace Game.Tests
 
 			Assert.True(Save.TrySpendPrem(70));
 			screen = Do("tap " + Bar + "BuyBroom", "tap " + Panels + "BuyBoosterPanel/Buy", "wait 0.1", "look");
-			Assert.Contains("focus: MsgNoCoins", screen);
+			Assert.Contains("focus: Canvas/MsgNoCoins", screen);
 			Assert.Equal(3, ItemManager.inst.GetCount(ItemManager.ItemType.Broom));
 			Assert.Equal(5, Save.prem);
 
-			Do("wait 6", "tap " + Bar + "BuyDel", "tap " + Panels + "BuyBoosterPanel/Video", "wait 0.1");
+			Do("tap Canvas/MsgNoCoins/Ok", "wait 6", "tap " + Bar + "BuyDel", "tap " + Panels + "BuyBoosterPanel/Video", "wait 0.1");
 			Assert.Equal(1, ItemManager.inst.GetCount(ItemManager.ItemType.Del));
 			Assert.False(ItemManager.inst.IsLock(ItemManager.ItemType.Del));
 		}
@@ -154,7 +128,6 @@ namespace Game.Tests
 		public void LivesShop_ALifeByVideo()
 		{
 			Start();
-			MapParts();
 			var shop = UILifesShopPanel.current;
 			if (shop == null)
 			{
@@ -173,7 +146,6 @@ namespace Game.Tests
 		public void Chest_FirstOpenFreeGivesPrize_ThenTimerAndRisingPrice()
 		{
 			Start();
-			MapParts();
 			var screen = Do("tap " + Bar + "Chest", "tap " + Panels + "ChestPanel/Open", "look");
 			Assert.Contains("ChestPanel/PrizeName: ", screen);
 			Assert.Contains("image " + Panels + "ChestPanel/Prize/Prize", screen);
@@ -196,11 +168,10 @@ namespace Game.Tests
 		public void Tasks_ListWithProgress_BadgeAndRewards()
 		{
 			Start();
-			MapParts();
 			var screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
-			Assert.Contains("List/Task/Description: Win level 1", screen);
-			Assert.Contains("List/Task/Description: Open the chest", screen);
-			Assert.Contains("List/Task/Progress: 0/1", screen);
+			Assert.Contains("/Description: Win level 1", screen);
+			Assert.Contains("/Description: Open the chest", screen);
+			Assert.Contains("/Progress: 0/1", screen);
 			Assert.DoesNotContain("Reward/Get", screen);
 			Assert.DoesNotContain("Bar/Tasks/Badge", screen);
 
@@ -211,8 +182,8 @@ namespace Game.Tests
 			Assert.Contains("Bar/Tasks/Badge: !", screen);
 			int lives = Save.numLife;
 			screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
-			Assert.Contains("List/Task/Progress: 1/1", screen);
-			Do("tap " + Panels + "TasksPanel/List/Task/Reward/Get", "wait 1");
+			Assert.Contains("/Progress: 1/1", screen);
+			Do("tap " + ReadyTask(screen), "wait 1");
 			Assert.Equal(System.Math.Min(5, lives + 1), Save.numLife);
 			Assert.False(GameTaskManager.inst.isNotify);
 
@@ -223,11 +194,11 @@ namespace Game.Tests
 			int coins = Save.prem;
 			screen = Do("tap " + Bar + "Tasks", "wait 0.5", "look");
 			GameTaskManager.inst.taskComplete = null;
-			Assert.Contains("List/Task/Reward/Get", screen);
-			Do("tap " + Panels + "TasksPanel/List/Task/Reward/Get", "wait 1");
+			Do("tap " + ReadyTask(screen), "wait 1");
 			Assert.Equal(coins + 10, Save.prem);
 			Assert.True(ItemManager.inst.IsLock(ItemManager.ItemType.Broom));
-			screen = Do("tap " + Bar + "Tasks", "wait 0.5", "tap " + Panels + "TasksPanel/List/Task/Reward/Get", "wait 1", "look");
+			screen = Do("tap " + Bar + "Tasks", "wait 0.5", "look");
+			screen = Do("tap " + ReadyTask(screen), "wait 1", "look");
 			Assert.Contains("focus: " + Panels + "UnlockBoosterPanel", screen);
 			Assert.Contains("UnlockBoosterPanel/Name: Broom", screen);
 			Assert.False(ItemManager.inst.IsLock(ItemManager.ItemType.Broom));

@@ -10,9 +10,12 @@ namespace Game.Tests
 	/// <summary>Starts the game as the player does, with saved data (and the server's copies) in fresh temp files.</summary>
 	public static class TestGame
 	{
-		public static void Start(string scene = null, int level = -1, int seed = 0)
+		/// <summary>With a player's name, the game starts as for a player who has given it (the map asks a new one).</summary>
+		public static void Start(string scene = null, int level = -1, int seed = 0, string player = null)
 		{
 			NewSave();
+			if (player != null)
+				UsersController.CreateUser(player);
 			Player.Start(seed, scene, level);
 		}
 
