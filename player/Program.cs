@@ -73,6 +73,8 @@ public static class Player
 					return Click(int.Parse(words[1], Inv), int.Parse(words[2], Inv));
 				case "swap":
 					return Swap(int.Parse(words[1], Inv), int.Parse(words[2], Inv), int.Parse(words[3], Inv), int.Parse(words[4], Inv));
+				case "drag":
+					return Drag(words[1], int.Parse(words[2], Inv), int.Parse(words[3], Inv));
 				case "swipe":
 					return Swipe(words[1], float.Parse(words[2], Inv), float.Parse(words[3], Inv));
 				case "key":
@@ -283,6 +285,40 @@ public static class Player
 		gf.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
 		Engine.Frame();
 		gf.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+		Input.SetMouseButton(0, false);
+		Engine.Frame();
+		return "";
+	}
+
+	/// <summary>
+	/// Drags a booster from the toolbar onto a cell: begin drag and pointer exit on the booster, the mouse (held)
+	/// moves to the cell over a few frames, then is released there.
+	/// </summary>
+	static string Drag(string path, int i, int j)
+	{
+		var gf = Field();
+		if (gf == null)
+			return "no board";
+		var go = Find(path);
+		var triggers = go?.GetComponents<UnityEngine.EventSystems.EventTrigger>();
+		if (triggers == null || triggers.Length == 0)
+			return "nothing to drag at " + path;
+		Vector3 from = go.transform.position;
+		Input.mousePosition = from;
+		Input.SetMouseButton(0, true);
+		var data = new UnityEngine.EventSystems.PointerEventData { position = from };
+		foreach (var t in triggers)
+			t.OnBeginDrag(data);
+		foreach (var t in triggers)
+			t.OnPointerExit(data);
+		Engine.Frame();
+		Vector3 to = gf.IndexToGlobalPoint(new Match3.Index { i = i, j = j });
+		const int steps = 10;
+		for (int k = 1; k <= steps; k++)
+		{
+			Input.mousePosition = from + (to - from) * ((float)k / steps);
+			Engine.Frame();
+		}
 		Input.SetMouseButton(0, false);
 		Engine.Frame();
 		return "";

@@ -293,5 +293,127 @@ public static class Scenes
 		select.leftBottom = Make("LeftBottom", select.transform, typeof(SpriteRenderer)).transform;
 		select.rightBottom = Make("RightBottom", select.transform, typeof(SpriteRenderer)).transform;
 		gf.jewelSelect = select.transform;
+		GameModes(canvas);
+	}
+
+	/// <summary>Objects that start hidden yet must be awake first (their inst set): hidden as the scene starts.</summary>
+	public class HiddenAtStart : MonoBehaviour
+	{
+		public List<GameObject> objects = new List<GameObject>();
+
+		void Awake()
+		{
+			foreach (var o in objects)
+				o.SetActive(false);
+		}
+	}
+
+	static RuntimeAnimatorController Anims(params string[] states)
+	{
+		var controller = new RuntimeAnimatorController();
+		foreach (var state in states)
+			controller.State(state, trigger: state, length: 0.5f);
+		return controller;
+	}
+
+	static readonly ItemManager.ItemType[] GameBoosters =
+	{
+		ItemManager.ItemType.Del, ItemManager.ItemType.Boer, ItemManager.ItemType.Broom, ItemManager.ItemType.FireworkGame,
+		ItemManager.ItemType.Mix
+	};
+
+	/// <summary>
+	/// The level mode's character (UIGameMode shows the one of the level's mode: the girl, the enemy of a battle, the
+	/// saws of Beam, the India man) and the booster toolbar with the shade over the board and the buy panel.
+	/// </summary>
+	static void GameModes(Transform canvas)
+	{
+		var hidden = new List<GameObject>();
+		var gameMode = Add<UIGameMode>(canvas, "GameMode");
+		gameMode.mods = new GameObject[Enum.GetValues(typeof(Match3LevelMode)).Length];
+
+		var girl = Add<Animator>(gameMode.transform, "Girl");
+		girl.runtimeAnimatorController = Anims("idle0", "girl_eyes_blink", "funny0", "funny1", "funny2");
+		girl.gameObject.AddComponent<UICharAnims>();
+		gameMode.mods[(int)Match3LevelMode.Standart] = girl.gameObject;
+
+		// The enemy: its step ends with OnStepComplete, when its attack flies to a jewel.
+		var enemy = Add<Animator>(gameMode.transform, "Enemy");
+		enemy.runtimeAnimatorController = new RuntimeAnimatorController().State("idle")
+			.State("step", length: 1f, endEvent: "OnStepComplete").State("damage", length: 0.5f).State("kill", length: 1f);
+		var enemyAnims = enemy.gameObject.AddComponent<UICharEnemyAnims>();
+		enemyAnims.hartAnimator = Add<Animator>(enemy.transform, "Heart");
+		enemyAnims.hartAnimator.runtimeAnimatorController = new RuntimeAnimatorController().State("idle").State("trigger", length: 0.5f);
+		enemyAnims.hpSlider = Add<Slider>(enemy.transform, "HP");
+		enemyAnims.stickPick = Make("Stick", enemy.transform, typeof(RectTransform)).transform;
+		gameMode.mods[(int)Match3LevelMode.Batle] = enemy.gameObject;
+
+		// Beam: a saw and a cut rope per column.
+		var beam = Add<UIBeamLogic>(gameMode.transform, "Beam");
+		beam.girl = Make("Girl", beam.transform, typeof(RectTransform), typeof(Image));
+		for (int i = 0; i < 9; i++)
+		{
+			var saw = Make("Saw" + i, beam.transform, typeof(RectTransform));
+			saw.transform.localPosition = new Vector3(i * GameField.QUAD_SIZE, 5f, 0f);
+			Make("blade", saw.transform, typeof(SpriteRenderer));
+			Make("spark", saw.transform, typeof(ParticleSystem));
+			beam.saws.Add(saw);
+			beam.snips.Add(Make("Snip" + i, beam.transform, typeof(RectTransform), typeof(Image)));
+		}
+		gameMode.mods[(int)Match3LevelMode.Beam] = beam.gameObject;
+
+		gameMode.mods[(int)Match3LevelMode.IndiaMan] = Add<UIIndiaManLogic>(gameMode.transform, "IndiaMan").gameObject;
+
+		// The shade over the board while a booster is selected.
+		var shade = Add<UITutorialField>(canvas, "TutorialField");
+		shade.isModal = false;
+		hidden.Add(shade.gameObject);
+
+		// The booster toolbar: select one and tap a cell (or drag it onto the board); Mix shuffles at once.
+		var bar = Make("Boosters", canvas, typeof(RectTransform), typeof(ToggleGroup)).transform;
+		bar.GetComponent<ToggleGroup>().allowSwitchOff = true;
+		var gf = UnityEngine.Object.FindObjectOfType<GameField>();
+		foreach (var type in GameBoosters)
+		{
+			var go = Make(type.ToString(), bar, typeof(RectTransform), typeof(Image));
+			Toggle toggle = null;
+			if (type != ItemManager.ItemType.Mix)
+			{
+				toggle = go.AddComponent<Toggle>();
+				toggle.group = bar.GetComponent<ToggleGroup>();
+			}
+			var bonus = go.AddComponent<UIBonusGame>();
+			bonus.itemType = type;
+			bonus.ActiveGr = Make("Active", go.transform, typeof(RectTransform));
+			bonus.count = Make("Count", bonus.ActiveGr.transform, typeof(RectTransform), typeof(Text));
+			bonus.count.AddComponent<UIBonusText>().itemType = type;
+			bonus.plus = Label(bonus.ActiveGr.transform, "Plus", "+").gameObject;
+			bonus.LockGr = Make("Lock", go.transform, typeof(RectTransform), typeof(Image));
+			if (toggle != null)
+			{
+				toggle.onValueChanged.AddListener(bonus.OnSelect);
+				var drag = go.AddComponent<UIBonusDragAndDrop>();
+				drag._bonus = bonus;
+				drag.gf = gf;
+			}
+			else
+				go.AddComponent<Button>().onClick.AddListener(bonus.Use);
+		}
+
+		// The buy panel a booster with none left opens (the shops' panel, as on the map).
+		var buy = Add<UIBuyBonusPanel>(canvas, "BuyBoosterPanel");
+		hidden.Add(buy.gameObject);
+		buy.textName = Label(buy.transform, "Name");
+		buy.textName.gameObject.AddComponent<I2.Loc.Localize>();
+		buy.textDesc = Label(buy.transform, "Desc");
+		buy.textDesc.gameObject.AddComponent<I2.Loc.Localize>();
+		buy.textPrice = Label(buy.transform, "Price");
+		buy.textCount = Label(buy.transform, "Count");
+		buy.icon = Make("Icon", buy.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+		Btn(buy.transform, "Buy", buy.OnClickBuy);
+		Btn(buy.transform, "Video", buy.OnClickPlayVideo);
+		Btn(buy.transform, "Close", buy.Hide);
+
+		Make("HiddenAtStart", canvas).AddComponent<HiddenAtStart>().objects = hidden;
 	}
 }
