@@ -292,7 +292,7 @@ public static class Player
 
 	/// <summary>
 	/// Drags a booster from the toolbar onto a cell: begin drag and pointer exit on the booster, the mouse (held)
-	/// moves to the cell over a few frames, then is released there.
+	/// moves to the cell over a few frames, stays a few more while the booster settles, then is released there.
 	/// </summary>
 	static string Drag(string path, int i, int j)
 	{
@@ -312,13 +312,17 @@ public static class Player
 		foreach (var t in triggers)
 			t.OnPointerExit(data);
 		Engine.Frame();
-		Vector3 to = gf.IndexToGlobalPoint(new Match3.Index { i = i, j = j });
+		// The booster is carried half a field unit above the finger (UIBonusDragAndDrop), so the finger stops that much
+		// below the cell's centre, as a user's does to put the booster on the cell.
+		Vector3 to = gf.IndexToGlobalPoint(new Match3.Index { i = i, j = j }) + Vector3.down * 0.5f * gf.transform.localScale.x;
 		const int steps = 10;
 		for (int k = 1; k <= steps; k++)
 		{
 			Input.mousePosition = from + (to - from) * ((float)k / steps);
 			Engine.Frame();
 		}
+		for (int k = 0; k < steps; k++)
+			Engine.Frame();
 		Input.SetMouseButton(0, false);
 		Engine.Frame();
 		return "";
