@@ -329,6 +329,14 @@ public static class Scenes
 	static void GameModes(Transform canvas)
 	{
 		var hidden = new List<GameObject>();
+		// The snake's track, drawn over the board's background.
+		var gf = UnityEngine.Object.FindObjectOfType<GameField>();
+		gf.fieldBGSnake = Make("FieldBGSnake", gf.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		foreach (var tile in new[] { gf._tileSnakeH, gf._tileSnakeC })
+			for (int x = 0; x < tile.width; x++)
+				for (int y = 0; y < tile.height; y++)
+					tile.SetPixel(x, y, Color.white);
+
 		var gameMode = Add<UIGameMode>(canvas, "GameMode");
 		gameMode.mods = new GameObject[Enum.GetValues(typeof(Match3LevelMode)).Length];
 
@@ -372,7 +380,6 @@ public static class Scenes
 		// The booster toolbar: select one and tap a cell (or drag it onto the board); Mix shuffles at once.
 		var bar = Make("Boosters", canvas, typeof(RectTransform), typeof(ToggleGroup)).transform;
 		bar.GetComponent<ToggleGroup>().allowSwitchOff = true;
-		var gf = UnityEngine.Object.FindObjectOfType<GameField>();
 		foreach (var type in GameBoosters)
 		{
 			var go = Make(type.ToString(), bar, typeof(RectTransform), typeof(Image));
