@@ -337,6 +337,11 @@ public static class Scenes
 				for (int y = 0; y < tile.height; y++)
 					tile.SetPixel(x, y, Color.white);
 
+		// The ladybug walks (Bug.Move) with the animator of its picture.
+		var ladybug = System.Linq.Enumerable.First(Engine.AllObjects(), o => o.name == "Ladybug" && o.transform.parent != null && o.transform.parent.name == "Prefabs");
+		ladybug.transform.Find("graphics").gameObject.AddComponent<Animator>().runtimeAnimatorController =
+			new RuntimeAnimatorController().State("idle").State("move", trigger: "move", length: 0.3f);
+
 		var gameMode = Add<UIGameMode>(canvas, "GameMode");
 		gameMode.mods = new GameObject[Enum.GetValues(typeof(Match3LevelMode)).Length];
 

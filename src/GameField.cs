@@ -382,7 +382,7 @@ public class GameField : MonoBehaviour {
                 break;
             if (pos.j == (field.rows-1)) {
                 pos.i++;
-                pos.j = 0;
+                pos.j = -1;
                 tr.x -= quadOffset.x;
                 size.i--;
             }
@@ -394,7 +394,7 @@ public class GameField : MonoBehaviour {
                 break;
             if (pos.j == (field.rows - 1)) {
                 pos.i--;
-                pos.j = 0;
+                pos.j = -1;
                 tr.x += quadOffset.x;
                 size.i--;
             }
@@ -407,7 +407,7 @@ public class GameField : MonoBehaviour {
                 break;
             if (pos.i == (field.cols - 1)) {
                 pos.j++;
-                pos.i = 0;
+                pos.i = -1;
                 tr.y -= quadOffset.y;
                 size.j--;
             }
@@ -419,7 +419,7 @@ public class GameField : MonoBehaviour {
                 break;
             if (pos.i == (field.cols - 1)) {
                 pos.j--;
-                pos.i = 0;
+                pos.i = -1;
                 tr.y += quadOffset.y;
                 size.j--;
             }

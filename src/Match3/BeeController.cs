@@ -91,9 +91,9 @@ namespace Match3 {
             if(!enabled || !_canStep || gf.m3Logic.haveActions) {
                 return;
             }
-            // The first possible move is dropped. The list is then used up by ReFlyBee, which
-            // removes entries while picking.
-            var list = gf.analize.matchResults;
+            // The first possible move is dropped. A copy of the list is then used up by ReFlyBee,
+            // which removes entries while picking.
+            var list = new List<MatchResult>(gf.analize.matchResults);
             if( list.Count <= 1 ) {
                 return;
             }

@@ -161,6 +161,184 @@ namespace Game.Tests
 			Assert.Empty(ItemManager.inst.startItems);
 		}
 
+		static List<Jewel> Pieces(GameField gf, Func<Jewel, bool> which)
+		{
+			return gf.GetAllJewels().Where(j => j && j.gameObject.activeInHierarchy && which(j)).ToList();
+		}
+
+		[Fact]
+		public void LadybugsClimbOneCellAfterEachMoveAndCountForTheirGoal()
+		{
+			var gf = Play(7);
+			bool climbed = false;
+			for (int move = 0; move < 30 && Stat("t_bag") < 1; move++)
+			{
+				var before = Pieces(gf, j => j.isLadybug).ToDictionary(j => j, j => gf.WorldPointToIndex(j.transform.localPosition));
+				Move(gf);
+				foreach (var pair in before)
+				{
+					var now = gf.WorldPointToIndex(pair.Key.transform.localPosition);
+					if (pair.Key.isLadybug && now.i == pair.Value.i && now.j == pair.Value.j - 1)
+						climbed = true;
+				}
+			}
+			Assert.True(climbed);
+			Assert.True(Stat("t_bag") >= 1);
+		}
+
+		[Fact]
+		public void DropItemsLeaveAtTheBottomAndCountForTheirGoal()
+		{
+			var gf = Play(4);
+			var item = Pieces(gf, j => j.type == Algorithm.JEWEL_DOWN_TYPE).Single();
+			for (int move = 0; move < 28 && Stat("t_downElem") < 1; move++)
+				MoveUnder(gf, item);
+			Assert.Equal(1f, Stat("t_downElem"));
+		}
+
+		[Fact]
+		public void GarbageBricksSpawnUpToTheirShare()
+		{
+			var gf = Play(5);
+			int most = 0;
+			for (int move = 0; move < 15; move++)
+			{
+				Move(gf);
+				most = Math.Max(most, Pieces(gf, j => Algorithm.IsJewelBrickType(j.type)).Count);
+			}
+			Assert.True(most > 0);
+			Assert.True(most <= Mathf.CeilToInt(gf.m3Logic.garbageLogic.maxPercent * gf.field.numCells) + 2);
+		}
+
+		[Fact]
+		public void SpecialsCountForTheirGoal()
+		{
+			var gf = Play(6);
+			for (int move = 0; move < 30 && Stat("t_special") < 1; move++)
+			{
+				var special = Pieces(gf, j => j.isSpecial).FirstOrDefault();
+				if (special == null)
+					Move(gf);
+				else
+					MoveUnder(gf, special);
+			}
+			Assert.True(Stat("t_special") >= 1);
+		}
+
+		// What the bees do once the board has settled after a player's step.
+		static void BeesChoose(GameField gf)
+		{
+			var bees = gf.GetComponent<BeeController>();
+			typeof(BeeController).GetField("_canStep", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bees, true);
+			typeof(BeeController).GetMethod("OnCompleteAllActionHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bees, null);
+		}
+
+		[Fact]
+		public void BeesSitOnAPossibleMovesCellAndFlyOff()
+		{
+			Play(8);
+			Unlock(ItemManager.ItemType.Mix);
+			SceneManager.LoadScene("Game");
+			TestGame.Do("wait 0.1");
+			var gf = Field();
+			bool sat = false;
+			for (int move = 0; move < 15 && !sat; move++)
+			{
+				Move(gf);
+				Settle(gf);
+				var moves = gf.analize.matchResults.SelectMany(m => new[] { m.checkItr, m.pairItr }).ToList();
+				var before = Enumerable.Range(0, gf.field.numCells).Where(i => gf.field.IsState(i, CellFlag.Bee)).ToList();
+				BeesChoose(gf);
+				var now = Enumerable.Range(0, gf.field.numCells).Where(i => gf.field.IsState(i, CellFlag.Bee)).Except(before).ToList();
+				sat |= now.Count > 0;
+				Assert.All(now, i => Assert.Contains(i, moves));
+			}
+			Assert.True(sat);
+			// A shuffle sends them off.
+			Engine.happened.Clear();
+			TestGame.Do("tap Canvas/Boosters/Mix", "wait 2");
+			Assert.Contains("sound bee_fly_away", Engine.happened);
+			Assert.Empty(Enumerable.Range(0, gf.field.numCells).Where(i => gf.field.IsState(i, CellFlag.Bee)));
+		}
+
+		[Fact]
+		public void TheSnakeTrackIsDrawn()
+		{
+			TestGame.Start("Game", 0);
+			// A level whose snake runs along row 0 and down column 8.
+			var field = LevelManager.inst.selectLevelData.field;
+			var flags = field.flags.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+			for (int i = 0; i < 9; i++)
+				flags[i * 9] = ((int)CellFlag.Snake).ToString();
+			for (int j = 0; j < 9; j++)
+				flags[8 * 9 + j] = ((int)CellFlag.Snake).ToString();
+			field.flags = string.Join(" ", flags);
+			SceneManager.LoadScene("Game");
+			TestGame.Do("wait 0.1");
+			var gf = Field();
+			Assert.True(gf.fieldBGSnake.gameObject.activeInHierarchy);
+			var tex = gf.fieldBGSnake.sprite.texture;
+			// The track crosses the centre of cell (4, 0), not of cell (4, 4).
+			Assert.True(tex.GetPixel(20 + 4 * 76 + 38, tex.height - 20 - 38).a > 0f);
+			Assert.Equal(0f, tex.GetPixel(20 + 4 * 76 + 38, tex.height - 20 - 4 * 76 - 38).a);
+		}
+
+		// Faults mended (MISSING.md section 4).
+
+		[Fact]
+		public void BeesLeaveTheAnalysersListOfMovesWhole()
+		{
+			var gf = Play(8);
+			Move(gf);
+			Settle(gf);
+			int moves = gf.analize.comboCount;
+			BeesChoose(gf);
+			Assert.Equal(moves, gf.analize.comboCount);
+		}
+
+		[Fact]
+		public void ANewLadybugNeverSpawnsInAColumnThatHasOne()
+		{
+			var gf = Play(7);
+			Assert.NotEqual(1f, gf.transform.localScale.x);
+			var bugs = (List<Bug>)typeof(LadybugController).GetField("_bugs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gf.GetComponent<LadybugController>());
+			var spawn = typeof(LadybugController).GetMethod("CreateRandomBug", BindingFlags.NonPublic | BindingFlags.Instance);
+			for (int k = 0; k < 5; k++)
+			{
+				spawn.Invoke(gf.GetComponent<LadybugController>(), null);
+				TestGame.Do("wait 2");
+			}
+			var columns = bugs.Select(b => gf.WorldPointToIndex(b.transform.localPosition).i).ToList();
+			Assert.Equal(columns.Count, columns.Distinct().Count());
+		}
+
+		[Fact]
+		public void ABlankBorderLineDoesNotTrimTheNextLineWhoseFirstCellIsUsed()
+		{
+			// Column 0 blank; column 1 blank but for its top cell: only column 0 may go.
+			Func<Func<int, int, bool>, Vector3> layout = blank =>
+			{
+				TestGame.Start("Game", 0);
+				var field = LevelManager.inst.selectLevelData.field;
+				var types = new string[81];
+				var flags = new string[81];
+				for (int i = 0; i < 9; i++)
+					for (int j = 0; j < 9; j++)
+					{
+						types[i * 9 + j] = blank(i, j) ? "0" : ((i + j) % 4 + 1).ToString();
+						flags[i * 9 + j] = blank(i, j) ? ((int)CellFlag.Blank).ToString() : "0";
+					}
+				field.types = string.Join(" ", types);
+				field.flags = string.Join(" ", flags);
+				SceneManager.LoadScene("Game");
+				TestGame.Do("wait 0.1");
+				return Field().transform.position;
+			};
+			var oneColumn = layout((i, j) => i == 0);
+			var withTopCell = layout((i, j) => i == 0 || i == 1 && j > 0);
+			Assert.Equal(oneColumn.x, withTopCell.x, 3);
+		}
+
 		static GameField Field()
 		{
 			return UnityEngine.Object.FindObjectOfType<GameField>();
