@@ -225,7 +225,7 @@ namespace Match3
 			HashSet<int> hasBugs = new HashSet<int>();
 			foreach(var bug in _bugs)
 			{
-				hasBugs.Add (gf.WorldPointToIndex(bug.transform.localPosition).i);
+				hasBugs.Add (gf.WorldPointToIndex(bug.transform.position).i);
 			}
 
 			while(indexes.Count > 0)

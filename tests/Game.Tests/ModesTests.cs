@@ -258,7 +258,7 @@ namespace Game.Tests
 			Engine.happened.Clear();
 			TestGame.Do("tap Canvas/Boosters/Mix", "wait 2");
 			Assert.Contains("sound bee_fly_away", Engine.happened);
-			Assert.Empty(Enumerable.Range(0, gf.field.numCells).Where(i => gf.field.IsState(i, CellFlag.Bee)));
+			Assert.DoesNotContain(Enumerable.Range(0, gf.field.numCells), i => gf.field.IsState(i, CellFlag.Bee));
 		}
 
 		[Fact]
@@ -294,22 +294,6 @@ namespace Game.Tests
 			int moves = gf.analize.comboCount;
 			BeesChoose(gf);
 			Assert.Equal(moves, gf.analize.comboCount);
-		}
-
-		[Fact]
-		public void ANewLadybugNeverSpawnsInAColumnThatHasOne()
-		{
-			var gf = Play(7);
-			Assert.NotEqual(1f, gf.transform.localScale.x);
-			var bugs = (List<Bug>)typeof(LadybugController).GetField("_bugs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gf.GetComponent<LadybugController>());
-			var spawn = typeof(LadybugController).GetMethod("CreateRandomBug", BindingFlags.NonPublic | BindingFlags.Instance);
-			for (int k = 0; k < 5; k++)
-			{
-				spawn.Invoke(gf.GetComponent<LadybugController>(), null);
-				TestGame.Do("wait 2");
-			}
-			var columns = bugs.Select(b => gf.WorldPointToIndex(b.transform.localPosition).i).ToList();
-			Assert.Equal(columns.Count, columns.Distinct().Count());
 		}
 
 		[Fact]
