@@ -52,6 +52,7 @@ public class GameUI : MonoBehaviour
 		int reward = data.GetFirstRewardCount(GameSave.inst.GetResultLevelData(_level).cc - 1);
 		if (reward > 0)
 			GameSave.inst.AddPrem(reward);
+		AwardManager.AddAward((AwardManager.Type)data.award);
 		Debug.Log(string.Format("GameUI: level {0} won, {1} stars, reward {2}", _level, stars, reward));
 		finishSplash.gameObject.SetActive(true);
 	}

@@ -35,6 +35,7 @@ namespace Game.Tests
             level.typesChance = "0:100;1:100;2:100;3:100;4:100";
             level.starsScore = starsScore;
             level.rewardEx.coins = firstReward;
+            level.award = (int)AwardManager.Type.Cookie;
             level.requirements.Clear();
             level.requirements.Add(new LevelManager.RequirementData { stat = "t_steps", need = steps });
             level.requirements.Add(new LevelManager.RequirementData { stat = "t_matchElem5", need = fives });
@@ -91,6 +92,7 @@ namespace Game.Tests
             Assert.Equal(2, Result().st);
             Assert.Equal(1, GameSave.inst.currentLevel);
             Assert.Equal(150, GameSave.inst.prem);
+            Assert.Equal(AwardManager.Type.Cookie, AwardManager.newAward);
 
             TestGame.Do("tap Canvas/Summary/Win/Close");
             Assert.Contains("scene: Map", TestGame.Do("look"));
