@@ -19,8 +19,8 @@ public static class Scenes
 		Add("Map", Map);
 		Add("Game", Game);
 		Add("EditorScene", () => { });
-		Add("Bot", () => { });
-		Add("BotGraph", () => { });
+		Add("Bot", Bot);
+		Add("BotGraph", BotGraph);
 	}
 
 	/// <summary>
@@ -122,6 +122,7 @@ public static class Scenes
 		for (int i = 0; i < files.Length; i++)
 			files[i] = Resources.Load<TextAsset>("levels" + i);
 		SetField(levels, "_levelFiles", files);
+		go.AddComponent<BotStaistic>();
 	}
 
 	static ItemManager.ItemData Item(ItemManager.ItemType type, int price, int buyCount)
@@ -222,14 +223,24 @@ public static class Scenes
 
 	static void Game()
 	{
+		var canvas = Canvas("Canvas");
+		Make("Score", canvas, typeof(Text), typeof(UITextStat)).GetComponent<UITextStat>().statName = "t_score";
+		Board().gameObject.AddComponent<Match3EndGame>();
+	}
+
+	/// <summary>
+	/// What the scenes that play a level (Game, Bot) hold besides their UI: the level chosen on the command line, the camera,
+	/// the prefabs, spawner, FxManager, Level and the field with its logic; returns the field. The end-of-level sequence
+	/// (Match3EndGame: bonuses from moves left, the result screen) is the Game scene's; the bot ends its games itself.
+	/// </summary>
+	static GameField Board()
+	{
 		if (selectLevel >= 0)
 		{
 			SetField(UnityEngine.Object.FindObjectOfType<LevelManager>(), "_selectLevel", selectLevel);
 			selectLevel = -1;
 		}
 		Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
-		var canvas = Canvas("Canvas");
-		Make("Score", canvas, typeof(Text), typeof(UITextStat)).GetComponent<UITextStat>().statName = "t_score";
 
 		var prefabs = Make("Prefabs");
 		prefabs.SetActive(false);
@@ -277,7 +288,6 @@ public static class Scenes
 		fieldGo.AddComponent<Match3Logic>();
 		fieldGo.AddComponent<Match3Analize>();
 		fieldGo.AddComponent<Match3Hint>();
-		fieldGo.AddComponent<Match3EndGame>();
 		fieldGo.AddComponent<DiggerLogic>();
 		gf.assets = MakeAssets(Make("Tiles", fieldGo.transform), tiles);
 		gf.fieldBG = Make("FieldBG", fieldGo.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
@@ -293,5 +303,87 @@ public static class Scenes
 		select.leftBottom = Make("LeftBottom", select.transform, typeof(SpriteRenderer)).transform;
 		select.rightBottom = Make("RightBottom", select.transform, typeof(SpriteRenderer)).transform;
 		gf.jewelSelect = select.transform;
+		return gf;
+	}
+
+	/// <summary>The Bot scene: the level's board played by Match3Bot, and the bot's panel (UIBotController) on the canvas.</summary>
+	static void Bot()
+	{
+		var canvas = Canvas("Canvas");
+		var bot = Board().gameObject.AddComponent<Match3Bot>();
+		BotPanel(canvas, bot);
+	}
+
+	static void BotPanel(Transform canvas, Match3Bot bot)
+	{
+		var ui = Make("BotController", canvas, typeof(RectTransform)).AddComponent<UIBotController>();
+		ui.botLogic = bot;
+		ui.numLevelText = Label(canvas, "Level");
+		Btn(canvas, "PrevLevel", ui.EditPrevLevel);
+		Btn(canvas, "NextLevel", ui.EditNextLevel);
+		Btn(canvas, "EditLevel", ui.EditCurLevel);
+		ui.timeSlider = BotSlider(canvas, "Speed", 0.1f, 20f, 1f, ui.OnSpeedSliderChanged);
+		ui.passBotDifSlider = BotSlider(canvas, "BotDifficulty", 0f, 1f, 1f, ui.OnBotDifChanged);
+		ui.passLevelDiffSlider = BotSlider(canvas, "LevelDifficulty", 0f, 1f, 0.5f, null);
+		ui.passStart = Add<InputField>(canvas, "From");
+		ui.passEnd = Add<InputField>(canvas, "To");
+		ui.passCount = Add<InputField>(canvas, "Count");
+		ui.passIsDiffToggle = Add<Toggle>(canvas, "Adaptive");
+		ui.passVerDropdown = Add<Dropdown>(canvas, "Version");
+		ui.passComment = Add<InputField>(canvas, "Comment");
+		Btn(canvas, "StartSimple", ui.OnClickStartSimple);
+		Btn(canvas, "StartPass", ui.OnClickStartPass);
+		Btn(canvas, "TestLevel", ui.OnClickTestThis);
+		Btn(canvas, "Stop", ui.OnClickStop);
+		ui.recordText = Label(canvas, "Statistics");
+	}
+
+	/// <summary>A slider with the range and value its inspector holds, calling onChanged when moved.</summary>
+	static Slider BotSlider(Transform parent, string name, float min, float max, float value, UnityEngine.Events.UnityAction<float> onChanged)
+	{
+		var slider = Add<Slider>(parent, name);
+		slider.minValue = min;
+		slider.maxValue = max;
+		slider.value = value;
+		if (onChanged != null)
+			slider.onValueChanged.AddListener(onChanged);
+		return slider;
+	}
+
+	/// <summary>The BotGraph scene: GraphBuilder draws the pass that ended into its Image; Back returns to the Bot scene.</summary>
+	static void BotGraph()
+	{
+		var canvas = Canvas("Canvas");
+		var image = Add<Image>(canvas, "Graph");
+		image.rectTransform.sizeDelta = new Vector2(640, 400);
+		var graph = image.gameObject.AddComponent<GraphBuilder>();
+		graph._fontTex = DigitFont();
+		Btn(canvas, "Back", graph.BackToBot);
+	}
+
+	/// <summary>Rows (top first) of the digits 0-9, 3x5 pixels each.</summary>
+	static readonly string[] DigitRows =
+	{
+		"111 010 111 111 101 111 111 111 111 111",
+		"101 110 001 001 101 100 100 001 101 101",
+		"101 010 111 111 111 111 111 001 111 111",
+		"101 010 100 001 001 001 101 001 101 001",
+		"111 111 111 111 001 111 111 001 111 111"
+	};
+
+	/// <summary>The font GraphBuilder reads: the digits 0-9 side by side in equal cells (4x5, a blank column after each glyph), white on clear.</summary>
+	static Texture2D DigitFont()
+	{
+		var tex = new Texture2D(40, 5);
+		for (int row = 0; row < 5; row++)
+		{
+			var glyphs = DigitRows[row].Split(' ');
+			for (int digit = 0; digit < 10; digit++)
+				for (int x = 0; x < 3; x++)
+					if (glyphs[digit][x] == '1')
+						tex.SetPixel(digit * 4 + x, 4 - row, Color.white);
+		}
+		tex.Apply();
+		return tex;
 	}
 }

@@ -122,6 +122,8 @@ namespace Match3
             // requirement cells.
             if (BotStaistic.inst.isPlayBot)
                 StartBot();
+            else
+                StopBot();
 
             // Counted after the bot may already have made its first move; percentBoxTile reads 0
             // until this count is set.
