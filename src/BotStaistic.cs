@@ -221,6 +221,7 @@ public class BotStaistic : MonoBehaviour
 
         currPlayPass.levelEnd = LevelManager.inst.countLevels - 1;
         currPlayPass.passCount = 10;
+        LoadFromFile();
     }
 
     public void StartPass(int startLevel, int endLevel, int passCount, float levelDiff, int mode, string comment, float botDiff, int version)
@@ -290,6 +291,7 @@ public class BotStaistic : MonoBehaviour
             }
             else
             {
+                currPlayPass.version = 0;
                 if (_fileRecords.passes.Count > 0)
                 {
                     // The new version number is one more than the last entry's version, which
@@ -492,5 +494,6 @@ public class BotStaistic : MonoBehaviour
 
     public void Save()
     {
+        SaveToFile();
     }
 }

@@ -57,6 +57,21 @@ public class GraphBuilder : MonoBehaviour
 
     void Start()
     {
+        // Draws the pass that just ended: Stop stored it under the version currPlayPass keeps.
+        var pass = BotStaistic.inst.GetPass(BotStaistic.inst.currPlayPass.version);
+        var winRatesBySteps = new List<float>();
+        var loses = new List<float>();
+        var winRates = new List<float>();
+        foreach (var r in pass.levelsRecord)
+        {
+            winRatesBySteps.Add(r.winRateBySteps);
+            loses.Add(r.loseCount);
+            winRates.Add(r.winRate);
+        }
+        Clear(pass.levelsRecord.Count, pass.levelStart);
+        DrawCurve(new Color(0, 0, 1, 1), winRatesBySteps, pass.levelStart);
+        DrawCurve(Color.red, loses, pass.levelStart);
+        DrawCurve(Color.green, winRates, pass.levelStart);
     }
 
     public void BackToBot()
