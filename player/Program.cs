@@ -208,6 +208,9 @@ public static class Player
 	/// <summary>The screen as text: scene, focused panel, visible texts, images and controls, then what was heard and seen.</summary>
 	public static string Look()
 	{
+		// A scene just loaded is shown as its first frame leaves it, as the screen would.
+		if (Engine.loadedFrame == Time.frameCount)
+			Engine.Frame();
 		var sb = new StringBuilder();
 		sb.Append("scene: ").Append(Engine.activeSceneName).Append('\n');
 		if (PanelManager.focus)

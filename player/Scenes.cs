@@ -192,8 +192,7 @@ public static class Scenes
 	{
 		var canvas = Canvas("Canvas");
 		MapUsers(canvas);
-		MapLevels(canvas);
-		MapShops(canvas);
+		MapShops(canvas, MapLevels(canvas));
 	}
 
 	/// <summary>
@@ -702,7 +701,7 @@ public static class Scenes
 	/// the level start panel, the lives panels, the backdrop, the no-coins message, the pay wall, the
 	/// loading screen and the map music.
 	/// </summary>
-	static void MapLevels(Transform canvas)
+	static MapUI MapLevels(Transform canvas)
 	{
 		var prefabs = Make("Prefabs").transform;
 		prefabs.gameObject.SetActive(false);
@@ -899,6 +898,7 @@ public static class Scenes
 		MapBtn(payWall.transform, "Close", "X", payWall.Hide);
 
 		SceneAudio(canvas, "Map");
+		return map;
 	}
 
 	static GameObject BonusCount(Transform parent, ItemManager.ItemType type)
@@ -1125,7 +1125,7 @@ public static class Scenes
 	}
 
 	/// <summary>The map's shops, chest, tasks and awards drawer, under Canvas/Shops, with a bar of buttons that open them.</summary>
-	static void MapShops(Transform canvas)
+	static void MapShops(Transform canvas, MapUI map)
 	{
 		var root = Make("Shops", canvas, typeof(RectTransform)).transform;
 		var hidden = new System.Collections.Generic.List<GameObject>();
@@ -1185,6 +1185,7 @@ public static class Scenes
 
 		// Map tasks: a template item in the list, copied per task.
 		var tasks = Panel<UIGameTaskPanel>(panels, "TasksPanel", hidden);
+		map.taskPanel = tasks;
 		tasks.Container = Make("List", tasks.transform, typeof(RectTransform), typeof(ToggleGroup)).transform;
 		tasks.Container.GetComponent<ToggleGroup>().allowSwitchOff = true;
 		var task = Add<UIGameTaskItem>(tasks.Container, "Task");

@@ -31,6 +31,9 @@ namespace UnityEngine
 		public static string activeSceneName { get; private set; } = "";
 		public static int activeSceneIndex { get; private set; } = -1;
 
+		/// <summary>The frame at whose end the active scene was loaded (its objects have had no frame yet).</summary>
+		public static int loadedFrame { get; private set; } = -1;
+
 		class InvokeEntry
 		{
 			public MonoBehaviour target;
@@ -464,6 +467,7 @@ namespace UnityEngine
 				SceneManagement.SceneManager.sceneUnloaded(SceneManagement.SceneManager.GetActiveScene());
 			activeSceneName = scene;
 			activeSceneIndex = index;
+			loadedFrame = Time.frameCount;
 			int first = _objects.Count;
 			_building++;
 			try
