@@ -38,15 +38,15 @@ public class UIBonus : MonoBehaviour
 			return;
 		if (!select)
 		{
-			// With no items left, deselecting opens the purchase panel and does not select the
-			// bonus.
+			// With no items left, selecting opens the purchase panel and leaves the bonus
+			// unselected (toggle on).
 			if (itemCount == 0)
 			{
 				if (TutorialMan.inst)
 					TutorialMan.inst.Notify(TutorialMan.Event.TryBuyStartBonus);
 				UIBuyBonusPanel.inst.Show(itemType);
 				if(toggle)
-					toggle.isOn = false;
+					toggle.isOn = true;
 				return;
 			}
 			ItemManager.inst.startItems.Add(itemType);

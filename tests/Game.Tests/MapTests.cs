@@ -105,6 +105,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStartBoosterWithNoneLeftOpensTheBuyPanelAndStaysUnpicked()
+		{
+			NewGame();
+			ItemManager.inst.AddItem(ItemManager.ItemType.Firework, 0);
+			TestGame.Do("tap " + Levels + "Level1", "wait 0.3");
+			var toggle = Get<Toggle>(Panel + "Boosters/Firework");
+			var look = TestGame.Do("tap " + Panel + "Boosters/Firework", "wait 0.3", "look");
+			Assert.Contains("focus: Canvas/Shops/Panels/BuyBoosterPanel", look);
+			// Unticked (on) means not chosen.
+			Assert.True(toggle.isOn);
+			Assert.DoesNotContain(ItemManager.ItemType.Firework, ItemManager.inst.startItems);
+		}
+
+		[Fact]
 		public void PlaySpendsALifeAndLoadsTheGameScene()
 		{
 			NewGame();
