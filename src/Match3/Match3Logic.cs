@@ -807,6 +807,9 @@ namespace Match3
         
         void ApplyBonus(Index index, BonusType bonusType)
         {
+            // A bonus queued straight from a bonus swap or the end sweep still has its piece: it
+            // goes now, without queuing its bonus again, so its own line passes over the locked cell.
+            OnMatchJewel(field.IndexToItr(index), MatchType.Bonus, false);
             GameSfx.ApplyBonus(bonusType);
             switch (bonusType)
             {

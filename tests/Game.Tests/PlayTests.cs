@@ -264,8 +264,14 @@ namespace Game.Tests
         {
             var gf = Play(Tiled, (4 * 9 + 4) + ":HLine;" + (5 * 9 + 4) + ":VLine");
             var hits = Hits(gf);
+            // Score gains as they come: a Cross firing scores 70.
+            var gains = new System.Collections.Generic.List<float>();
+            float last = Score();
+            GameStatistic.inst.RegisterCallback("t_score", v => { gains.Add(v - last); last = v; });
             Player.Execute("swap 4 4 5 4");
             Player.Execute("wait 3");
+            // The Cross fires once: its own line passes over its cell.
+            Assert.Single(gains, g => g == 70);
             Assert.All(Enumerable.Range(0, 9), k => Assert.Contains(Itr(k, 4), hits));
             // The two become one Cross on the cell dragged onto.
             Assert.All(Enumerable.Range(0, 9), k => Assert.Contains(Itr(5, k), hits));
