@@ -225,7 +225,7 @@ namespace Match3
 			HashSet<int> hasBugs = new HashSet<int>();
 			foreach(var bug in _bugs)
 			{
-				hasBugs.Add (gf.WorldPointToIndex(bug.transform.position).i);
+				hasBugs.Add (gf.WorldPointToIndex(bug.transform.localPosition).i);
 			}
 
 			while(indexes.Count > 0)

@@ -187,6 +187,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnAScaledFieldANewLadybugComesInAColumnWithoutOne()
+		{
+			// An iPad in landscape shows the board at 1.4 times its size.
+			Screen.width = 1024;
+			Screen.height = 768;
+			try
+			{
+				var gf = Play(7);
+				var logic = gf.GetComponent<LadybugController>();
+				var columns = new List<int>();
+				// Ladybugs climb after each move, leaving the bottom cell of their column free.
+				for (int k = 0; k < 7 && columns.Count == columns.Distinct().Count(); k++)
+				{
+					typeof(LadybugController).GetMethod("CreateRandomBug", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(logic, null);
+					Move(gf);
+					columns = Pieces(gf, j => j.isLadybug).Select(j => gf.WorldPointToIndex(j.transform.localPosition).i).ToList();
+				}
+				Assert.Equal(columns.Count, columns.Distinct().Count());
+			}
+			finally
+			{
+				Screen.width = 720;
+				Screen.height = 1280;
+			}
+		}
+
+		[Fact]
 		public void DropItemsLeaveAtTheBottomAndCountForTheirGoal()
 		{
 			var gf = Play(4);
