@@ -272,17 +272,7 @@ public static class Player
 	/// <summary>Taps a board cell: mouse down on it, then up (a frame each).</summary>
 	static string Click(int i, int j)
 	{
-		var gf = Field();
-		if (gf == null)
-			return "no board";
-		MouseAt(gf, i, j);
-		Input.SetMouseButton(0, true);
-		gf.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-		Engine.Frame();
-		gf.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-		Input.SetMouseButton(0, false);
-		Engine.Frame();
-		return "";
+		return Swap(i, j, i, j);
 	}
 
 	/// <summary>Drags a piece onto another cell: mouse down on the first, drag to the second, up (a frame each).</summary>
@@ -295,9 +285,12 @@ public static class Player
 		Input.SetMouseButton(0, true);
 		gf.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 		Engine.Frame();
-		MouseAt(gf, i2, j2);
-		gf.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
-		Engine.Frame();
+		if (i2 != i || j2 != j)
+		{
+			MouseAt(gf, i2, j2);
+			gf.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+			Engine.Frame();
+		}
 		gf.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 		Input.SetMouseButton(0, false);
 		Engine.Frame();

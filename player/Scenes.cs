@@ -1116,6 +1116,21 @@ public static class Scenes
 		return label;
 	}
 
+	/// <summary>The panel that sells a booster for coins or a video (on the map and in the game).</summary>
+	static UIBuyBonusPanel BuyBoosterPanel(Transform parent, System.Collections.Generic.List<GameObject> hidden)
+	{
+		var booster = Panel<UIBuyBonusPanel>(parent, "BuyBoosterPanel", hidden);
+		booster.textName = LocLabel(booster.transform, "Name");
+		booster.textDesc = LocLabel(booster.transform, "Desc");
+		booster.textPrice = Label(booster.transform, "Price");
+		booster.textCount = Label(booster.transform, "Count");
+		booster.icon = Make("Icon", booster.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+		Btn(booster.transform, "Buy", booster.OnClickBuy);
+		Btn(booster.transform, "Video", booster.OnClickPlayVideo);
+		Btn(booster.transform, "Close", booster.Hide);
+		return booster;
+	}
+
 	static T Panel<T>(Transform parent, string name, System.Collections.Generic.List<GameObject> hidden) where T : UIBasePanel
 	{
 		var panel = Add<T>(parent, name);
@@ -1157,15 +1172,7 @@ public static class Scenes
 		Btn(coins.transform, "Close", coins.Hide);
 
 		// Buy a booster with coins or by video.
-		var booster = Panel<UIBuyBonusPanel>(panels, "BuyBoosterPanel", hidden);
-		booster.textName = LocLabel(booster.transform, "Name");
-		booster.textDesc = LocLabel(booster.transform, "Desc");
-		booster.textPrice = Label(booster.transform, "Price");
-		booster.textCount = Label(booster.transform, "Count");
-		booster.icon = Make("Icon", booster.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-		Btn(booster.transform, "Buy", booster.OnClickBuy);
-		Btn(booster.transform, "Video", booster.OnClickPlayVideo);
-		Btn(booster.transform, "Close", booster.Hide);
+		var booster = BuyBoosterPanel(panels, hidden);
 
 		// The chest: free open, then a timer and a paid unlock.
 		var chest = Panel<UIBonusHuntPanel>(panels, "ChestPanel", hidden);
@@ -1374,18 +1381,7 @@ public static class Scenes
 		}
 
 		// The buy panel a booster with none left opens (the shops' panel, as on the map).
-		var buy = Add<UIBuyBonusPanel>(canvas, "BuyBoosterPanel");
-		hidden.Add(buy.gameObject);
-		buy.textName = Label(buy.transform, "Name");
-		buy.textName.gameObject.AddComponent<I2.Loc.Localize>();
-		buy.textDesc = Label(buy.transform, "Desc");
-		buy.textDesc.gameObject.AddComponent<I2.Loc.Localize>();
-		buy.textPrice = Label(buy.transform, "Price");
-		buy.textCount = Label(buy.transform, "Count");
-		buy.icon = Make("Icon", buy.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-		Btn(buy.transform, "Buy", buy.OnClickBuy);
-		Btn(buy.transform, "Video", buy.OnClickPlayVideo);
-		Btn(buy.transform, "Close", buy.Hide);
+		BuyBoosterPanel(canvas, hidden);
 
 		Make("StartHidden", canvas).AddComponent<StartHidden>().objects = hidden;
 	}
