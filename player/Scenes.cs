@@ -244,17 +244,11 @@ public static class Scenes
 		Btn(choice.transform, "ServerBtn", choice.OnServerClick);
 	}
 
-	/// <summary>
-	/// A panel with the show/hide animator: bool showing true ends with OnShowComplete, false with OnHideComplete;
-	/// the default state (closed) sends OnHideComplete at once.
-	/// </summary>
+	/// <summary>A panel with the show/hide animator (PanelAnimator), up at the scene start so it wakes.</summary>
 	static T AnimatedPanel<T>(Transform parent, string name) where T : UIBasePanel
 	{
 		var panel = Add<T>(parent, name);
-		panel.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
-			.State("closed", endEvent: "OnHideComplete")
-			.State("hidden", boolName: "showing", boolValue: false, length: 0.3f, endEvent: "OnHideComplete")
-			.State("showing", boolName: "showing", boolValue: true, length: 0.3f, endEvent: "OnShowComplete");
+		PanelAnimator(panel.gameObject);
 		return panel;
 	}
 
@@ -1029,32 +1023,6 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// As a scene's inspector binding (kept when a template is copied): the Button or Toggle on this object calls
-	/// method on target, which Instantiate re-points to the copy's own component.
-	/// </summary>
-	public class SceneCall : MonoBehaviour
-	{
-		public Component target;
-		public string method = "";
-
-		void Awake()
-		{
-			var button = GetComponent<Button>();
-			if (button != null)
-			{
-				button.onClick.RemoveAllListeners();
-				button.onClick.AddListener(() => Engine.Call(target, method, null));
-			}
-			var toggle = GetComponent<Toggle>();
-			if (toggle != null)
-			{
-				toggle.onValueChanged.RemoveAllListeners();
-				toggle.onValueChanged.AddListener(v => Engine.Call(target, method, v));
-			}
-		}
-	}
-
-	/// <summary>
 	/// Panels that start closed: in the scene they are awake (their inst/current set, registered with PanelManager)
 	/// and hidden; this object, made after them, hides them as the scene starts.
 	/// </summary>
@@ -1067,15 +1035,6 @@ public static class Scenes
 			foreach (var o in objects)
 				o.SetActive(false);
 		}
-	}
-
-	static T Call<T>(GameObject go, Component target, string method) where T : Component
-	{
-		var t = go.AddComponent<T>();
-		var call = go.AddComponent<SceneCall>();
-		call.target = target;
-		call.method = method;
-		return t;
 	}
 
 	/// <summary>The shop services on the persistent object: ads, store, server, social, map tasks, the chest's prizes.</summary>
@@ -1199,7 +1158,8 @@ public static class Scenes
 		task.gameObject.AddComponent<Animator>();
 		task.rewardController = new RuntimeAnimatorController().State("normal").State("complete", length: 0.5f, endEvent: "Anim_TaskComplete");
 		task.normalController = new RuntimeAnimatorController().State("normal");
-		var toggle = Call<Toggle>(task.gameObject, task, "OnValueChanged");
+		var toggle = task.gameObject.AddComponent<Toggle>();
+		toggle.onValueChanged.AddListener(task.OnValueChanged);
 		toggle.group = tasks.Container.GetComponent<ToggleGroup>();
 		SetField(task, "_toggle", toggle);
 		task.icon = Make("Icon", task.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
@@ -1215,7 +1175,8 @@ public static class Scenes
 		task.rewardCountText = Label(rewardIcon, "Count");
 		task.rewardTileText = LocLabel(task.rewardObj.transform, "Title", "Task/Reward");
 		var get = Make("Get", task.rewardObj.transform, typeof(RectTransform), typeof(Image));
-		task.rewardGetBtn = Call<Button>(get, task, "OnClickReciveBtn");
+		task.rewardGetBtn = get.AddComponent<Button>();
+		task.rewardGetBtn.onClick.AddListener(task.OnClickReciveBtn);
 		Btn(tasks.transform, "Close", tasks.Hide);
 
 		// The booster a task's reward unlocks.
