@@ -1,3 +1,4 @@
+using Fx;
 using UnityEngine;
 
 namespace Match3
@@ -22,6 +23,10 @@ namespace Match3
 			this.isLadybug = isLadybug;
 			itr = itr1;
 			this.itr2 = itr2;
+			// A piece still rippling from the selection (FxManager.SelectJewel) is set in its cell
+			// first, or the ripple would carry it back there after the swap.
+			FxManager.DoneFx(tr1.gameObject);
+			FxManager.DoneFx(tr2.gameObject);
 			from1 = tr1.localPosition;
 			from2 = tr2.localPosition;
 		}

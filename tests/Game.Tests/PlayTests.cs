@@ -139,6 +139,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelStartedFromTheMapSettlesAfterASwap()
+        {
+            // The README's example: the swapped piece moves up into a row of three; the other one
+            // must end in the cell below, though the selection's ripple is still running.
+            TestGame.Start(player: "Ann");
+            TestGame.Do("tap Canvas/Map/Content/Levels/Level1", "wait 0.3", "tap Canvas/LevelPanel/Play", "wait 2");
+            var gf = UnityEngine.Object.FindObjectOfType<GameField>();
+            var partner = At(gf, 4, 2);
+            TestGame.Do("swap 4 3 4 2", "wait 3");
+            Assert.Same(partner, At(gf, 4, 3));
+            AssertSettled(gf);
+        }
+
+        [Fact]
         public void PiecesSlideDiagonallyPastABlock()
         {
             var rows = (string[])Tiled.Clone();
