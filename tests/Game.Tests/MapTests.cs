@@ -268,6 +268,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALandscapeScreenPlacesTheBoardAgain()
+		{
+			TestGame.Start("Game", 0);
+			try
+			{
+				var field = Object.FindObjectOfType<GameField>().transform;
+				var portrait = field.position;
+				TestGame.Do("screen 1280 720", "wait 0.1");
+				Assert.NotEqual(portrait.y, field.position.y, 3);
+				TestGame.Do("screen 720 1280", "wait 0.1");
+				Assert.Equal(portrait.y, field.position.y, 3);
+			}
+			finally
+			{
+				TestGame.Do("screen 720 1280");
+			}
+		}
+
+		[Fact]
 		public void AWonLevelUnlocksTheNextWithItsEffect()
 		{
 			NewGame();
