@@ -48,14 +48,9 @@ namespace UnityEngine
 		/// </summary>
 		public static void Reset()
 		{
+			// As quitting does: every object is destroyed, with OnDisable and OnDestroy.
 			foreach (var go in _objects.Where(o => o._transform._parent == null).ToList())
 				DestroyNow(go);
-			foreach (var go in _objects.ToArray())
-			{
-				go._destroyed = true;
-				foreach (var c in go._components)
-					c._destroyed = true;
-			}
 			_objects.Clear();
 			_behaviours.Clear();
 			_awoken.Clear();
@@ -70,6 +65,7 @@ namespace UnityEngine
 			errors.Clear();
 			activeSceneName = "";
 			activeSceneIndex = -1;
+			loadedFrame = -1;
 			Time.Reset();
 			Input.Reset();
 		}
