@@ -624,9 +624,9 @@ public static class Scenes
 		Btn(canvas, "EditGameBtn", () => panel.gameObject.SetActive(!panel.gameObject.activeSelf));
 	}
 
-	// ---------- the Map scene (issue 8) ----------
+	// ---------- the Map scene ----------
 
-	/// <summary>Services the map needs on the persistent object: levels, the full-version check, ads, and the UI sounds.</summary>
+	/// <summary>Services the map needs on the persistent object: ads and the full-version check.</summary>
 	static void PersistentMap(GameObject go)
 	{
 		go.AddComponent<ADManager>();
