@@ -25,8 +25,6 @@ namespace UnityEngine
 			set { _gameObject.tag = value; }
 		}
 
-		public bool CompareTag(string t) { return _gameObject.tag == t; }
-
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
@@ -89,10 +87,7 @@ namespace UnityEngine
 
 		public bool IsInvoking() { return Engine.IsInvoking(this, null); }
 
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
-	}
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }	}
 
 	public class YieldInstruction { }
 
@@ -119,7 +114,5 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 
 		public float progress { get { return isDone ? 1f : 0.9f; } }
-
-		public bool allowSceneActivation = true;
 	}
 }

@@ -56,8 +56,6 @@ namespace UnityEngine
 			Engine.ActiveChanged(this, was);
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));
@@ -167,12 +165,6 @@ namespace UnityEngine
 					received |= Engine.Call(c, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var c in GetComponentsInChildren<MonoBehaviour>(false))
-				Engine.Call(c, methodName, value);
 		}
 
 		public static GameObject Find(string path)

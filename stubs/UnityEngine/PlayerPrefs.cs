@@ -75,11 +75,6 @@ namespace UnityEngine
 			Write();
 		}
 
-		public static bool HasKey(string key)
-		{
-			return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-		}
-
 		public static void DeleteKey(string key)
 		{
 			Data.ints.Remove(key);
@@ -87,8 +82,6 @@ namespace UnityEngine
 			Data.strings.Remove(key);
 			Write();
 		}
-
-		public static void Save() { }
 
 		/// <summary>Drops the cached copy (the file is read again on next use).</summary>
 		public static void Reload() { _store = null; }

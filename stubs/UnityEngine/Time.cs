@@ -17,8 +17,6 @@ namespace UnityEngine
 
 		public static float unscaledTime { get; private set; }
 
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-
 		public static int frameCount { get; private set; }
 
 		internal static void BeginFrame()

@@ -60,20 +60,6 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public int GetSiblingIndex() { return _parent != null ? _parent._children.IndexOf(this) : 0; }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (_parent == null)
-				return;
-			_parent._children.Remove(this);
-			_parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
 		public Transform Find(string n)
 		{
 			Transform t = this;
@@ -84,14 +70,6 @@ namespace UnityEngine
 					return null;
 			}
 			return t;
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (var t = this; t != null; t = t._parent)
-				if (t == p)
-					return true;
-			return false;
 		}
 
 		public Vector3 localPosition
@@ -161,19 +139,9 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public void Translate(Vector3 d) { _localPosition += _localRotation * d; }
-
 		public void Rotate(Vector3 euler) { _localRotation = _localRotation * Quaternion.Euler(euler); }
 
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-		public void DetachChildren()
-		{
-			foreach (var child in _children.ToArray())
-				child.SetParent(null, true);
-		}
 	}
 
 	public class RectTransform : Transform
@@ -203,20 +171,6 @@ namespace UnityEngine
 			fourCornersArray[1] = TransformPoint(new Vector3(r.x, r.y + r.height));
 			fourCornersArray[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height));
 			fourCornersArray[3] = TransformPoint(new Vector3(r.x + r.width, r.y));
-		}
-
-		public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-		{
-			if (axis == Axis.Horizontal)
-				sizeDelta = new Vector2(size, sizeDelta.y);
-			else
-				sizeDelta = new Vector2(sizeDelta.x, size);
-		}
-
-		public enum Axis
-		{
-			Horizontal,
-			Vertical
 		}
 	}
 }
