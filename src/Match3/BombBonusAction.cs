@@ -14,7 +14,6 @@ namespace Match3
 		GameField gf;
 		BonusType bonusType;
 		int count;
-		bool fired;
 
 		public BombBonusAction(GameField gf, int itr, BonusType bonusType) : base(null, TIME)
 		{
@@ -26,17 +25,7 @@ namespace Match3
 			FxManager.AddBombFx(gf, gf.field.ItrToIndex(itr), TIME, count);
 		}
 
-		public override void Update(float dt)
-		{
-			base.Update(dt);
-			if (!fired && timer >= time)
-			{
-				fired = true;
-				Fire();
-			}
-		}
-
-		void Fire()
+		protected override void OnTime()
 		{
 			Index index = gf.field.ItrToIndex(itr);
 			FxManager.ShowBonusFx(gf, bonusType, index);
@@ -53,11 +42,6 @@ namespace Match3
 			{
 				gf.field.SetLock(itr, false);
 			}
-		}
-
-		public override bool IsComplete()
-		{
-			return fired;
 		}
 	}
 }

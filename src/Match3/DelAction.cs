@@ -12,7 +12,6 @@ namespace Match3
 		protected GameField gf;
 		protected Index index;
 		GameObject icon;
-		bool fired;
 
 		public DelAction(GameField gf, Index index) : base(null, 0.3f)
 		{
@@ -27,26 +26,16 @@ namespace Match3
 			}
 		}
 
-		public override void Update(float dt)
+		protected override void OnTime()
 		{
-			base.Update(dt);
-			if (!fired && timer >= time)
-			{
-				fired = true;
-				Hit();
-				if (icon)
-					Spawner.Destroy(icon);
-			}
+			Hit();
+			if (icon)
+				Spawner.Destroy(icon);
 		}
 
 		protected virtual void Hit()
 		{
 			gf.m3Logic.OnMatchJewel(itr, MatchType.Bonus);
-		}
-
-		public override bool IsComplete()
-		{
-			return fired;
 		}
 	}
 }

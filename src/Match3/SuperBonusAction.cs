@@ -15,7 +15,6 @@ namespace Match3
 		GameField gf;
 		int type;
 		BonusType bonusType;
-		bool fired;
 
 		public SuperBonusAction(GameField gf, int itr, int type, BonusType bonusType) : base(null, TIME)
 		{
@@ -33,17 +32,7 @@ namespace Match3
 			}
 		}
 
-		public override void Update(float dt)
-		{
-			base.Update(dt);
-			if (!fired && timer >= time)
-			{
-				fired = true;
-				Fire();
-			}
-		}
-
-		void Fire()
+		protected override void OnTime()
 		{
 			gf.field.SetLock(itr, false);
 			if (bonusType == BonusType.Super)
@@ -55,11 +44,6 @@ namespace Match3
 			{
 				gf.m3Logic.DestroyJewel(itr, 0.2f);
 			}
-		}
-
-		public override bool IsComplete()
-		{
-			return fired;
 		}
 	}
 }
