@@ -18,27 +18,14 @@ namespace Game.Tests
     [Collection("game")]
     public class BotTests : IDisposable
     {
-        readonly string _oldDir = Directory.GetCurrentDirectory();
-        readonly string _root;
-
-        public BotTests()
-        {
-            var resources = Path.Combine(Application.dataPath, "Resources");
-            _root = Directory.CreateTempSubdirectory("bot-").FullName;
-            var copy = Path.Combine(_root, "Assets", "Resources");
-            Directory.CreateDirectory(copy);
-            foreach (var file in Directory.GetFiles(resources))
-                if (Path.GetFileName(file) != "bot_statistic.txt")
-                    File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
-            Directory.SetCurrentDirectory(_root);
-        }
+        readonly TempAssets _assets = new TempAssets();
 
         public void Dispose()
         {
-            Directory.SetCurrentDirectory(_oldDir);
+            _assets.Dispose();
         }
 
-        string StatFile { get { return Path.Combine(_root, "Assets", "Resources", "bot_statistic.txt"); } }
+        string StatFile { get { return Path.Combine(_assets.resources, "bot_statistic.txt"); } }
 
         /// <summary>Starts the Bot scene (as after a restart when keepSave), gives levels 0..2 tiny goals and reloads it at top speed.</summary>
         static void StartBot(int steps, int score, bool keepSave = false, int seed = 1)

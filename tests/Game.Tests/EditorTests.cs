@@ -14,32 +14,11 @@ namespace Game.Tests
 	[Collection("game")]
 	public class EditorTests : IDisposable
 	{
-		readonly string oldDir;
-		readonly string dir;
-
-		public EditorTests()
-		{
-			oldDir = Directory.GetCurrentDirectory();
-			var assets = Application.dataPath;
-			dir = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
-			Copy(assets, Path.Combine(dir, "Assets"));
-			Directory.SetCurrentDirectory(dir);
-		}
+		readonly TempAssets assets = new TempAssets();
 
 		public void Dispose()
 		{
-			Engine.Reset();
-			Directory.SetCurrentDirectory(oldDir);
-			Directory.Delete(dir, true);
-		}
-
-		static void Copy(string from, string to)
-		{
-			Directory.CreateDirectory(to);
-			foreach (var file in Directory.GetFiles(from))
-				File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-			foreach (var sub in Directory.GetDirectories(from))
-				Copy(sub, Path.Combine(to, Path.GetFileName(sub)));
+			assets.Dispose();
 		}
 
 		/// <summary>Starts the editor as a new run of the program (level files read again from the folder).</summary>
@@ -51,7 +30,7 @@ namespace Game.Tests
 
 		LevelManager.LevelData SavedLevel(int file, int index)
 		{
-			var text = File.ReadAllText(Path.Combine(dir, "Assets", "Resources", "levels" + file + ".xml"));
+			var text = File.ReadAllText(Path.Combine(assets.resources, "levels" + file + ".xml"));
 			var root = XmlUtils.DeserializeObject<LevelManager.RootData>(text);
 			return root.levels.Find(l => l.index == index);
 		}
@@ -128,7 +107,7 @@ namespace Game.Tests
 			Assert.Equal(fifth, SavedLevel(0, 1).field.types);
 			// Every level's file was written again, the added one included (level 20 is the fifth of levels1).
 			Assert.Equal(count + 1 - 15, XmlUtils.DeserializeObject<LevelManager.RootData>(
-				File.ReadAllText(Path.Combine(dir, "Assets", "Resources", "levels1.xml"))).levels.Count);
+				File.ReadAllText(Path.Combine(assets.resources, "levels1.xml"))).levels.Count);
 
 			StartEditor();
 			TestGame.Do("tap Canvas/Levels/Container/1");

@@ -34,4 +34,33 @@ namespace Game.Tests
 			return last;
 		}
 	}
+
+	/// <summary>
+	/// Runs in a temp folder holding a copy of the repo's Assets/Resources (the bot's statistics left out), so what the
+	/// game writes there (levels, statistics) stays out of the repo; disposing goes back.
+	/// </summary>
+	public sealed class TempAssets : IDisposable
+	{
+		readonly string _oldDir = Directory.GetCurrentDirectory();
+
+		public readonly string resources;
+
+		public TempAssets()
+		{
+			var from = Path.Combine(Application.dataPath, "Resources");
+			var root = Directory.CreateTempSubdirectory("game-").FullName;
+			resources = Path.Combine(root, "Assets", "Resources");
+			Directory.CreateDirectory(resources);
+			foreach (var file in Directory.GetFiles(from))
+				if (Path.GetFileName(file) != "bot_statistic.txt")
+					File.Copy(file, Path.Combine(resources, Path.GetFileName(file)));
+			Directory.SetCurrentDirectory(root);
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			Directory.SetCurrentDirectory(_oldDir);
+		}
+	}
 }
