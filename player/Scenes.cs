@@ -204,7 +204,7 @@ public static class Scenes
 	{
 		Label(canvas, "UserName").gameObject.AddComponent<UITextUserName>();
 
-		var users = Add<UIChangeUserPanel>(canvas, "ChangeUserPanel", false);
+		var users = Panel<UIChangeUserPanel>(canvas, "ChangeUserPanel");
 		var scroll = Make("Scroll", users.transform, typeof(RectTransform), typeof(ScrollRect));
 		var list = Make("Users", scroll.transform, typeof(RectTransform), typeof(ToggleGroup));
 		var row = Make("User", list.transform, typeof(RectTransform), typeof(Toggle), typeof(UIUserNameItem)).GetComponent<UIUserNameItem>();
@@ -785,19 +785,10 @@ public static class Scenes
 		Group(canvas, "Fraps").AddComponent<UIFraps>();
 
 		// ----- the HUD -----
-		var player = Add<UIPlayerPanel>(canvas, "PlayerPanel");
-		player.isModal = false;
+		var player = PlayerPanel(canvas);
 		var hudMove = player.gameObject.AddComponent<StartChangeTransform>();
 		hudMove.orient = ScreenOrient.Landscape;
 		hudMove.position = new Vector2(-400f, 0f);
-		player.coinsText = Label(player.transform, "Coins");
-		player.coinsIcon = player.coinsText.transform;
-		var lives = Group(player.transform, "Lives").AddComponent<UILifeBinding>();
-		lives.unlim = MapText(lives.transform, "Unlimited", "unlimited").gameObject;
-		player.livesText = Label(lives.transform, "Count");
-		lives.life = player.livesText.gameObject;
-		player.livesIcon = lives.transform;
-		Label(player.transform, "NextLife").gameObject.AddComponent<UIGotLifeTime>();
 		MapBtn(player.transform, "AddLives", "+", () => UILifesShopPanel.current.ShowQueue());
 
 		var back = Add<UIBackPanel>(canvas, "Back");
@@ -871,9 +862,7 @@ public static class Scenes
 		shop.watchVideoBtn = MapBtn(shop.transform, "WatchVideo", "Watch a video: +1 life", shop.OnWatchVideoClick);
 		MapBtn(shop.transform, "Close", "X", shop.Hide);
 
-		var noCoins = Panel<UIConfirmPanel>(canvas, "MsgNoCoins");
-		noCoins.textBody = Label(noCoins.transform, "Body", "Not enough coins");
-		MapBtn(noCoins.transform, "Ok", "OK", noCoins.OnOkClick);
+		NoCoinsPanel(canvas);
 
 		// ----- the pay wall of the free version (never shown while the full-version check says full) -----
 		var payWall = Panel<WndPayWALL>(canvas, "PayWall");
@@ -893,6 +882,30 @@ public static class Scenes
 
 		SceneAudio(canvas, "Map");
 		return map;
+	}
+
+	/// <summary>The coins and lives HUD (on the map, and in the game for the booster buy panel's balance).</summary>
+	static UIPlayerPanel PlayerPanel(Transform canvas)
+	{
+		var player = Add<UIPlayerPanel>(canvas, "PlayerPanel");
+		player.isModal = false;
+		player.coinsText = Label(player.transform, "Coins");
+		player.coinsIcon = player.coinsText.transform;
+		var lives = Group(player.transform, "Lives").AddComponent<UILifeBinding>();
+		lives.unlim = MapText(lives.transform, "Unlimited", "unlimited").gameObject;
+		player.livesText = Label(lives.transform, "Count");
+		lives.life = player.livesText.gameObject;
+		player.livesIcon = lives.transform;
+		Label(player.transform, "NextLife").gameObject.AddComponent<UIGotLifeTime>();
+		return player;
+	}
+
+	/// <summary>The message a purchase without enough coins shows (found by name).</summary>
+	static void NoCoinsPanel(Transform canvas)
+	{
+		var noCoins = Panel<UIConfirmPanel>(canvas, "MsgNoCoins");
+		noCoins.textBody = Label(noCoins.transform, "Body", "Not enough coins");
+		MapBtn(noCoins.transform, "Ok", "OK", noCoins.OnOkClick);
 	}
 
 	static GameObject BonusCount(Transform parent, ItemManager.ItemType type)
@@ -943,6 +956,7 @@ public static class Scenes
 	{
 		var prefabs = Make("HudPrefabs");
 		prefabs.SetActive(false);
+		var hidden = new List<GameObject>();
 
 		Label(canvas, "Steps").gameObject.AddComponent<UIStepsCounter>();
 		Make("Stars", canvas, typeof(Text), typeof(UITextCounter)).GetComponent<UITextCounter>().statName = "t_stars";
@@ -955,15 +969,19 @@ public static class Scenes
 		var ui = Make("GameUI", canvas).AddComponent<GameUI>();
 		Btn(canvas, "PauseBtn", ui.OnPauseClick);
 
-		ui.PausePanel = Add<UIBasePanel>(canvas, "Pause", false);
+		ui.PausePanel = Panel<UIBasePanel>(canvas, "Pause", hidden);
 		Label(ui.PausePanel.transform, "Title", "Paused");
 		Btn(ui.PausePanel.transform, "Resume", ui.OnResumeClick);
 		Btn(ui.PausePanel.transform, "Quit", ui.OnQuitClick);
+		// The back key hides the pause panel: the level goes on, unless the quit confirmation takes its place.
+		var level = UnityEngine.Object.FindObjectOfType<Level>();
+		PanelEvent(ui.PausePanel, "OnHideEvent").AddListener(() => level.Pause(false));
 
-		ui.loseLifePanel = Add<UILoseLifePanel>(canvas, "LoseLife", false);
+		ui.loseLifePanel = Panel<UILoseLifePanel>(canvas, "LoseLife", hidden);
 		Label(ui.loseLifePanel.transform, "Title", "Quit the level? You lose a life.");
 		Btn(ui.loseLifePanel.transform, "Ok", ui.loseLifePanel.OnOkClick);
 		Btn(ui.loseLifePanel.transform, "Cancel", ui.loseLifePanel.OnCancelClick);
+		PanelEvent(ui.loseLifePanel, "OnShowEvent").AddListener(() => level.Pause(true));
 
 		ui.buyStepsPanel = Add<UIBasePanel>(canvas, "OutOfMoves", false);
 		Label(ui.buyStepsPanel.transform, "Title", "Out of moves!");
@@ -978,7 +996,7 @@ public static class Scenes
 
 		var summary = Make("Summary", canvas, typeof(RectTransform)).AddComponent<SummaryPanel>();
 		ui.SummaryPanel = summary;
-		var win = Add<UILevelResultWin>(summary.transform, "Win", false);
+		var win = Panel<UILevelResultWin>(summary.transform, "Win", hidden);
 		summary.winPanel = win;
 		var levelText = Label(win.transform, "Level");
 		SetField(levelText.gameObject.AddComponent<I2.Loc.Localize>(), "mTerm", "Game/Level");
@@ -1007,6 +1025,7 @@ public static class Scenes
 		var readout = Add<UIAnalizeOut>(canvas, "Analize");
 		readout.outText = readout.gameObject.AddComponent<Text>();
 		readout.analizator = UnityEngine.Object.FindObjectOfType<Match3Analize>();
+		Make("StartHidden", canvas).AddComponent<StartHidden>().objects = hidden;
 	}
 
 	/// <summary>A goal item: icon, count, done mark (and a failed mark on the lose screen); it follows its goal.</summary>
@@ -1088,6 +1107,12 @@ public static class Scenes
 		Btn(booster.transform, "Video", booster.OnClickPlayVideo);
 		Btn(booster.transform, "Close", booster.Hide);
 		return booster;
+	}
+
+	/// <summary>A panel's OnShowEvent or OnHideEvent, which its inspector binds.</summary>
+	static UnityEngine.Events.UnityEvent PanelEvent(UIBasePanel panel, string name)
+	{
+		return (UnityEngine.Events.UnityEvent)typeof(UIBasePanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
 	}
 
 	static T Panel<T>(Transform parent, string name, System.Collections.Generic.List<GameObject> hidden) where T : UIBasePanel
@@ -1199,7 +1224,8 @@ public static class Scenes
 		var tasksBtn = Btn(bar, "Tasks", tasks.ShowSwap).transform;
 		var warn = tasksBtn.gameObject.AddComponent<UIGameTaskWarn>();
 		warn.warn = Label(tasksBtn, "Badge", "!").gameObject;
-		foreach (var type in new[] { ItemManager.ItemType.Del, ItemManager.ItemType.Broom, ItemManager.ItemType.Boer })
+		foreach (var type in new[] { ItemManager.ItemType.Del, ItemManager.ItemType.Broom, ItemManager.ItemType.Boer,
+			ItemManager.ItemType.Firework, ItemManager.ItemType.FireworkGame, ItemManager.ItemType.Mix })
 			Btn(bar, "Buy" + type, () => booster.Show(type));
 
 		// The awards drawer: tap or drag its handle.
@@ -1341,8 +1367,11 @@ public static class Scenes
 				go.AddComponent<Button>().onClick.AddListener(bonus.Use);
 		}
 
-		// The buy panel a booster with none left opens (the shops' panel, as on the map).
+		// The buy panel a booster with none left opens (the shops' panel, as on the map), with the balance and the
+		// no-coins message.
 		BuyBoosterPanel(canvas, hidden);
+		hidden.Add(PlayerPanel(canvas).gameObject);
+		NoCoinsPanel(canvas);
 
 		Make("StartHidden", canvas).AddComponent<StartHidden>().objects = hidden;
 	}

@@ -54,6 +54,7 @@ public class GameUI : MonoBehaviour
 			GameSave.inst.AddPrem(reward);
 		AwardManager.AddAward((AwardManager.Type)data.award);
 		Debug.Log(string.Format("GameUI: level {0} won, {1} stars, reward {2}", _level, stars, reward));
+		EndGameSound.inst.OnLevelComplete();
 		finishSplash.gameObject.SetActive(true);
 	}
 
@@ -61,6 +62,7 @@ public class GameUI : MonoBehaviour
 	{
 		GameSave.inst.OnLevelEnd(_level, false, 0);
 		Debug.Log(string.Format("GameUI: level {0} lost", _level));
+		EndGameSound.inst.OnLevelFail();
 		SummaryPanel.losePanel.ShowSwap();
 	}
 

@@ -62,10 +62,14 @@ public class MapUI : MonoBehaviour
 		// Saves are kept under the player's name: with no player yet, the map first asks for a name.
 		if (UsersController.usersCount == 0)
 			UIEnterNamePanel.inst.ShowQueue();
-		// Runs after every Start of this frame, so the cookies' handler is there too. A completed task
-		// shows its panel first, and that panel's closing checks the new level.
+		// Runs after every Start of this frame, so the cookies' handler is there too. A task the win just
+		// completed shows its panel first, and that panel's closing checks the new level.
+		if (GameTaskManager.inst != null)
+			GameTaskManager.inst.RefreshNotify();
 		if (GameTaskManager.inst == null || GameTaskManager.inst.taskComplete == null)
 			Invoke("CheckNewLevel", 0f);
+		else
+			taskPanel.ShowQueue();
 	}
 
 	void OnDestroy()

@@ -75,6 +75,7 @@ namespace Game.Tests
             for (int t = 0; t < 40 && !look.Contains("Canvas/FinishSplash/Title"); t++)
                 look = TestGame.Do("wait 0.5", "look");
             Assert.Contains("text Canvas/FinishSplash/Title: Level complete!", look);
+            Assert.Contains("heard/seen: music jingle_level_complete", look);
             Assert.Contains("text Canvas/Steps: 0", look);
             Assert.DoesNotContain("Canvas/Summary/Win", look);
             // Every bonus on the board has fired.
@@ -94,7 +95,8 @@ namespace Game.Tests
             Assert.Equal(150, GameSave.inst.prem);
             Assert.Equal(AwardManager.Type.Cookie, AwardManager.newAward);
 
-            TestGame.Do("tap Canvas/Summary/Win/Close");
+            // The back key closes the win panel as its Close does.
+            TestGame.Do("key Escape");
             Assert.Contains("scene: Map", TestGame.Do("look"));
         }
 
@@ -111,6 +113,8 @@ namespace Game.Tests
             Assert.True(shown < score, shown + " of " + score);
             Assert.DoesNotContain("RewardBox", look);
             Assert.Contains("text Canvas/Summary/Win/ScoreBox/Score: " + score, TestGame.Do("wait 1.5", "look"));
+            TestGame.Do("tap Canvas/Summary/Win/Close");
+            Assert.Contains("scene: Map", TestGame.Do("look"));
         }
 
         [Fact]
@@ -142,6 +146,7 @@ namespace Game.Tests
             TestGame.Do("swap 2 3 2 4", "wait 3");
             var look = TestGame.Do("tap Canvas/OutOfMoves/No", "look");
             Assert.Contains("text Canvas/Summary/Lose/Title: Level failed", look);
+            Assert.Contains("heard/seen: music jingle_level_fail", look);
             Assert.Contains("text Canvas/Summary/Lose/Goals/t_matchElem5/Num: 27", look);
             Assert.Contains("text Canvas/Summary/Lose/Goals/t_matchElem5/Fail: failed", look);
             Assert.Equal(1, Result().tc);
@@ -177,6 +182,11 @@ namespace Game.Tests
             Assert.DoesNotContain("Canvas/Pause/", look);
             Assert.Contains("text Canvas/Steps: 29", look);
             Assert.True(GameStatistic.inst.GetStatValue("t_time") > time);
+
+            // The back key hides the pause panel and the level goes on.
+            look = TestGame.Do("tap Canvas/PauseBtn", "key Escape", "swap 2 6 2 7", "wait 3", "look");
+            Assert.DoesNotContain("Canvas/Pause/", look);
+            Assert.Contains("text Canvas/Steps: 28", look);
         }
 
         [Fact]
@@ -188,6 +198,10 @@ namespace Game.Tests
             look = TestGame.Do("tap Canvas/LoseLife/Cancel", "look");
             Assert.Contains("text Canvas/Pause/Title: Paused", look);
             Assert.Equal("Game", GameController.currentSceneName);
+            // The back key cancels as well; the level stays paused under both panels.
+            look = TestGame.Do("tap Canvas/Pause/Quit", "key Escape", "look");
+            Assert.Contains("focus: Canvas/Pause", look);
+            Assert.Equal(0f, Time.timeScale);
 
             TestGame.Do("tap Canvas/Pause/Quit", "tap Canvas/LoseLife/Ok", "wait 0.1");
             Assert.Equal("Map", GameController.currentSceneName);

@@ -95,8 +95,9 @@ namespace Game.Tests
 			Assert.Contains("text " + Panel + "Boosters/Mix/Tick: chosen", look);
 			Assert.Contains(ItemManager.ItemType.Mix, ItemManager.inst.startItems);
 
-			ItemManager.inst.AddItem(ItemManager.ItemType.Firework, 2);
-			look = TestGame.Do("key Escape", "wait 0.3", "tap " + Levels + "Level1", "wait 0.3", "look");
+			// Bought on the map's bar.
+			TestGame.Do("key Escape", "wait 0.3", "tap Canvas/Shops/Bar/BuyFirework", "wait 0.3", "tap Canvas/Shops/Panels/BuyBoosterPanel/Buy", "wait 0.3");
+			look = TestGame.Do("tap " + Levels + "Level1", "wait 0.3", "look");
 			Assert.Contains("[toggle on] " + Panel + "Boosters/Firework", look);
 			look = TestGame.Do("tap " + Panel + "Boosters/Firework", "look");
 			Assert.Contains("[toggle off] " + Panel + "Boosters/Firework", look);
@@ -292,10 +293,15 @@ namespace Game.Tests
 			NewGame();
 			Save.OnLevelEnd(0, true, 3);
 			var look = ToMap();
-			// The map opens at the level played, the new one still locked.
+			// The map opens at the level played, the new one still locked; the win completed the task "Win level 1",
+			// whose panel shows first, with the badge.
 			Assert.Contains("text " + Levels + "Level1/Stars3: ***", look);
 			Assert.Contains("text " + Levels + "Level2/Lock: locked", look);
+			Assert.Contains("focus: Canvas/Shops/Panels/TasksPanel", look);
+			Assert.Contains("text Canvas/Shops/Bar/Tasks/Badge: !", look);
 			look = TestGame.Do("wait 3", "look");
+			Assert.Contains("text " + Levels + "Level2/Lock: locked", look);
+			look = TestGame.Do("tap Canvas/Shops/Panels/TasksPanel/Close", "wait 3", "look");
 			Assert.Contains("heard/seen: anim Lock unlock", look);
 			Assert.Contains("text " + Levels + "Level2/Current: current", look);
 			Assert.DoesNotContain(Levels + "Level2/Lock", look);

@@ -141,6 +141,13 @@ namespace Game.Tests
 			Assert.False(Player.Find("Canvas/Boosters/Del").GetComponent<Toggle>().isOn);
 			Assert.Equal(ItemManager.ItemType.None, ItemManager.inst.selectItemType);
 			Assert.Equal("x3", Player.Find("Canvas/BuyBoosterPanel/Count").GetComponent<Text>().text);
+			// The balance shows with it; without enough coins Buy tells so.
+			GameSave.inst.TrySpendPrem(GameSave.inst.prem - 5);
+			var look = TestGame.Do("wait 0.3", "look");
+			Assert.Contains("text Canvas/PlayerPanel/Coins: 5", look);
+			look = TestGame.Do("tap Canvas/BuyBoosterPanel/Buy", "wait 0.5", "look");
+			Assert.Contains("focus: Canvas/MsgNoCoins", look);
+			Assert.Equal(0, ItemManager.inst.GetCount(ItemManager.ItemType.Del));
 		}
 
 		[Fact]

@@ -55,6 +55,8 @@ namespace Game.Tests
 			Assert.Contains("[toggle on] " + Rows + "User#2", screen);
 			Assert.Contains("text " + Rows + "User#2/Name: Bob", screen);
 			Assert.Equal("Alice", UsersController.currentUserName);
+			// The back key closes the list.
+			Assert.DoesNotContain(Users, TestGame.Do("key Escape", "wait 1", "look"));
 		}
 
 		[Fact]
