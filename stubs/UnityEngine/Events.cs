@@ -7,12 +7,7 @@ namespace UnityEngine.Events
 
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	public abstract class UnityEventBase
-	{
-		public void RemoveAllListeners() { Clear(); }
-
-		protected abstract void Clear();
-	}
+	public abstract class UnityEventBase { }
 
 	public class UnityEvent : UnityEventBase
 	{
@@ -21,8 +16,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) { _calls.Add(call); }
 
 		public void RemoveListener(UnityAction call) { _calls.Remove(call); }
-
-		protected override void Clear() { _calls.Clear(); }
 
 		public void Invoke()
 		{
@@ -38,8 +31,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { _calls.Add(call); }
 
 		public void RemoveListener(UnityAction<T0> call) { _calls.Remove(call); }
-
-		protected override void Clear() { _calls.Clear(); }
 
 		public void Invoke(T0 arg0)
 		{

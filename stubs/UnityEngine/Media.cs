@@ -13,21 +13,13 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1f;
 
-		bool _playing;
-
-		/// <summary>Placeholder clips have no length: only a looping clip is still playing after it starts.</summary>
-		public bool isPlaying { get { return _playing && loop && clip; } }
-
 		public void Play()
 		{
 			if (!clip || !isActiveAndEnabled)
 				return;
-			_playing = true;
 			if (volume > 0f)
 				Engine.happened.Add((loop ? "music " : "sound ") + clip.name);
 		}
-
-		public void Stop() { _playing = false; }
 
 		public void PlayOneShot(AudioClip clip)
 		{
@@ -41,17 +33,12 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public float startDelay;
 
-		bool _playing;
-
-		public bool isPlaying { get { return _playing; } }
-
 		public void Play()
 		{
-			_playing = true;
 			Engine.happened.Add("particles " + name);
 		}
 
-		public void Stop() { _playing = false; }
+		public void Stop() { }
 	}
 
 	public class Animation : Behaviour

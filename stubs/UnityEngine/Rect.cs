@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     /// <summary>
     /// Axis-aligned rectangle: public fields x, y (the minimum corner), width, height.
-    /// Setting xMin/yMin keeps the opposite edge where it is; setting xMax/yMax changes only the size (as Unity).
     /// </summary>
     [Serializable]
     public struct Rect : IEquatable<Rect>
@@ -44,37 +43,6 @@ namespace UnityEngine
         {
             get { return new Vector2(width, height); }
             set { width = value.x; height = value.y; }
-        }
-
-        /// <summary>The middle point; setting it moves the rectangle, keeping its size.</summary>
-        public Vector2 center
-        {
-            get { return new Vector2(x + width / 2f, y + height / 2f); }
-            set { x = value.x - width / 2f; y = value.y - height / 2f; }
-        }
-
-        public float xMin
-        {
-            get { return x; }
-            set { float max = x + width; x = value; width = max - x; }
-        }
-
-        public float yMin
-        {
-            get { return y; }
-            set { float max = y + height; y = value; height = max - y; }
-        }
-
-        public float xMax
-        {
-            get { return x + width; }
-            set { width = value - x; }
-        }
-
-        public float yMax
-        {
-            get { return y + height; }
-            set { height = value - y; }
         }
 
         public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }

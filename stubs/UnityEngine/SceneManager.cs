@@ -16,19 +16,16 @@ namespace UnityEngine.SceneManagement
 			return new AsyncOperation { isDone = true };
 		}
 
-		public static Scene GetActiveScene() { return new Scene(Engine.activeSceneName, Engine.activeSceneIndex); }
+		public static Scene GetActiveScene() { return new Scene(Engine.activeSceneName); }
 	}
 
 	public struct Scene
 	{
-		public Scene(string name, int buildIndex)
+		public Scene(string name)
 		{
 			this.name = name;
-			this.buildIndex = buildIndex;
 		}
 
 		public string name { get; }
-
-		public int buildIndex { get; }
 	}
 }

@@ -136,12 +136,6 @@ namespace UnityEngine
 			var v = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
-
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-		public void Rotate(Vector3 euler) { _localRotation = _localRotation * Quaternion.Euler(euler); }
-
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 	}
 
 	public class RectTransform : Transform
