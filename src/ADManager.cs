@@ -101,7 +101,7 @@ public class ADManager : MonoBehaviour {
 
 	private void LoadInterstitialAd()
 	{
-		if (!HasInterstitial () && !_disableADs) {
+		if (!HasInterstitial ()) {
 			Debug.Log ("AdManager.LoadInterstitialAd");
 			InterstitialRequester.Create()
 			.Request();
