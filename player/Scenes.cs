@@ -566,28 +566,7 @@ public static class Scenes
 		rewardEx.count = EdInput(rewardEx.transform, "Count", "-1");
 		rewardEx.coins = EdInput(rewardEx.transform, "Coins", "50");
 		panel.rewardExPanel = rewardEx;
-		panel.rewardPanel = EditorRewardPanel(root);
-	}
-
-	/// <summary>The reward tries list (hidden by the settings panel): a try template holding an item template.</summary>
-	static UIEditRewardPanel EditorRewardPanel(Transform root)
-	{
-		var panel = Make("Reward", root, typeof(RectTransform)).AddComponent<UIEditRewardPanel>();
-		panel.List = Make("List", panel.transform, typeof(RectTransform)).transform;
-		var tryList = Make("Try", panel.List, typeof(RectTransform)).AddComponent<UIEditRewardTryList>();
-		tryList.numText = Label(tryList.transform, "Num");
-		tryList.List = Make("Items", tryList.transform, typeof(RectTransform), typeof(ContentSizeFitter)).transform;
-		Btn(tryList.transform, "Add", tryList.AddItem);
-		Btn(tryList.transform, "Del", tryList.OnDelClick);
-		var item = Make("Item", tryList.List, typeof(RectTransform)).AddComponent<UIEditRewardItem>();
-		item.inputCount = EdInput(item.transform, "Count", "0");
-		item.dropdownType = EdDropdown(item.transform, "Type");
-		item.dropdownType.AddOptions(new List<string> { "coins", "life", "steps", "Del", "Broom", "Boer", "Firework", "FireworkGame", "Mix" });
-		Btn(item.transform, "Del", item.OnDelClick);
-		tryList.Prefab = item;
-		panel.Prefab = tryList;
-		Btn(panel.transform, "AddTry", panel.AddTryItem);
-		return panel;
+		panel.rewardPanel = Make("Reward", root, typeof(RectTransform)).AddComponent<UIEditRewardPanel>();
 	}
 
 	/// <summary>The level picker: a button a level and "+" (first child) that adds one.</summary>
