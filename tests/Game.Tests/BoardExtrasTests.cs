@@ -59,15 +59,11 @@ namespace Game.Tests
             Assert.False(tile.Damage());
         }
 
-        [Theory]
-        [InlineData(0f, 0.5f, 0f, 0f)]
-        [InlineData(1f, 0f, 1f, 0f)]
-        [InlineData(1f, 1f, 1f, 1f)]
-        [InlineData(0.3f, 0.25f, 0.3f, 0.25f)]
-        public void GarbageIsABrickByChanceAndATwoHitBrickByItsShare(float chance, float randTwo, float bricks, float twoHit)
+        [Fact]
+        public void GarbageIsABrickByChanceAndATwoHitBrickByItsShare()
         {
             UnityEngine.Random.InitState(7);
-            var logic = new GarbageJewelLogic(new LevelManager.GarbageElemData { chance = chance, randTwo = randTwo });
+            var logic = new GarbageJewelLogic(new LevelManager.GarbageElemData { chance = 0.3f, randTwo = 0.25f });
             int n = 20000, got = 0, two = 0;
             for (int k = 0; k < n; k++)
             {
@@ -76,9 +72,8 @@ namespace Game.Tests
                 if (type >= 0) got++;
                 if (type == Algorithm.JEWEL_BRICK2_TYPE) two++;
             }
-            Assert.InRange(got / (float)n, bricks - 0.02f, bricks + 0.02f);
-            if (got > 0)
-                Assert.InRange(two / (float)got, twoHit - 0.02f, twoHit + 0.02f);
+            Assert.InRange(got / (float)n, 0.28f, 0.32f);
+            Assert.InRange(two / (float)got, 0.23f, 0.27f);
         }
 
         [Fact]

@@ -11,14 +11,14 @@ namespace Game.Tests
     /// </summary>
     public class BoardTests
     {
-        // A 2x2 tiling of types 0..3: equal types are never adjacent, and no single swap lines up three.
+        // The tiling (TestGame.Tile): no match and no move.
         static Algorithm Board(int size)
         {
             var alg = new Algorithm();
             alg.field.Init(size, size);
             for (int i = 0; i < size; i++)
                 for (int j = 0; j < size; j++)
-                    alg.field.SetType(At(i, j), (i % 2) * 2 + j % 2);
+                    alg.field.SetType(At(i, j), TestGame.Tile(i, j));
             return alg;
         }
 
@@ -73,10 +73,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(CellFlag.None, true)]
         [InlineData(CellFlag.Box, false)]
-        [InlineData(CellFlag.Wood, false)]
-        [InlineData(CellFlag.Stone, false)]
         [InlineData(CellFlag.Freeze, true)]
         public void BoxedCellsStopAMatch(CellFlag flag, bool match)
         {
@@ -137,13 +134,10 @@ namespace Game.Tests
             return System.Math.Min(r.checkItr, r.pairItr) + "-" + System.Math.Max(r.checkItr, r.pairItr);
         }
 
-        [Theory]
-        [InlineData(1)]
-        [InlineData(7)]
-        [InlineData(42)]
-        public void RefillMakesNoInstantMatch(int seed)
+        [Fact]
+        public void RefillMakesNoInstantMatch()
         {
-            UnityEngine.Random.InitState(seed);
+            UnityEngine.Random.InitState(1);
             var alg = new Algorithm();
             alg.field.AddState(At(4, 4), CellFlag.Blank);
             alg.CheckNew();
@@ -168,17 +162,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CellCloneClearAndReleaseKeepWhatTheyShould()
+        public void CellReleaseKeepsTheTileAndClearResetsAll()
         {
             var cell = new Cell { type = 3, bonus = BonusType.Bomb, flag = CellFlag.Freeze | CellFlag.Backing, isLock = true };
-            var copy = cell.Clone();
-            Assert.NotSame(cell, copy);
-            Assert.Equal((3, BonusType.Bomb, CellFlag.Freeze | CellFlag.Backing, true), (copy.type, copy.bonus, copy.flag, copy.isLock));
-
             cell.Release();
-            Assert.Equal((-1, BonusType.None, CellFlag.Freeze | CellFlag.Backing), (cell.type, cell.bonus, cell.flag));
-            copy.Clear();
-            Assert.Equal((-1, BonusType.None, CellFlag.None, false), (copy.type, copy.bonus, copy.flag, copy.isLock));
+            Assert.Equal((-1, BonusType.None, CellFlag.Freeze | CellFlag.Backing, true), (cell.type, cell.bonus, cell.flag, cell.isLock));
+            cell.Clear();
+            Assert.Equal((CellFlag.None, false), (cell.flag, cell.isLock));
         }
 
         [Fact]

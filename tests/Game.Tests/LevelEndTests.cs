@@ -1,46 +1,31 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
     /// Goals, moves and the end of a level on the Game scene, with the player's own commands. Each test lays out level 0
-    /// (the 2x2 tiling of types 0..3, with two sets of three 5s one swap from a line: swap 2 3 2 4 and swap 2 6 2 7) with goals of its own.
+    /// (the tiling with two sets of three 5s one swap from a line: swap 2 3 2 4 and swap 2 6 2 7) with goals of its own.
     /// </summary>
     [Collection("game")]
     public class LevelEndTests
     {
         static void Play(int steps, int fives, string starsScore = "1000;2000;3000", int firstReward = 50, string bonuses = "")
         {
-            TestGame.NewSave();
-            Player.Start(1, "Game", 0);
-            var level = LevelManager.inst.selectLevelData;
-            var types = new string[81];
-            for (int i = 0; i < 9; i++)
-                for (int j = 0; j < 9; j++)
-                {
-                    int type = (i % 2) * 2 + j % 2;
-                    if ((j == 4 || j == 7) && i < 2 || (j == 3 || j == 6) && i == 2)
-                        type = 5;
-                    types[i * 9 + j] = (type + 1).ToString();
-                }
-            level.field.rows = level.field.cols = 9;
-            level.field.types = string.Join(" ", types);
-            level.field.flags = string.Join(" ", Enumerable.Repeat("0", 81));
-            level.field.bonuses = bonuses;
-            level.typesChance = "0:100;1:100;2:100;3:100;4:100";
-            level.starsScore = starsScore;
-            level.rewardEx.coins = firstReward;
-            level.award = (int)AwardManager.Type.Cookie;
-            level.requirements.Clear();
-            level.requirements.Add(new LevelManager.RequirementData { stat = "t_steps", need = steps });
-            level.requirements.Add(new LevelManager.RequirementData { stat = "t_matchElem5", need = fives });
-            SceneManager.LoadScene("Game");
-            Player.Execute("wait 0.1");
+            var rows = Enumerable.Repeat(".........", 9).ToArray();
+            rows[3] = rows[6] = "..5......";
+            rows[4] = rows[7] = "55.......";
+            TestGame.Board(rows, bonuses, level: level =>
+            {
+                level.starsScore = starsScore;
+                level.rewardEx.coins = firstReward;
+                level.award = (int)AwardManager.Type.Cookie;
+                level.requirements.Clear();
+                level.requirements.Add(new LevelManager.RequirementData { stat = "t_steps", need = steps });
+                level.requirements.Add(new LevelManager.RequirementData { stat = "t_matchElem5", need = fives });
+            });
         }
 
         static GameSave.ResultLevelData Result()

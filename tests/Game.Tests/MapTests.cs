@@ -119,14 +119,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PlaySpendsALifeAndLoadsTheGameScene()
+		public void PlaySpendsALifeAndLoadsTheGameSceneWithItsMusic()
 		{
-			NewGame();
-			var look = TestGame.Do("tap " + Levels + "Level1", "wait 0.3", "tap " + Panel + "Play", "look");
+			var look = NewGame();
+			Assert.Contains("heard/seen: music music_map", look);
+			look = TestGame.Do("tap " + Levels + "Level1", "look");
+			Assert.Contains("heard/seen: sound common_click", look);
+			Assert.Contains("heard/seen: sound panel_open", look);
+			look = TestGame.Do("wait 0.3", "tap " + Panel + "Play", "look");
 			Assert.Equal(4, Save.numLife);
 			Assert.Contains("text Canvas/Loading/Text: Loading...", look);
 			Assert.Contains("text Canvas/PlayerPanel/Lives/Count: 4", look);
-			look = TestGame.Do("wait 1.5", "look");
+			// The map music fades out while the loading screen is up.
+			var music = Get<AudioSource>("Music/MapMusic");
+			TestGame.Do("wait 0.5");
+			Assert.InRange(music.volume, 0.01f, 0.99f);
+			look = TestGame.Do("wait 1", "look");
 			Assert.Contains("scene: Game", look);
 			Assert.Equal(1, Save.GetResultLevelData(0).sc);
 			Assert.Contains("heard/seen: music music_level_0", look);
@@ -153,6 +161,7 @@ namespace Game.Tests
 			Assert.Contains("focus: Canvas/LifesOutPanel", look);
 			Assert.Contains("text Canvas/LifesOutPanel/Title: No lives left", look);
 			Assert.Contains("text Canvas/LifesOutPanel/NextLife: 29:5", look);
+			Assert.Contains("text Canvas/PlayerPanel/NextLife: 29:5", look);
 			Assert.DoesNotContain(Panel, look);
 			Assert.Equal("Map", SceneManager.GetActiveScene().name);
 			look = TestGame.Do("tap Canvas/LifesOutPanel/Wait", "wait 0.3", "look");
@@ -200,16 +209,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTimerShowsTheNextLifeOrFull()
-		{
-			var look = NewGame();
-			Assert.Contains("text Canvas/PlayerPanel/NextLife: Full", look);
-			Save.TrySpendLife();
-			look = TestGame.Do("wait 2", "look");
-			Assert.Contains("text Canvas/PlayerPanel/NextLife: 29:5", look);
-		}
-
-		[Fact]
 		public void TheBackKeyClosesTheTopPanel()
 		{
 			NewGame();
@@ -224,25 +223,6 @@ namespace Game.Tests
 			Assert.DoesNotContain("focus:", look);
 			Assert.DoesNotContain(Panel, look);
 			Assert.DoesNotContain("image Canvas/Back", look);
-		}
-
-		[Fact]
-		public void EachScenePlaysItsMusicAndTapsPlaySounds()
-		{
-			var look = NewGame();
-			Assert.Contains("heard/seen: music music_map", look);
-			look = TestGame.Do("tap " + Levels + "Level1", "look");
-			Assert.Contains("heard/seen: sound common_click", look);
-			Assert.Contains("heard/seen: sound panel_open", look);
-			TestGame.Do("wait 0.3", "tap " + Panel + "Play");
-			// The map music fades out while the loading screen is up.
-			var music = Get<AudioSource>("Music/MapMusic");
-			TestGame.Do("wait 0.5");
-			Assert.InRange(music.volume, 0.01f, 0.99f);
-			look = TestGame.Do("wait 1", "look");
-			Assert.Contains("scene: Game", look);
-			Assert.Equal(1, Save.GetResultLevelData(0).sc);
-			Assert.Contains("heard/seen: music music_level_0", look);
 		}
 
 		[Fact]

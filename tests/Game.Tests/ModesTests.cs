@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 using Index = Match3.Index;
 
 namespace Game.Tests
@@ -18,13 +17,6 @@ namespace Game.Tests
 	[Collection("game")]
 	public class ModesTests
 	{
-		readonly ITestOutputHelper output;
-
-		public ModesTests(ITestOutputHelper output)
-		{
-			this.output = output;
-		}
-
 		[Fact]
 		public void InBattleTheEnemyAttacksAJewelAfterAMoveAndItsHpFollowsTheGoals()
 		{
@@ -121,7 +113,6 @@ namespace Game.Tests
 
 			Settle(gf);
 			var before = Enumerable.Range(0, gf.field.numCells).Select(i => gf.field.GetType(i)).ToArray();
-			Engine.happened.Clear();
 			TestGame.Do("tap Canvas/Boosters/Mix", "wait 3");
 			var after = Enumerable.Range(0, gf.field.numCells).Select(i => gf.field.GetType(i)).ToArray();
 			Assert.NotEqual(before, after);

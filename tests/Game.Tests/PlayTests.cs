@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Match3;
 using UnityEngine;
@@ -11,42 +9,11 @@ namespace Game.Tests
 {
     /// <summary>
     /// Playing on the board through the Game scene as Scenes.cs builds it, with the player's own
-    /// commands. Each test lays out level 0 itself (rows of the board as text) and reloads the scene.
+    /// commands. Each test lays out level 0 itself (TestGame.Board) and reloads the scene.
     /// </summary>
     [Collection("game")]
     public class PlayTests
     {
-        // '.' keeps the 2x2 tiling of types 0..3 (no match, no move); a digit is that type (stored
-        // +1 in the level); '#' a block cell.
-        static GameField Play(string[] rows, string bonuses = "", Func<int, int, CellFlag> flags = null, int seed = 1)
-        {
-            Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid() + ".json"));
-            PlayerPrefs.Reload();
-            Player.Start(seed, "Game", 0);
-            var field = LevelManager.inst.selectLevelData.field;
-            field.rows = field.cols = 9;
-            var types = new string[81];
-            var cellFlags = new string[81];
-            for (int i = 0; i < 9; i++)
-                for (int j = 0; j < 9; j++)
-                {
-                    char c = rows[j][i];
-                    var flag = flags == null ? CellFlag.None : flags(i, j);
-                    if (c == '#')
-                        flag |= CellFlag.Block;
-                    int type = c == '.' ? (i % 2) * 2 + j % 2 : c == '#' ? -1 : c - '0';
-                    types[i * 9 + j] = (type + 1).ToString();
-                    cellFlags[i * 9 + j] = ((int)flag).ToString();
-                }
-            field.types = string.Join(" ", types);
-            field.flags = string.Join(" ", cellFlags);
-            field.bonuses = bonuses;
-            LevelManager.inst.selectLevelData.typesChance = "0:100;1:100;2:100;3:100;4:100";
-            SceneManager.LoadScene("Game");
-            Player.Execute("wait 0.1");
-            return UnityEngine.Object.FindObjectOfType<GameField>();
-        }
-
         static Jewel At(GameField gf, int i, int j)
         {
             return gf.GetJewel(new Index { i = i, j = j });
@@ -91,8 +58,7 @@ namespace Game.Tests
         [Fact]
         public void BoardLoadsAsTheLevelSaysAndFillsEmptyCellsWithoutAMatch()
         {
-            Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid() + ".json"));
-            PlayerPrefs.Reload();
+            TestGame.NewSave();
             Player.Start(3, "Game", 0);
             var field = LevelManager.inst.selectLevelData.field;
             var types = Enumerable.Repeat("0", 81).ToArray();
@@ -129,7 +95,7 @@ namespace Game.Tests
             var rows = (string[])Tiled.Clone();
             rows[4] = "55.......";
             rows[3] = "..5......";
-            var gf = Play(rows);
+            var gf = TestGame.Board(rows);
             var above = At(gf, 0, 3);
             Player.Execute("swap 2 3 2 4");
             Player.Execute("wait 3");
@@ -159,7 +125,7 @@ namespace Game.Tests
             rows[2] = "....#....";
             rows[3] = "...55....";
             rows[4] = ".....5...";
-            var gf = Play(rows);
+            var gf = TestGame.Board(rows);
             Player.Execute("swap 5 4 5 3");
             Player.Execute("wait 3");
             Assert.NotNull(At(gf, 4, 3));
@@ -169,7 +135,7 @@ namespace Game.Tests
         [Fact]
         public void SwapThatMatchesNothingSwapsBack()
         {
-            var gf = Play(Tiled);
+            var gf = TestGame.Board(Tiled);
             var a = At(gf, 0, 0);
             var b = At(gf, 1, 0);
             Player.Execute("swap 0 0 1 0");
@@ -185,7 +151,7 @@ namespace Game.Tests
             var rows = (string[])Tiled.Clone();
             rows[4] = "55.......";
             rows[3] = "..5......";
-            var gf = Play(rows);
+            var gf = TestGame.Board(rows);
             var moved = At(gf, 2, 3);
             Player.Execute("click 2 3");
             Player.Execute("click 2 4");
@@ -209,7 +175,7 @@ namespace Game.Tests
                 rows[5] = below;
                 rows[6] = below;
             }
-            var gf = Play(rows);
+            var gf = TestGame.Board(rows);
             Player.Execute("swap 2 3 2 4");
             Player.Execute("wait 3");
             var made = gf.GetAllJewels().Where(j => j && j.bonusType == bonus).ToList();
@@ -225,7 +191,7 @@ namespace Game.Tests
             var rows = (string[])Tiled.Clone();
             rows[4] = "55.......";
             rows[3] = "..5......";
-            var gf = Play(rows, (0 * 9 + 4) + ":HLine");
+            var gf = TestGame.Board(rows, (0 * 9 + 4) + ":HLine");
             var hits = Hits(gf);
             Player.Execute("swap 2 3 2 4");
             Player.Execute("wait 3");
@@ -241,7 +207,7 @@ namespace Game.Tests
             var rows = (string[])Tiled.Clone();
             rows[4] = "55.......";
             rows[3] = "..5......";
-            var gf = Play(rows, (1 * 9 + 4) + ":Bomb");
+            var gf = TestGame.Board(rows, (1 * 9 + 4) + ":Bomb");
             var hits = Hits(gf);
             Player.Execute("swap 2 3 2 4");
             Player.Execute("wait 3");
@@ -257,7 +223,7 @@ namespace Game.Tests
         {
             var rows = (string[])Tiled.Clone();
             rows[4] = "8........";
-            var gf = Play(rows);
+            var gf = TestGame.Board(rows);
             // (1,4) holds type 2 in the tiling: every type-2 piece goes.
             var colour = Enumerable.Range(0, 81).Where(itr => gf.GetJewel(itr).type == 2).ToList();
             var hits = Hits(gf);
@@ -276,7 +242,7 @@ namespace Game.Tests
         [Fact]
         public void TwoLineBonusesSwappedTogetherClearARowAndAColumn()
         {
-            var gf = Play(Tiled, (4 * 9 + 4) + ":HLine;" + (5 * 9 + 4) + ":VLine");
+            var gf = TestGame.Board(Tiled, (4 * 9 + 4) + ":HLine;" + (5 * 9 + 4) + ":VLine");
             var hits = Hits(gf);
             // Score gains as they come: a Cross firing scores 70.
             var gains = new System.Collections.Generic.List<float>();
@@ -299,7 +265,7 @@ namespace Game.Tests
             var rows = (string[])Tiled.Clone();
             rows[4] = "55.9.....";
             rows[3] = "..5......";
-            var gf = Play(rows, "", (i, j) =>
+            var gf = TestGame.Board(rows, "", (i, j) =>
                 i == 0 && j == 4 ? CellFlag.Freeze :
                 i == 1 && j == 4 ? CellFlag.Backing2 :
                 i == 1 && j == 5 ? CellFlag.Box : CellFlag.None);
@@ -317,7 +283,7 @@ namespace Game.Tests
         [Fact]
         public void WithNoMoveLeftTheBoardShuffles()
         {
-            var gf = Play(Tiled);
+            var gf = TestGame.Board(Tiled);
             Assert.Equal(0, gf.analize.comboCount);
             var before = Enumerable.Range(0, 81).Select(itr => gf.GetJewel(itr)).ToList();
             Player.Execute("swap 0 0 1 0");
@@ -333,7 +299,7 @@ namespace Game.Tests
             var rows = (string[])Tiled.Clone();
             rows[4] = "55.......";
             rows[3] = "..5......";
-            var gf = Play(rows);
+            var gf = TestGame.Board(rows);
             Player.Execute("wait 1");
             Assert.DoesNotContain(Player.Execute("look").Split('\n'), l => l.Length > 2 && char.IsDigit(l[1]) && l.Contains("*"));
             Player.Execute("wait " + Params.inst.hintTime);

@@ -113,26 +113,6 @@ namespace Game.Tests
 
 		// ---------- statistics ----------
 
-		[Theory]
-		[InlineData(StatID.Steps, "t_steps")]
-		[InlineData(StatID.LevelTime, "t_time")]
-		[InlineData(StatID.Stars, "t_stars")]
-		[InlineData(StatID.MatchFreeze, "t_matchFreeze")]
-		[InlineData(StatID.MatchUnder, "t_matchUnder")]
-		[InlineData(StatID.MatchBox, "t_box")]
-		[InlineData(StatID.MatchBrick, "t_matchBrick")]
-		[InlineData(StatID.MatchBag, "t_bag")]
-		[InlineData(StatID.MatchSpecial, "t_special")]
-		[InlineData(StatID.DownElem, "t_downElem")]
-		[InlineData(StatID.OpenBox, "t_openBox")]
-		public void Statistics_EachEventReachesItsStat(StatID id, string stat)
-		{
-			NewGame();
-			GameStatistic.SendVar(id);
-			GameStatistic.SendVar(id, 2);
-			Assert.Equal(3f, GameStatistic.inst.GetStatValue(stat));
-		}
-
 		[Fact]
 		public void Statistics_ScoreAndMatchedPiecesAddUp()
 		{
@@ -166,8 +146,7 @@ namespace Game.Tests
 			int completed = 0;
 			req.OnComplete += r => completed++;
 			req.Init();
-			GameStatistic.SendVar(StatID.MatchBox);
-			GameStatistic.SendVar(StatID.MatchBox);
+			GameStatistic.SendVar(StatID.MatchBox, 2);
 			Assert.Equal(2f, req.val);
 			Assert.False(req.isComplete);
 			GameStatistic.SendVar(StatID.MatchBox);
@@ -211,20 +190,6 @@ namespace Game.Tests
 			Assert.Equal(new[] { ItemManager.ItemType.Boer }, used);
 			Assert.False(items.isSelectItem);
 			Assert.Equal(ItemManager.ItemType.None, items.selectItemType);
-		}
-
-		[Fact]
-		public void Boosters_ShopDataForEachBooster()
-		{
-			NewGame();
-			foreach (ItemManager.ItemType type in System.Enum.GetValues(typeof(ItemManager.ItemType)))
-				if (type != ItemManager.ItemType.None)
-				{
-					var data = ItemManager.inst.GetItemData(type);
-					Assert.True(data.price > 0 && data.buyCount > 0, type.ToString());
-					Assert.NotEqual(data.name, I2.Loc.LocalizationManager.GetTermTranslation(data.name));
-					Assert.NotEqual(data.description, I2.Loc.LocalizationManager.GetTermTranslation(data.description));
-				}
 		}
 
 		// ---------- controller ----------

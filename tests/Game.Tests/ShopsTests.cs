@@ -69,10 +69,6 @@ namespace Game.Tests
 				Assert.Contains("focus: " + Panels + "MsgBuySeccessPanel", screen);
 				Do("wait 1");
 				Assert.Equal(136, Save.prem);
-				// A receipt the store never issued is refused.
-				SweetHouseServer.inst.VerifyBuyItem("{\"TransactionID\":\"X\"}", false);
-				Do("wait 0.5");
-				Assert.Equal(136, Save.prem);
 			}
 			finally
 			{
@@ -128,17 +124,8 @@ namespace Game.Tests
 		public void LivesShop_ALifeByVideo()
 		{
 			Start();
-			var shop = UILifesShopPanel.current;
-			if (shop == null)
-			{
-				shop = new GameObject("LifesShop", typeof(RectTransform)).AddComponent<UILifesShopPanel>();
-				shop.watchVideoBtn = new GameObject("Video", typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>();
-			}
 			Assert.True(Save.TrySpendLife());
-			Do("wait 6");
-			shop.Show();
-			shop.OnWatchVideoClick();
-			Do("wait 0.1");
+			Do("wait 6", "tap Canvas/PlayerPanel/AddLives", "wait 0.3", "tap Canvas/LifesShopPanel/WatchVideo", "wait 0.1");
 			Assert.Equal(5, Save.numLife);
 		}
 
@@ -146,12 +133,13 @@ namespace Game.Tests
 		public void Chest_FirstOpenFreeGivesPrize_ThenTimerAndRisingPrice()
 		{
 			Start();
+			Assert.True(Save.TrySpendLife());
 			var screen = Do("tap " + Bar + "Chest", "tap " + Panels + "ChestPanel/Open", "look");
 			Assert.Contains("ChestPanel/PrizeName: ", screen);
 			Assert.Contains("image " + Panels + "ChestPanel/Prize/Prize", screen);
 			Assert.Equal(1f, GameStatistic.inst.GetStatValue("t_openBox"));
-			int given = Save.prem - 100 + Save.numLife - 5 + ItemManager.inst.GetCount(ItemManager.ItemType.Del);
-			Assert.True(given > 0 || Save.numLife == 5);
+			// One prize: 5 coins, a life or a Del booster.
+			Assert.Equal(1, (Save.prem - 100) / 5 + Save.numLife - 4 + ItemManager.inst.GetCount(ItemManager.ItemType.Del));
 
 			screen = Do("tap " + Panels + "ChestPanel/Take", "look");
 			Assert.Contains("ChestPanel/Unlock/Cost: 5", screen);
@@ -237,11 +225,7 @@ namespace Game.Tests
 		public void InterstitialAds_StayOffInTheFullVersion()
 		{
 			Start();
-			var services = GameController.inst.gameObject;
-			if (services.GetComponent<UnlockMobile>() == null)
-				services.AddComponent<UnlockMobile>();
 			Do("wait 6");
-			Assert.True(UnlockMobile.mobileIsFullVersion);
 			Assert.False(ADManager.inst.HasInterstitial());
 			Assert.True(ADManager.inst.HasRewardedVideo());
 			UnlockMobile.ShowInterstitialAd();

@@ -52,6 +52,7 @@ namespace Game.Tests
 			finally
 			{
 				Directory.SetCurrentDirectory(old);
+				Directory.Delete(root, true);
 			}
 		}
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using Match3;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,11 +21,60 @@ namespace Game.Tests
 			Player.Start(seed, scene, level);
 		}
 
+		/// <summary>The saved data's temp folder, deleted when the tests end.</summary>
+		static readonly string saves = Directory.CreateTempSubdirectory("game-saves-").FullName;
+
+		static TestGame()
+		{
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(saves, true);
+		}
+
 		public static void NewSave()
 		{
-			Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json"));
-			Environment.SetEnvironmentVariable("GAME_SERVER", Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".json"));
+			var name = Guid.NewGuid().ToString("N");
+			Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(saves, "prefs-" + name + ".json"));
+			Environment.SetEnvironmentVariable("GAME_SERVER", Path.Combine(saves, "server-" + name + ".json"));
 			PlayerPrefs.Reload();
+		}
+
+		/// <summary>The 2x2 tiling of types 0..3: equal types are never adjacent, and no single swap lines up three.</summary>
+		public static int Tile(int i, int j)
+		{
+			return (i % 2) * 2 + j % 2;
+		}
+
+		/// <summary>
+		/// Level 0 on the Game scene, laid out from rows of the board as text: '.' keeps the tiling, a digit is that type,
+		/// '#' a block cell; level changes the rest of the level before the scene loads.
+		/// </summary>
+		public static GameField Board(string[] rows, string bonuses = "", Func<int, int, CellFlag> flags = null, Action<LevelManager.LevelData> level = null)
+		{
+			NewSave();
+			Player.Start(1, "Game", 0);
+			var data = LevelManager.inst.selectLevelData;
+			data.field.rows = data.field.cols = 9;
+			var types = new string[81];
+			var cellFlags = new string[81];
+			for (int i = 0; i < 9; i++)
+				for (int j = 0; j < 9; j++)
+				{
+					char c = rows[j][i];
+					var flag = flags == null ? CellFlag.None : flags(i, j);
+					if (c == '#')
+						flag |= CellFlag.Block;
+					int type = c == '.' ? Tile(i, j) : c == '#' ? -1 : c - '0';
+					types[i * 9 + j] = (type + 1).ToString();
+					cellFlags[i * 9 + j] = ((int)flag).ToString();
+				}
+			data.field.types = string.Join(" ", types);
+			data.field.flags = string.Join(" ", cellFlags);
+			data.field.bonuses = bonuses;
+			data.typesChance = "0:100;1:100;2:100;3:100;4:100";
+			if (level != null)
+				level(data);
+			SceneManager.LoadScene("Game");
+			Player.Execute("wait 0.1");
+			return UnityEngine.Object.FindObjectOfType<GameField>();
 		}
 
 		public static string Do(params string[] commands)
@@ -37,30 +88,31 @@ namespace Game.Tests
 
 	/// <summary>
 	/// Runs in a temp folder holding a copy of the repo's Assets/Resources (the bot's statistics left out), so what the
-	/// game writes there (levels, statistics) stays out of the repo; disposing goes back.
+	/// game writes there (levels, statistics) stays out of the repo; disposing goes back and deletes it.
 	/// </summary>
 	public sealed class TempAssets : IDisposable
 	{
 		readonly string _oldDir = Directory.GetCurrentDirectory();
+		readonly string _root = Directory.CreateTempSubdirectory("game-").FullName;
 
 		public readonly string resources;
 
 		public TempAssets()
 		{
 			var from = Path.Combine(Application.dataPath, "Resources");
-			var root = Directory.CreateTempSubdirectory("game-").FullName;
-			resources = Path.Combine(root, "Assets", "Resources");
+			resources = Path.Combine(_root, "Assets", "Resources");
 			Directory.CreateDirectory(resources);
 			foreach (var file in Directory.GetFiles(from))
 				if (Path.GetFileName(file) != "bot_statistic.txt")
 					File.Copy(file, Path.Combine(resources, Path.GetFileName(file)));
-			Directory.SetCurrentDirectory(root);
+			Directory.SetCurrentDirectory(_root);
 		}
 
 		public void Dispose()
 		{
 			Engine.Reset();
 			Directory.SetCurrentDirectory(_oldDir);
+			Directory.Delete(_root, true);
 		}
 	}
 }

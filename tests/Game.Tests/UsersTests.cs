@@ -65,12 +65,13 @@ namespace Game.Tests
 			GameSave.inst.AddPrem(50);
 			GameSave.inst.TrySpendLife();
 			CreateThroughPanel("Bob");
-			TestGame.Do("tap " + Users + "OkBtn", "wait 1");
+			Assert.Contains("text Canvas/UserName: Bob", TestGame.Do("tap " + Users + "OkBtn", "wait 1", "look"));
 			Assert.Equal("Bob", UsersController.currentUserName);
 			Assert.Equal(0, GameSave.inst.currentLevel);
 			Assert.Equal(100, GameSave.inst.prem);
 			Assert.Equal(5, GameSave.inst.numLife);
-			TestGame.Do("tap Canvas/UsersBtn", "wait 0.5", "tap " + Rows + "User", "tap " + Users + "OkBtn", "wait 1");
+			var screen = TestGame.Do("tap Canvas/UsersBtn", "wait 0.5", "tap " + Rows + "User", "tap " + Users + "OkBtn", "wait 1", "look");
+			Assert.Contains("text Canvas/UserName: Alice", screen);
 			Assert.Equal("Alice", UsersController.currentUserName);
 			Assert.Equal(1, GameSave.inst.currentLevel);
 			Assert.Equal(150, GameSave.inst.prem);
@@ -91,16 +92,6 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Alice" }, UsersController.GetUsersList());
 			Assert.DoesNotContain("Bob", screen);
 			Assert.Contains("[button, disabled] " + Users + "DeleteBtn", screen);
-		}
-
-		[Fact]
-		public void TheCurrentPlayersNameShows()
-		{
-			FirstStart("Alice");
-			Assert.Contains("text Canvas/UserName: Alice", TestGame.Do("look"));
-			CreateThroughPanel("Bob");
-			var screen = TestGame.Do("tap " + Rows + "User#2", "tap " + Users + "OkBtn", "wait 1", "look");
-			Assert.Contains("text Canvas/UserName: Bob", screen);
 		}
 
 		[Fact]
