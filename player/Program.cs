@@ -25,7 +25,12 @@ public static class Player
 			else if (args[i] == "--level")
 				level = int.Parse(args[++i], Inv);
 		}
-		Start(seed, scene, level);
+		var started = Start(seed, scene, level);
+		if (started.Length > 0)
+		{
+			Console.WriteLine(started);
+			return;
+		}
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
@@ -38,15 +43,21 @@ public static class Player
 		}
 	}
 
-	/// <summary>Starts the game as the Unity player does (scene 0), or as the editor's Play on an open scene.</summary>
-	public static void Start(int seed, string scene = null, int level = -1)
+	/// <summary>
+	/// Starts the game as the Unity player does (scene 0), or as the editor's Play on an open scene; a level past the
+	/// last starts nothing and is said back.
+	/// </summary>
+	public static string Start(int seed, string scene = null, int level = -1)
 	{
 		Engine.Reset();
 		UnityEngine.Random.InitState(seed);
 		Scenes.Register();
+		if (level >= Scenes.LevelCount())
+			return "there is no level " + level;
 		Scenes.selectLevel = level;
 		Engine.LoadNow(scene ?? Engine.scenes[0].Key);
 		Engine.Frame();
+		return "";
 	}
 
 	/// <summary>Runs one command as a user gives it; returns what it prints.</summary>
@@ -54,6 +65,8 @@ public static class Player
 	{
 		var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		var cmd = words[0];
+		// Only the command as typed is said back to the user; an exception from the game's own code is logged and survived.
+		string Arg(int k) => k < words.Length ? words[k] : throw new CommandError("missing argument");
 		try
 		{
 			switch (cmd)
@@ -61,48 +74,66 @@ public static class Player
 				case "look":
 					return Look();
 				case "wait":
-					Run(float.Parse(words[1], Inv));
+					Run(Float(Arg(1)));
 					return "";
 				case "tap":
-					return Tap(words[1]);
+					return Tap(Arg(1));
 				case "type":
-					return Type(words[1], string.Join(" ", words.Skip(2)));
+					return Type(Arg(1), string.Join(" ", words.Skip(2)));
 				case "set":
-					return Set(words[1], words[2]);
+					return Set(Arg(1), Arg(2));
 				case "click":
-					return Click(int.Parse(words[1], Inv), int.Parse(words[2], Inv));
+					return Click(Int(Arg(1)), Int(Arg(2)));
 				case "swap":
-					return Swap(int.Parse(words[1], Inv), int.Parse(words[2], Inv), int.Parse(words[3], Inv), int.Parse(words[4], Inv));
+					return Swap(Int(Arg(1)), Int(Arg(2)), Int(Arg(3)), Int(Arg(4)));
 				case "drag":
-					return Drag(words[1], int.Parse(words[2], Inv), int.Parse(words[3], Inv));
+					return Drag(Arg(1), Int(Arg(2)), Int(Arg(3)));
 				case "swipe":
-					return Swipe(words[1], float.Parse(words[2], Inv), float.Parse(words[3], Inv));
+					return Swipe(Arg(1), Float(Arg(2)), Float(Arg(3)));
 				case "key":
-					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(1)));
 					Engine.Frame();
 					return "";
 				case "screen":
-					Screen.width = int.Parse(words[1], Inv);
-					Screen.height = int.Parse(words[2], Inv);
+					Screen.width = Int(Arg(1));
+					Screen.height = Int(Arg(2));
 					Engine.Frame();
 					return "";
 				default:
 					return "unknown command: " + cmd;
 			}
 		}
-		catch (IndexOutOfRangeException)
+		catch (CommandError e)
 		{
-			return "missing argument: " + line;
-		}
-		catch (FormatException)
-		{
-			return "not a number: " + line;
+			return e.Message + ": " + line;
 		}
 		catch (Exception e)
 		{
 			Engine.LogException(e);
 			return "";
 		}
+	}
+
+	/// <summary>A fault in a command as typed (a missing argument, a word that is not a number).</summary>
+	sealed class CommandError : Exception
+	{
+		public CommandError(string message) : base(message) { }
+	}
+
+	static int Int(string word)
+	{
+		int value;
+		if (!int.TryParse(word, NumberStyles.Integer, Inv, out value))
+			throw new CommandError("not a number");
+		return value;
+	}
+
+	static float Float(string word)
+	{
+		float value;
+		if (!float.TryParse(word, NumberStyles.Float, Inv, out value))
+			throw new CommandError("not a number");
+		return value;
 	}
 
 	/// <summary>Runs frames for that much game time (at least one).</summary>
@@ -141,6 +172,9 @@ public static class Player
 			return "nothing at " + path;
 		var toggle = go.GetComponent<Toggle>();
 		var button = go.GetComponent<Button>();
+		var target = toggle != null && toggle.enabled || button != null && button.enabled ? TapTarget(go) : go;
+		if (target != go)
+			return "covered by " + PathOf(target.transform) + ": " + path;
 		if (toggle != null && toggle.enabled && toggle.interactable)
 		{
 			// A click leaves the one toggle that is on in a group that must keep one on.
@@ -153,6 +187,42 @@ public static class Player
 			return "not a button: " + path;
 		Engine.Frame();
 		return "";
+	}
+
+	/// <summary>
+	/// What takes a tap on go's centre, as the event system's raycast finds it: the topmost active, enabled
+	/// raycast-target Graphic whose rect holds the point (or else go itself, where it is drawn), then up the parents to
+	/// the first Button or Toggle. Drawn in hierarchy order: roots as made, later siblings and children over earlier ones.
+	/// </summary>
+	static GameObject TapTarget(GameObject go)
+	{
+		var rt = (RectTransform)go.transform;
+		var point = rt.TransformPoint(rt.rect.center);
+		Transform top = null;
+		foreach (var root in Engine.AllObjects().Where(o => o.transform.parent == null).ToList())
+			foreach (var t in root.GetComponentsInChildren<Transform>())
+			{
+				var graphic = t.GetComponent<Graphic>();
+				if (t == rt || graphic != null && graphic.enabled && graphic.raycastTarget && Holds(graphic.rectTransform, point))
+					top = t;
+			}
+		for (var t = top; t != null; t = t.parent)
+		{
+			var button = t.GetComponent<Button>();
+			var toggle = t.GetComponent<Toggle>();
+			if (button != null && button.enabled || toggle != null && toggle.enabled)
+				return t.gameObject;
+		}
+		return top.gameObject;
+	}
+
+	/// <summary>Whether a rect holds a point on the screen; a rect with no size holds nothing.</summary>
+	static bool Holds(RectTransform rt, Vector3 point)
+	{
+		var corners = new Vector3[4];
+		rt.GetWorldCorners(corners);
+		return point.x >= Math.Min(corners[0].x, corners[2].x) && point.x < Math.Max(corners[0].x, corners[2].x)
+			&& point.y >= Math.Min(corners[0].y, corners[2].y) && point.y < Math.Max(corners[0].y, corners[2].y);
 	}
 
 	static string Type(string path, string text)
@@ -172,9 +242,9 @@ public static class Player
 		var slider = go?.GetComponent<Slider>();
 		var dropdown = go?.GetComponent<Dropdown>();
 		if (slider != null)
-			slider.value = float.Parse(value, Inv);
+			slider.value = Float(value);
 		else if (dropdown != null)
-			dropdown.value = int.Parse(value, Inv);
+			dropdown.value = Int(value);
 		else
 			return "no slider or dropdown at " + path;
 		Engine.Frame();
@@ -222,9 +292,12 @@ public static class Player
 			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
 				sb.Append("text ").Append(path).Append(": ").Append(text.text.Replace("\n", " | ")).Append('\n');
 			var image = go.GetComponent<Image>();
-			if (image != null && image.enabled && image.sprite != null && image.sprite.texture != null)
-				sb.Append("image ").Append(path).Append(": ").Append(image.sprite.texture.width).Append('x').Append(image.sprite.texture.height)
-					.Append(" alpha ").Append(image.color.a.ToString("0.00", Inv)).Append('\n');
+			if (image != null && image.enabled)
+				AppendImage(sb, path, image.sprite, image.color);
+			// Sprites in the scene too; the board's pieces are shown on the board.
+			var sprite = go.GetComponent<SpriteRenderer>();
+			if (sprite != null && sprite.enabled && go.GetComponentInParent<Match3.Jewel>() == null)
+				AppendImage(sb, path, sprite.sprite, sprite.color);
 			var controls = Controls(go);
 			if (controls != null)
 				sb.Append(controls).Append(' ').Append(path).Append('\n');
@@ -236,6 +309,13 @@ public static class Player
 			sb.Append("heard/seen: ").Append(e).Append('\n');
 		Engine.happened.Clear();
 		return sb.ToString().TrimEnd('\n');
+	}
+
+	static void AppendImage(StringBuilder sb, string path, Sprite sprite, Color color)
+	{
+		if (sprite != null && sprite.texture != null)
+			sb.Append("image ").Append(path).Append(": ").Append(sprite.texture.width).Append('x').Append(sprite.texture.height)
+				.Append(" alpha ").Append(color.a.ToString("0.00", Inv)).Append('\n');
 	}
 
 	static string Controls(GameObject go)
@@ -255,6 +335,9 @@ public static class Player
 		var dropdown = go.GetComponent<Dropdown>();
 		if (dropdown != null && dropdown.enabled)
 			return "[dropdown " + dropdown.value + ": " + string.Join(", ", dropdown.options.Select(o => o.text)) + "]";
+		var scrollbar = go.GetComponent<Scrollbar>();
+		if (scrollbar != null && scrollbar.enabled)
+			return "[scrollbar, size " + scrollbar.size.ToString("0.##", Inv) + "]";
 		return null;
 	}
 
@@ -364,7 +447,7 @@ public static class Player
 		sb.Append("board ").Append(cols).Append('x').Append(rows).Append(' ').Append(BoardLegend).Append('\n');
 		sb.Append("   ");
 		for (int i = 0; i < cols; i++)
-			sb.Append(" ").Append(i.ToString(Inv).PadRight(4));
+			sb.Append(" ").Append(i.ToString(Inv).PadRight(3));
 		sb.Append('\n');
 		for (int j = 0; j < rows; j++)
 		{

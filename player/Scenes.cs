@@ -120,13 +120,29 @@ public static class Scenes
 		SetField(go.GetComponent<Sounds>(), "audioClips", clips);
 
 		var levels = go.AddComponent<LevelManager>();
-		var files = new TextAsset[4];
-		for (int i = 0; i < files.Length; i++)
-			files[i] = Resources.Load<TextAsset>("levels" + i);
-		SetField(levels, "_levelFiles", files);
+		SetField(levels, "_levelFiles", LevelFiles());
 		go.AddComponent<BotStaistic>();
 		PersistentMap(go);
 		PersistentShops(go);
+	}
+
+	/// <summary>LevelManager's level files, one a location.</summary>
+	static TextAsset[] LevelFiles()
+	{
+		var files = new TextAsset[4];
+		for (int i = 0; i < files.Length; i++)
+			files[i] = Resources.Load<TextAsset>("levels" + i);
+		return files;
+	}
+
+	/// <summary>How many levels the level files hold (as LevelManager reads them).</summary>
+	public static int LevelCount()
+	{
+		int count = 0;
+		foreach (var file in LevelFiles())
+			if (file != null)
+				count += XmlUtils.DeserializeObject<LevelManager.RootData>(file.text).levels.Count;
+		return count;
 	}
 
 	static ItemManager.ItemData Item(ItemManager.ItemType type, int price, int buyCount)
@@ -142,11 +158,14 @@ public static class Scenes
 		};
 	}
 
+	/// <summary>A new object; the scenes are not laid out, so a UI object has no size (covers nothing) until given one.</summary>
 	static GameObject Make(string name, Transform parent = null, params Type[] components)
 	{
 		var go = new GameObject(name, components);
 		if (parent != null)
 			go.transform.SetParent(parent, false);
+		if (go.transform is RectTransform rect)
+			rect.sizeDelta = Vector2.zero;
 		return go;
 	}
 
@@ -211,6 +230,7 @@ public static class Scenes
 		row.textName = Label(row.transform, "Name");
 		row.toggle = row.GetComponent<Toggle>();
 		row.toggle.group = list.GetComponent<ToggleGroup>();
+		Make("Scrollbar", scroll.transform, typeof(RectTransform), typeof(Scrollbar), typeof(UICnangeScrollSize));
 		users.scroll = scroll.GetComponent<ScrollRect>();
 		users.users = list.transform;
 		users.createBtn = Btn(users.transform, "CreateBtn", users.OnClickCreatePlayerBtn);
@@ -655,6 +675,14 @@ public static class Scenes
 		return image;
 	}
 
+	/// <summary>A sprite of the map's decor, with a placeholder picture.</summary>
+	static GameObject MapSprite(Transform parent, string name)
+	{
+		var go = Make(name, parent, typeof(RectTransform), typeof(SpriteRenderer));
+		go.GetComponent<SpriteRenderer>().sprite = PlaceholderSprite(name);
+		return go;
+	}
+
 	/// <summary>
 	/// A panel's animator: "closed" (the default state, whose event turns the panel off once the scene
 	/// starts), "show" and "hide" on the bool "showing", with the events UIBasePanel waits for. Unscaled,
@@ -731,9 +759,9 @@ public static class Scenes
 		var twist = Make("Twist", content, typeof(RectTransform), typeof(Animator), typeof(ParticleSystem), typeof(TwistAnim));
 		twist.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().State("idle").State("anim", length: 1f);
 
-		var girl = Make("Girl", content, typeof(RectTransform)).AddComponent<GirlHeadLocation>();
-		girl.hairs = new[] { Group(girl.transform, "Hair") };
-		girl.hats = new[] { Group(girl.transform, "Hat1"), Group(girl.transform, "Hat2"), Group(girl.transform, "Hat3") };
+		var girl = MapSprite(content, "Girl").AddComponent<GirlHeadLocation>();
+		girl.hairs = new[] { MapSprite(girl.transform, "Hair") };
+		girl.hats = new[] { MapSprite(girl.transform, "Hat1"), MapSprite(girl.transform, "Hat2"), MapSprite(girl.transform, "Hat3") };
 		Make("GirlShadow", content, typeof(RectTransform)).AddComponent<CopyStartTransform>().target = girl.transform;
 
 		var levels = Make("Levels", content, typeof(RectTransform)).GetComponent<RectTransform>();
@@ -745,7 +773,7 @@ public static class Scenes
 		cookies.CoociPrefabPS = Make("CookiePS", prefabs, typeof(RectTransform), typeof(ParticleSystem)).transform;
 		for (int i = 1; i < 80; i++)
 		{
-			var cookie = MapImage(cookies.transform, "Cookie" + i, false);
+			var cookie = MapImage(cookies.transform, "Cookie" + i);
 			((RectTransform)cookie.transform).anchoredPosition = new Vector2(0f, (i - 0.5f) * map.levelStep.y);
 		}
 
@@ -774,7 +802,6 @@ public static class Scenes
 		var hint = MapText(canvas, "Hint", "Tap the shining level to play").gameObject.AddComponent<CurLevelBinding>();
 		hint.level = 1;
 		hint.turn = false;
-		MapText(canvas, "ChestLock", "chest: locked").gameObject.AddComponent<UILockBtn>().isChest = true;
 		MapText(canvas, "RouletteLock", "roulette: locked").gameObject.AddComponent<UILockBtn>().isRoulette = true;
 		var unlock = Group(canvas, "Unlock").AddComponent<CheckUnlockMobile>();
 		unlock.target = MapText(unlock.transform, "FullVersion", "Get the full version").gameObject;
@@ -1045,9 +1072,11 @@ public static class Scenes
 		go.AddComponent<SocialManager>();
 
 		var tasks = go.AddComponent<GameTaskManager>();
+		// The chest's task begins where the chest opens.
+		int chestLevel = go.GetComponent<Params>().unlockLevelChest;
 		tasks.tasks.Add(new GameTaskManager.TaskData { descr = "Task/WinLevel", level = 0, unique = true, icon = PlaceholderSprite("task_level"),
 			rewardType = RewardType.Coins, rewardNum = 10 });
-		tasks.tasks.Add(new GameTaskManager.TaskData { descr = "Task/OpenChest", level = 0, levelEnd = 4, stat = "t_openBox", needValue = 1,
+		tasks.tasks.Add(new GameTaskManager.TaskData { descr = "Task/OpenChest", level = chestLevel, levelEnd = chestLevel + 4, stat = "t_openBox", needValue = 1,
 			icon = PlaceholderSprite("task_chest"), rewardType = RewardType.Life, rewardNum = 1, redirect = "ChestPanel" });
 		tasks.tasks.Add(new GameTaskManager.TaskData { descr = "Task/WinLevels", level = 0, levelEnd = 2, icon = PlaceholderSprite("task_levels"),
 			rewardType = RewardType.Broom, rewardNum = 1 });
@@ -1196,6 +1225,13 @@ public static class Scenes
 		var hunt = chestBtn.gameObject.AddComponent<UIBonusHuntText>();
 		SetField(hunt, "text", timerText);
 		SetField(hunt, "container", timer);
+		// The chest's button has a place of its own in the bar; its lock lies over it and takes the tap until the
+		// chest's level (UILockBtn hides it then).
+		((RectTransform)chestBtn).anchoredPosition = new Vector2(100f, 0f);
+		var chestLock = MapText(bar, "ChestLock", "chest: locked");
+		chestLock.rectTransform.anchoredPosition = ((RectTransform)chestBtn).anchoredPosition;
+		chestLock.rectTransform.sizeDelta = new Vector2(100f, 100f);
+		chestLock.gameObject.AddComponent<UILockBtn>().isChest = true;
 		var tasksBtn = Btn(bar, "Tasks", tasks.ShowSwap).transform;
 		var warn = tasksBtn.gameObject.AddComponent<UIGameTaskWarn>();
 		warn.warn = Label(tasksBtn, "Badge", "!").gameObject;
@@ -1347,12 +1383,19 @@ public static class Scenes
 		Make("StartHidden", canvas).AddComponent<StartHidden>().objects = hidden;
 	}
 
-	/// <summary>The Bot scene: the level's board played by Match3Bot, and the bot's panel (UIBotController) on the canvas.</summary>
+	/// <summary>
+	/// The Bot scene: the level's board played by Match3Bot, the bot's panel (UIBotController) and the analyser's readout
+	/// on the canvas.
+	/// </summary>
 	static void Bot()
 	{
 		var canvas = Canvas("Canvas");
 		var bot = Board(false).gameObject.AddComponent<Match3Bot>();
 		BotPanel(canvas, bot);
+		// The analyser's readout, from the bot's own board.
+		var readout = Add<UIAnalizeOut>(canvas, "Analize");
+		readout.outText = readout.gameObject.AddComponent<Text>();
+		readout.analizator = bot.GetComponent<Match3Analize>();
 	}
 
 	static void BotPanel(Transform canvas, Match3Bot bot)
@@ -1398,33 +1441,8 @@ public static class Scenes
 		var image = Add<Image>(canvas, "Graph");
 		image.rectTransform.sizeDelta = new Vector2(640, 400);
 		var graph = image.gameObject.AddComponent<GraphBuilder>();
-		graph._fontTex = DigitFont();
+		// The digits' font, art not held here: a blank texture of ten equal cells (0 to 9), as GraphBuilder reads it.
+		graph._fontTex = new Texture2D(40, 5);
 		Btn(canvas, "Back", graph.BackToBot);
-	}
-
-	/// <summary>Rows (top first) of the digits 0-9, 3x5 pixels each.</summary>
-	static readonly string[] DigitRows =
-	{
-		"111 010 111 111 101 111 111 111 111 111",
-		"101 110 001 001 101 100 100 001 101 101",
-		"101 010 111 111 111 111 111 001 111 111",
-		"101 010 100 001 001 001 101 001 101 001",
-		"111 111 111 111 001 111 111 001 111 111"
-	};
-
-	/// <summary>The font GraphBuilder reads: the digits 0-9 side by side in equal cells (4x5, a blank column after each glyph), white on clear.</summary>
-	static Texture2D DigitFont()
-	{
-		var tex = new Texture2D(40, 5);
-		for (int row = 0; row < 5; row++)
-		{
-			var glyphs = DigitRows[row].Split(' ');
-			for (int digit = 0; digit < 10; digit++)
-				for (int x = 0; x < 3; x++)
-					if (glyphs[digit][x] == '1')
-						tex.SetPixel(digit * 4 + x, 4 - row, Color.white);
-		}
-		tex.Apply();
-		return tex;
 	}
 }

@@ -59,6 +59,12 @@ public class GraphBuilder : MonoBehaviour
     {
         // Draws the pass that just ended: Stop stored it under the version currPlayPass keeps.
         var pass = BotStaistic.inst.GetPass(BotStaistic.inst.currPlayPass.version);
+        // No pass stored yet: only the empty axis, with no curve (each curve brings its own Y axis).
+        if (pass == null)
+        {
+            Clear(0, 0);
+            return;
+        }
         var winRatesBySteps = new List<float>();
         var loses = new List<float>();
         var winRates = new List<float>();

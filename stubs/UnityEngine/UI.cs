@@ -235,6 +235,9 @@ namespace UnityEngine.UI
 		[SerializeField]
 		Color _color = Color.white;
 
+		/// <summary>Whether the event system's raycast can hit it (the player's tap).</summary>
+		public bool raycastTarget = true;
+
 		public virtual Color color
 		{
 			get { return _color; }

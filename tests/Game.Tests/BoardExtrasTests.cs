@@ -98,6 +98,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Level12DrawsItsSnakeTrackFromEndToEnd()
+        {
+            TestGame.Start("Game", 11);
+            Assert.Contains("image Field/FieldBGSnake: ", TestGame.Do("wait 0.1", "look"));
+            var snake = Object.FindObjectOfType<SnakeController>();
+            Assert.Equal(new Index { i = 1, j = 1 }, snake.GetSnakeIndex(0));
+            Assert.Equal(new Index { i = 7, j = 1 }, snake.GetSnakeIndex(18));
+            Assert.Null(snake.GetSnakeIndex(19));
+        }
+
+        [Fact]
         public void AClosedSnakeEndsWithItsFirstCellAgain()
         {
             var gf = Field();

@@ -95,7 +95,10 @@ namespace Game.Tests
             Assert.Equal(plays, wins + losses);
             Assert.Equal(0, Count(stats, "Win by steps"));
             Assert.Contains("| Win rate: " + ((float)wins / plays * 100f) + " ", stats);
-            Assert.Equal("scene: Bot", Line(TestGame.Do("look"), "scene:"));
+            var look = TestGame.Do("look");
+            Assert.Equal("scene: Bot", Line(look, "scene:"));
+            // The analyser's readout counts the bot's own record.
+            Assert.EndsWith("StartCount: " + plays, Line(look, "text Canvas/Analize: "));
         }
 
         [Fact]
@@ -139,6 +142,14 @@ namespace Game.Tests
 
             Assert.StartsWith("scene: Bot", TestGame.Do("tap Canvas/Back", "wait 0.1", "look"));
             Assert.StartsWith("text Canvas/Statistics: Level: 2 | Play count: 2", Stats().Replace("  ", " "));
+        }
+
+        [Fact]
+        public void TheGraphWithNoStatisticsYetDrawsItsEmptyAxis()
+        {
+            TestGame.Start("BotGraph");
+            Assert.Contains("image Canvas/Graph: 640x400", TestGame.Do("look"));
+            Assert.Empty(Engine.errors);
         }
 
         [Fact]

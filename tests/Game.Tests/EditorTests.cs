@@ -93,6 +93,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGamesOwnExceptionIsLoggedAndOnlyACommandsNumberIsNotANumber()
+		{
+			StartEditor();
+			Assert.Equal("not a number: set Canvas/Settings/Complexity x", TestGame.Do("set Canvas/Settings/Complexity x"));
+			Assert.Equal("", TestGame.Do("type Canvas/Settings/Goals/t_score abc", "tap Canvas/Tools/Save"));
+			Assert.Contains(Engine.errors, e => e is FormatException);
+			Assert.StartsWith("scene: EditorScene", TestGame.Do("look"));
+		}
+
+		[Fact]
 		public void AddAndMoveLevel()
 		{
 			StartEditor();

@@ -54,6 +54,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheMapShowsItsLocationsBackgroundTheGirlsHeadAndTheCookies()
+		{
+			var look = NewGame();
+			Assert.Contains("image Canvas/Map/Content/Background: 8x8 ", look);
+			Assert.Contains("image Canvas/Map/Content/Girl/Hair: ", look);
+			Assert.DoesNotContain("Girl/Hat1", look);
+			Assert.Contains("image Canvas/Map/Content/Cookies/Cookie1: ", look);
+		}
+
+		[Fact]
 		public void TappingTheCurrentLevelOpensItsStartPanelWithGoalsAndMode()
 		{
 			NewGame();

@@ -121,6 +121,16 @@ namespace Game.Tests
             Assert.Contains(" 4V ", look);
             Assert.Contains(" 9 ", look);
             Assert.Contains("i", look.Split('\n').First(l => l.StartsWith(" 8 ")));
+            // The column header lines up with the cells: column 2's number over the piece in column 2.
+            var lines = look.Split('\n');
+            Assert.Equal(lines.First(l => l.StartsWith(" 4 ")).IndexOf("4V"), lines.First(l => l.StartsWith("    0")).IndexOf('2'));
+        }
+
+        [Fact]
+        public void ALevelPastTheLastStartsNothing()
+        {
+            Assert.Equal("there is no level 99", Player.Start(0, "Game", 99));
+            Assert.Equal("", Engine.activeSceneName);
         }
 
         [Fact]

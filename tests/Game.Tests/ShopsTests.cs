@@ -37,6 +37,16 @@ namespace Game.Tests
 			return System.Text.RegularExpressions.Regex.Match(screen, @"\S*TasksPanel/List/Task[^/\s]*/Reward/Get").Value;
 		}
 
+		/// <summary>The first ten levels won (Params.unlockLevelChest), back on the map: the chest is open.</summary>
+		static void ToChestLevel()
+		{
+			for (int i = 0; i < 10; i++)
+				Save.OnLevelEnd(i, true, 1);
+			Save.newLevelIndex = -1;
+			GameController.GotoMap();
+			Do("wait 0.3");
+		}
+
 		[Fact]
 		public void CoinsShop_ShowsPacks_BuyingShowsWaitThenFailedAndNoCoins()
 		{
@@ -143,14 +153,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Chest_FirstOpenFreeGivesPrize_ThenTimerAndRisingPrice()
+		public void Chest_LockedTillItsLevel_FirstOpenFreeGivesPrize_ThenTimerAndRisingPrice()
 		{
 			Start();
+			// A new player's tap on the chest is taken by the lock over it.
+			Assert.Equal("covered by " + Bar + "ChestLock: " + Bar + "Chest", Do("tap " + Bar + "Chest"));
+			ToChestLevel();
+			int coinsBefore = Save.prem, livesBefore = Save.numLife;
 			var screen = Do("tap " + Bar + "Chest", "tap " + Panels + "ChestPanel/Open", "look");
+			Assert.DoesNotContain("ChestLock", screen);
 			Assert.Contains("ChestPanel/PrizeName: ", screen);
 			Assert.Contains("image " + Panels + "ChestPanel/Prize/Prize", screen);
 			Assert.Equal(1f, GameStatistic.inst.GetStatValue("t_openBox"));
-			int given = Save.prem - 100 + Save.numLife - 5 + ItemManager.inst.GetCount(ItemManager.ItemType.Del);
+			int given = Save.prem - coinsBefore + Save.numLife - livesBefore + ItemManager.inst.GetCount(ItemManager.ItemType.Del);
 			Assert.True(given > 0 || Save.numLife == 5);
 
 			screen = Do("tap " + Panels + "ChestPanel/Take", "look");
@@ -170,22 +185,10 @@ namespace Game.Tests
 			Start();
 			var screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
 			Assert.Contains("/Description: Win level 1", screen);
-			Assert.Contains("/Description: Open the chest", screen);
-			Assert.Contains("/Progress: 0/1", screen);
+			// The chest's task waits for the chest's level.
+			Assert.DoesNotContain("/Description: Open the chest", screen);
 			Assert.DoesNotContain("Reward/Get", screen);
 			Assert.DoesNotContain("Bar/Tasks/Badge", screen);
-
-			// The chest's first open finishes a task: the badge shows; its life is collected.
-			Assert.True(Save.TrySpendLife());
-			screen = Do("tap " + Panels + "TasksPanel/Close", "tap " + Bar + "Chest", "tap " + Panels + "ChestPanel/Open",
-				"tap " + Panels + "ChestPanel/Take", "tap " + Panels + "ChestPanel/Close", "wait 0.1", "look");
-			Assert.Contains("Bar/Tasks/Badge: !", screen);
-			int lives = Save.numLife;
-			screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
-			Assert.Contains("/Progress: 1/1", screen);
-			Do("tap " + ReadyTask(screen), "wait 1");
-			Assert.Equal(System.Math.Min(5, lives + 1), Save.numLife);
-			Assert.False(GameTaskManager.inst.isNotify);
 
 			Do("tap " + Panels + "TasksPanel/Close");
 			// Levels 1 to 3 won: coins for level 1, the Broom unlocked through the unlock panel.
@@ -204,6 +207,22 @@ namespace Game.Tests
 			Assert.False(ItemManager.inst.IsLock(ItemManager.ItemType.Broom));
 			Assert.Equal(1, ItemManager.inst.GetCount(ItemManager.ItemType.Broom));
 			Do("tap " + Panels + "UnlockBoosterPanel/Ok");
+			Assert.False(GameTaskManager.inst.isNotify);
+
+			// At the chest's level the chest's first open finishes its task: the badge shows; its life is collected.
+			ToChestLevel();
+			screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
+			Assert.Contains("/Description: Open the chest", screen);
+			Assert.Contains("/Progress: 0/1", screen);
+			Assert.True(Save.TrySpendLife());
+			screen = Do("tap " + Panels + "TasksPanel/Close", "tap " + Bar + "Chest", "tap " + Panels + "ChestPanel/Open",
+				"tap " + Panels + "ChestPanel/Take", "tap " + Panels + "ChestPanel/Close", "wait 0.1", "look");
+			Assert.Contains("Bar/Tasks/Badge: !", screen);
+			int lives = Save.numLife;
+			screen = Do("tap " + Bar + "Tasks", "wait 0.1", "look");
+			Assert.Contains("/Progress: 1/1", screen);
+			Do("tap " + ReadyTask(screen), "wait 1");
+			Assert.Equal(System.Math.Min(5, lives + 1), Save.numLife);
 			Assert.False(GameTaskManager.inst.isNotify);
 		}
 

@@ -48,6 +48,7 @@ namespace Game.Tests
 			FirstStart("Alice");
 			var screen = TestGame.Do("tap Canvas/UsersBtn", "wait 0.5", "look");
 			Assert.Contains("text " + Rows + "User/Name: Alice", screen);
+			Assert.Contains("[scrollbar, size 0.1] " + Users + "Scroll/Scrollbar", screen);
 			screen = TestGame.Do("tap " + Users + "CreateBtn", "wait 1", "type " + Name + "Input Alice", "look");
 			Assert.Contains("[button, disabled] " + Name + "OkBtn", screen);
 			screen = TestGame.Do("type " + Name + "Input Bob", "tap " + Name + "OkBtn", "wait 1", "look");
