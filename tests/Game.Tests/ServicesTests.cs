@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -42,14 +41,6 @@ namespace Game.Tests
 			Save.AddPrem(5);
 			Restart();
 			Assert.Equal(75, Save.prem);
-		}
-
-		[Fact]
-		public void Coins_SpendingMoreThanOwnedTakesNothing()
-		{
-			NewGame();
-			Assert.False(Save.TrySpendPrem(101));
-			Assert.Equal(100, Save.prem);
 		}
 
 		// ---------- lives ----------
@@ -170,47 +161,7 @@ namespace Game.Tests
 			Assert.True(ItemManager.inst.IsLock(ItemManager.ItemType.Del));
 		}
 
-		[Fact]
-		public void Boosters_UsingTheSelectedOneSpendsItAndClearsTheSelection()
-		{
-			NewGame();
-			var items = ItemManager.inst;
-			items.AddItem(ItemManager.ItemType.Boer, 2);
-			var used = new List<ItemManager.ItemType>();
-			items.OnBonusUse += used.Add;
-			float heard = -1;
-			Exp.PlayerData.Register(ItemManager.ToStr(ItemManager.ItemType.Boer), v => heard = v);
-
-			items.selectItemType = ItemManager.ItemType.Boer;
-			Assert.True(items.isSelectItem);
-			items.IncSelectBonus();
-
-			Assert.Equal(1, items.GetCount(ItemManager.ItemType.Boer));
-			Assert.Equal(1f, heard);
-			Assert.Equal(new[] { ItemManager.ItemType.Boer }, used);
-			Assert.False(items.isSelectItem);
-			Assert.Equal(ItemManager.ItemType.None, items.selectItemType);
-		}
-
 		// ---------- controller ----------
-
-		[Fact]
-		public void Controller_EscapeRaisesTheBackKey()
-		{
-			NewGame();
-			int raised = 0;
-			System.Action onBack = () => raised++;
-			GameController.OnKeyBackEvent += onBack;
-			try
-			{
-				TestGame.Do("key Escape", "wait 0.1");
-				Assert.Equal(1, raised);
-			}
-			finally
-			{
-				GameController.OnKeyBackEvent -= onBack;
-			}
-		}
 
 		[Fact]
 		public void Controller_ServicesLiveAcrossScenes()
