@@ -52,7 +52,7 @@ public static class Player
 		Engine.Reset();
 		UnityEngine.Random.InitState(seed);
 		Scenes.Register();
-		if (level >= Scenes.LevelCount())
+		if (level >= 0 && level >= Scenes.LevelCount())
 			return "there is no level " + level;
 		Scenes.selectLevel = level;
 		Engine.LoadNow(scene ?? Engine.scenes[0].Key);

@@ -312,8 +312,11 @@ public static class Scenes
 		Board(false).gameObject.AddComponent<Match3EndGame>();
 		EditGamePanel(canvas);
 		SceneAudio(canvas, "Game");
-		GameHud(canvas);
-		GameModes(canvas);
+		// Panels that start closed, hidden once the scene's objects are awake.
+		var hidden = new List<GameObject>();
+		GameHud(canvas, hidden);
+		GameModes(canvas, hidden);
+		Make("StartHidden", canvas).AddComponent<StartHidden>().objects = hidden;
 	}
 
 	/// <summary>
@@ -958,11 +961,10 @@ public static class Scenes
 	/// The game's screens: goals bar, moves left, pause and its panels, the offer of more moves, the win banner and
 	/// panel, the lose screen, the flying reward and the analyser's readout.
 	/// </summary>
-	static void GameHud(Transform canvas)
+	static void GameHud(Transform canvas, List<GameObject> hidden)
 	{
 		var prefabs = Make("HudPrefabs");
 		prefabs.SetActive(false);
-		var hidden = new List<GameObject>();
 
 		Label(canvas, "Steps").gameObject.AddComponent<UIStepsCounter>();
 		Make("Stars", canvas, typeof(Text), typeof(UITextCounter)).GetComponent<UITextCounter>().statName = "t_stars";
@@ -1031,7 +1033,6 @@ public static class Scenes
 		var readout = Add<UIAnalizeOut>(canvas, "Analize");
 		readout.outText = readout.gameObject.AddComponent<Text>();
 		readout.analizator = UnityEngine.Object.FindObjectOfType<Match3Analize>();
-		Make("StartHidden", canvas).AddComponent<StartHidden>().objects = hidden;
 	}
 
 	/// <summary>A goal item: icon, count, done mark (and a failed mark on the lose screen); it follows its goal.</summary>
@@ -1296,9 +1297,8 @@ public static class Scenes
 	/// The level mode's character (UIGameMode shows the one of the level's mode: the girl, the enemy of a battle, the
 	/// saws of Beam, the India man) and the booster toolbar with the shade over the board and the buy panel.
 	/// </summary>
-	static void GameModes(Transform canvas)
+	static void GameModes(Transform canvas, List<GameObject> hidden)
 	{
-		var hidden = new List<GameObject>();
 		// The snake's track, drawn over the board's background.
 		var gf = UnityEngine.Object.FindObjectOfType<GameField>();
 		gf.fieldBGSnake = Make("FieldBGSnake", gf.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
@@ -1387,8 +1387,6 @@ public static class Scenes
 		BuyBoosterPanel(canvas, hidden);
 		hidden.Add(PlayerPanel(canvas).gameObject);
 		NoCoinsPanel(canvas);
-
-		Make("StartHidden", canvas).AddComponent<StartHidden>().objects = hidden;
 	}
 
 	/// <summary>
