@@ -1223,6 +1223,11 @@ public static class Scenes
 
 		// The bar of buttons that open them; the chest's timer; the tasks' badge.
 		var bar = Make("Bar", root, typeof(RectTransform)).transform;
+		// It lies along the bottom edge of the screen, in portrait and in landscape, below the level the map centres.
+		((RectTransform)bar).anchoredPosition = new Vector2(0f, 50f - 1280f / 2f);
+		var barMove = bar.gameObject.AddComponent<StartChangeTransform>();
+		barMove.orient = ScreenOrient.Landscape;
+		barMove.position = new Vector2(0f, 50f - 720f / 2f);
 		Btn(bar, "Coins", coins.ShowSwap);
 		var chestBtn = Btn(bar, "Chest", chest.ShowSwap).transform;
 		var timer = Make("Timer", chestBtn, typeof(RectTransform));

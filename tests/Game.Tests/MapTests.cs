@@ -35,7 +35,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MapShowsEachLevelsStateAndIsPlacedAtTheCurrentLevel()
+		public void MapShowsEachLevelsStateAndIsPlacedAtTheCurrentLevelThatATapOpens()
 		{
 			NewGame();
 			Save.OnLevelEnd(0, true, 2);
@@ -51,6 +51,9 @@ namespace Game.Tests
 			Assert.Equal(LevelManager.inst.countLevels, look.Split('\n').Count(l => l.StartsWith("[button] " + Levels)));
 			var level3 = Get<RectTransform>(Levels + "Level3");
 			Assert.Equal(-level3.anchoredPosition.y, Get<RectTransform>("Canvas/Map/Content").anchoredPosition.y, 3);
+			// The shops' bar along the screen's edge leaves the centred level to the tap.
+			look = TestGame.Do("tap " + Levels + "Level3", "wait 0.3", "look");
+			Assert.Contains("text " + Panel + "Title: Level 3", look);
 		}
 
 		[Fact]
