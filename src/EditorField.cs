@@ -119,7 +119,7 @@ public class EditorField : MonoBehaviour {
             Jewel jewel = gf.GetJewel(idx);
             // Clicking a jewel that already has the selected bonus removes the bonus. The position
             // is saved first and put back after Release.
-            if (jewel.bonusType == selectBonusType)
+            if (jewel != null && jewel.bonusType == selectBonusType)
             {
                 Vector3 pos = jewel.transform.position;
                 jewel.bonusType = BonusType.None;
@@ -194,6 +194,7 @@ public class EditorField : MonoBehaviour {
         // Saving first is needed because the Game scene loads the level from LevelManager, not
         // from this board.
         Save();
+        ProcessDelay.Clear();
         SceneManager.LoadSceneAsync("Game");
     }
 

@@ -1431,7 +1431,7 @@ public class GameField : MonoBehaviour {
         for (int cx = 0; cx < cols; cx++) {
             int count = 0;
             for (int cy = 0; cy < rows; cy++) {
-                if (array[cols * cx + (rows - cy - 1)] != 0) {
+                if (array[rows * cx + (rows - cy - 1)] != 0) {
                     count = 0;
                 } else {
                     int x = cx * QUAD_SIZE_INT + QUAD_SIZE_INT / 2 - frame.width / 2;
@@ -1448,7 +1448,7 @@ public class GameField : MonoBehaviour {
             for (int cy = 0; cy < rows; cy++) {
                 int count = 0;
                 for (int cx = 0; cx < cols; cx++) {
-                    if (array[cols * cx + (rows - cy - 1)] != 0) {
+                    if (array[rows * cx + (rows - cy - 1)] != 0) {
                         count = 0;
                     } else {
                         int x = cx * QUAD_SIZE_INT + QUAD_SIZE_INT / 2 - frame.width / 2;
@@ -1470,7 +1470,7 @@ public class GameField : MonoBehaviour {
                 if (cellCounter++ % 2 == 0) {
                     continue;
                 }
-                if (array[cols * cx + (rows - cy - 1)] == 0) {
+                if (array[rows * cx + (rows - cy - 1)] == 0) {
                     int x = cx * QUAD_SIZE_INT + QUAD_SIZE_INT / 2 - tile.width / 2;
                     int y = cy * QUAD_SIZE_INT + QUAD_SIZE_INT / 2 - tile.height / 2;
                     CopyPixels(tile, tex, 0, 0, border + x, border + y, tile.width, tile.height, 1);
@@ -1484,13 +1484,13 @@ public class GameField : MonoBehaviour {
     /// <summary>
     /// True only for a cell inside the grid whose fill value is 0; anything off the grid counts as
     /// not filled, so border cells see their outside neighbours as empty. The array is read as
-    /// cols*x + (rows-y-1), which flips y so that texture row 0 is the bottom grid row.
+    /// rows*x + (rows-y-1), which flips y so that texture row 0 is the bottom grid row.
     /// </summary>
     private bool CheckFieldArr (int[] array, int cols, int rows, int x, int y) {
         if (x < 0 || y < 0 || x >= cols || y >= rows) {
             return false;
         }
-        return (array[cols * x + (rows - y - 1)] == 0);
+        return (array[rows * x + (rows - y - 1)] == 0);
     }
 
     /// <summary>

@@ -392,13 +392,19 @@ public class LevelManager : MonoBehaviour
 
         for (int i = 0; i < countLocations; i++) 
         {   
-            var rootData = XmlUtils.DeserializeObject<RootData>(_locationFiles[i]);
+            // A missing file (empty text from LoadFromCash) has nothing to read.
+            var rootData = string.IsNullOrEmpty(_locationFiles[i]) ? null : XmlUtils.DeserializeObject<RootData>(_locationFiles[i]);
             if (rootData != null) 
             {
                 _fileVersion.Add(rootData.version);
                 _levelsData.AddRange(rootData.levels);
             }
-			else Debug.LogError("LevelManager.Load() - XmlUtils.DeserializeObject<RootData>(_locationFiles["+i+"])"); 
+			else
+			{
+				// A version in its place keeps the next files' versions with their own locations.
+				_fileVersion.Add(0);
+				Debug.LogError("LevelManager.Load() - XmlUtils.DeserializeObject<RootData>(_locationFiles["+i+"])"); 
+			}
                 
         }
 		Debug.Log("LevelManager.Load() - end");
@@ -413,7 +419,8 @@ public class LevelManager : MonoBehaviour
 
 	public void SaveLevel(int level)									
 	{
-		SaveLevelsToFileByLocation(GetLocationByLevel(level), _filePath, 1);
+		// Levels past the last location's end are kept in the last file.
+		SaveLevelsToFileByLocation(Mathf.Min(GetLocationByLevel(level), countLocations - 1), _filePath, 1);
 	}
 
 	private void SaveLevelsToFileByLocation(int loc, string filePath, int version = 0)
@@ -422,7 +429,7 @@ public class LevelManager : MonoBehaviour
 			version += _fileVersion[loc];
 		
 		int start = GetEndIndexByLocation(loc-1);
-		int end   = GetEndIndexByLocation(loc);
+		int end   = loc < countLocations - 1 ? GetEndIndexByLocation(loc) : countLevels;
 		SaveLevelsToFile(start, end, string.Format(filePath, loc), version);
 		Debug.Log("LevelManager.SaveLevelsToFileByLocation - "+ loc);
 	}

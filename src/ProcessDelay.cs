@@ -83,11 +83,13 @@ public class ProcessDelay : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		// A callback may schedule or clear entries while this loop runs; the bounds check guards a
-		// Clear, and i-- keeps the next entry from being skipped.
+		// A callback may schedule or clear entries while this loop runs; only the entry that fired
+		// is removed, so one scheduled after a Clear stays, and i-- keeps the next entry from being
+		// skipped.
 		for (int i = 0; i < _objs.Count; i++)
 		{
-			if (_objs[i].Proc() && i < _objs.Count)
+			DelayObj obj = _objs[i];
+			if (obj.Proc() && i < _objs.Count && _objs[i] == obj)
 			{
 				_objs.RemoveAt(i--);
 			}

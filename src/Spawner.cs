@@ -60,7 +60,8 @@ public class Spawner : MonoBehaviour
 
 		public void Remove(GameObject obj)
 		{
-			objects.Remove(obj);
+			if (objects.Remove(obj))
+				size--;
 		}
 
 		private GameObject InstantiateObject(int id)
@@ -89,7 +90,7 @@ public class Spawner : MonoBehaviour
 	private Dictionary<int, GameObject> ids = new Dictionary<int, GameObject>();
 
 	/// <summary>
-	/// Static map, keyed by prefab asset, cleared when the spawner is disabled.
+	/// Static map, keyed by prefab asset, cleared when the live spawner is disabled.
 	/// </summary>
 	private static Dictionary<GameObject, ObjectPool> objectsMap = new Dictionary<GameObject, ObjectPool>();
 
@@ -128,6 +129,9 @@ public class Spawner : MonoBehaviour
 
 	private void OnDisable()
 	{
+		// A second spawner, turned away in Awake, leaves the live one's pools alone.
+		if (inst != this)
+			return;
 		inst = null;
 		objectsMap.Clear();
 	}

@@ -39,8 +39,9 @@ namespace Fx {
                 return;
             }
 
-            foreach (Effect e in effects) {
-                e.Done();
+            // By index: Done can start a container, which queues its children here; they are done too.
+            for (int i = 0; i < effects.Count; i++) {
+                effects[i].Done();
             }
             ClearEffects();
         }

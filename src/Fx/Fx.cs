@@ -327,7 +327,9 @@ namespace Fx {
 			base.Update(dt);
 			if (startRepeat) {
 				switch (loopType) {
+					// Once queued its children at Start: the cycle that ends here is its only one.
 					case LoopType.Once:
+						break;
 					case LoopType.Loop:
 						SimpleFill();
 						break;
@@ -530,7 +532,7 @@ namespace Fx {
 	}
 
 	public class FxShiver: FxMove {
-		Vector2 start;
+		Vector3 start;
 
 		public FxShiver(GameObject go, float time) : base(go, time) {
 			isLocal = true;
@@ -555,7 +557,7 @@ namespace Fx {
 			lifeTime = 0;
 			totalLifeTime = 0.1f;
 			from = targetTransform.localPosition;
-			to = start + UnityEngine.Random.insideUnitCircle * 0.76f * 0.04f;// 38.0f/50.0f;
+			to = start + (Vector3)(UnityEngine.Random.insideUnitCircle * 0.76f * 0.04f);// 38.0f/50.0f;
 		}
 
 		public override void Done() {

@@ -1265,10 +1265,10 @@ namespace Fx
             Match3.Index fxIndex = new Match3.Index();
             Match3.Index curIndex = new Match3.Index();
 
-            // The first pass walks down column 0 of rows 0…rows−1. The second pass walks along the
-            // last row from column 1. Together they give every anti-diagonal one start cell, and
+            // The first pass walks along row 0 over columns 0…cols−1. The second pass walks down the
+            // last column from row 1. Together they give every anti-diagonal one start cell, and
             // each is delayed 0.05 s after the one before.
-            for(fxIndex.i = 0; fxIndex.i < gf.field.rows; fxIndex.i++)
+            for(fxIndex.i = 0; fxIndex.i < gf.field.cols; fxIndex.i++)
             {
                 // _SelectFX steps through the index it is given, so a copy is passed to keep the
                 // loop counter intact.
@@ -1282,20 +1282,20 @@ namespace Fx
             }
 
             fxIndex.j = 1;
-            fxIndex.i = gf.field.rows - 1;
-            for(; fxIndex.j < gf.field.cols; fxIndex.j++)
+            fxIndex.i = gf.field.cols - 1;
+            for(; fxIndex.j < gf.field.rows; fxIndex.j++)
             {
                 curIndex.CopyFrom(fxIndex);
                 _SelectFX(gf, Prefab, start, curIndex);
                 start += part;
 
-                fxIndex.i = gf.field.rows - 1;
+                fxIndex.i = gf.field.cols - 1;
             }
         }
 
         static void _SelectFX(GameField gf, GameObject Prefab, float timeFX, Match3.Index fxIndex)
         {
-            while (fxIndex.i >= 0 && fxIndex.j < gf.field.cols)
+            while (fxIndex.i >= 0 && fxIndex.j < gf.field.rows)
             {
                 // Box cells and cells with a negative type are stepped past without an effect, and
                 // the walk keeps following the diagonal.

@@ -572,8 +572,9 @@ namespace Match3 {
         /// </summary>
         public bool Step() {
             if( swapElems.isProc ) {
-                SwapElements( swapElems.itr1, swapElems.itr2, !swapElems.isBack );
+                // Cleared first: a swap back started here sets it again.
                 swapElems.isProc = false;
+                SwapElements( swapElems.itr1, swapElems.itr2, !swapElems.isBack );
             }
             CheckMatchElems();
             CheckFall();

@@ -590,11 +590,11 @@ namespace Match3
             if (result == null)
                 result = new Index();
 
-            // The inverse of IndexToItr, dividing and taking the remainder by cols. With cols = 5,
+            // The inverse of IndexToItr, dividing and taking the remainder by rows. With rows = 5,
             // itr 13 gives i = 2, j = 3. A new Index is allocated only when no result object is
             // passed in.
-            result.i = itr / cols;
-            result.j = itr % cols;
+            result.i = itr / rows;
+            result.j = itr % rows;
             return result;
         }
 
@@ -604,10 +604,10 @@ namespace Match3
         /// <param name="index">변환할 인덱스 값입니다.</param>
         public int IndexToItr(Index index)
         {
-            // Row-major mapping with the first index scaled by cols: with cols = 5, index (2, 3)
-            // gives 2 * 5 + 3 = 13. Callers here validate the index first; the result is not
-            // range-checked.
-            return index.i * cols + index.j;
+            // Column by column, as Init fills the array: i (the column) is scaled by rows. With
+            // rows = 5, index (2, 3) gives 2 * 5 + 3 = 13. Callers here validate the index first;
+            // the result is not range-checked.
+            return index.i * rows + index.j;
         }
 
         public Cell SafeGetCell(Index index)

@@ -60,9 +60,9 @@ namespace Match3
 				numDJByS = level.JDNumD;
 				maxNum = level.JDMax;
 				maxNumSpawn = t_downElem;
-				curNum = count;
-				numSpawn = count;
 			}
+			curNum = count;
+			numSpawn = count;
 			// Active with pre-placed items even if there is no requirement; then maxNumSpawn stays
 			// 0 and CanSpawn always refuses.
 			isActive = count > 0 || t_downElem > 0;

@@ -30,7 +30,7 @@ namespace Match3
             get
             {
                 // нельзя двигать ничего пока идет обучение(включая маны)
-                if (TutorialMan.inst.haveShowingStep)
+                if (TutorialMan.inst && TutorialMan.inst.haveShowingStep)
                     return enabled && !haveActions;
 
                 return enabled && (isDynamic || !haveActions);
@@ -334,13 +334,16 @@ namespace Match3
             if (itr == -1) yield break;
             // The bonus type is shown on the piece while the flying effect plays for 0.5 seconds,
             // then cleared before the real conversion.
-            gf.GetJewel(itr).bonusType = bt;
+            Jewel jewel = gf.GetJewel(itr);
+            jewel.bonusType = bt;
 
-            FxManager.StepToBonus(gf.GetJewel(itr).transform.position, from, "bonus_place_bonus_at_field");
+            FxManager.StepToBonus(jewel.transform.position, from, "bonus_place_bonus_at_field");
             yield return new WaitForSeconds(0.5f);
 
+            // The piece was matched or moved meanwhile: the cell's new piece is not the one chosen.
+            if (gf.GetJewel(itr) != jewel) yield break;
             // Cleared before TurnJewelInBonus, which turns only pieces that are not bonuses.
-            gf.GetJewel(itr).bonusType = BonusType.None;
+            jewel.bonusType = BonusType.None;
             TurnJewelInBonus(itr, bt);
         }
 

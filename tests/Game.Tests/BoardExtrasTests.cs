@@ -38,6 +38,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APoolGoesOnAfterAnEraseAndASecondSpawnerLeavesItAlone()
+        {
+            TestGame.Start("Game", 0);
+            var prefab = new GameObject("Probe");
+            var taken = Spawner.Instantiate(prefab);
+            Spawner.Erase(taken);
+            Assert.True(Spawner.IsEmpty(prefab));
+            Assert.NotSame(taken, Spawner.Instantiate(prefab));
+
+            var second = new GameObject("Spawner2").AddComponent<Spawner>();
+            UnityEngine.Object.Destroy(second.gameObject);
+            TestGame.Do("wait 0.1");
+            Assert.True(Spawner.inst);
+            var pooled = Spawner.Instantiate(prefab);
+            Spawner.Destroy(pooled);
+            Assert.Same(pooled, Spawner.Instantiate(prefab));
+        }
+
+        [Fact]
         public void ATwoHitTileSurvivesTheFirstHitAndBreaksOnTheSecond()
         {
             var go = new GameObject("Backing");

@@ -125,6 +125,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LevelsPastTheLastLocationGoToTheLastFileAndAMissingFileLeavesTheOthersTheirVersions()
+		{
+			File.Delete(Path.Combine(assets.resources, "levels1.xml"));
+			var levels2 = Path.Combine(assets.resources, "levels2.xml");
+			File.WriteAllText(levels2, File.ReadAllText(levels2).Replace("<version>1</version>", "<version>5</version>"));
+			StartEditor();
+			Assert.Equal(15, LevelManager.inst.countLevels);
+			while (LevelManager.inst.countLevels < 82)
+				TestGame.Do("tap Canvas/Levels/Container/Plus");
+			TestGame.Do("tap Canvas/Levels/Container/81", "tap Canvas/Tools/Save");
+			Assert.NotNull(SavedLevel(3, 81));
+			Assert.False(File.Exists(Path.Combine(assets.resources, "levels4.xml")));
+
+			// Moving a level writes every file, each with its own version one up.
+			TestGame.Do("tap Canvas/Tools/Levels", "tap Canvas/Levels/Container/4", "type Canvas/Tools/MoveTo 2");
+			var root = XmlUtils.DeserializeObject<LevelManager.RootData>(File.ReadAllText(levels2));
+			Assert.Equal(6, root.version);
+			Assert.Equal(20, root.levels.Count);
+		}
+
+		[Fact]
 		public void TestPlayComeBackAndBot()
 		{
 			StartEditor();

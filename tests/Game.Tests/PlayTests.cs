@@ -129,6 +129,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABoardWiderThanItIsTallPlaysToItsLastCellAndItsEndEffectCoversEachCellOnce()
+        {
+            var rows = Enumerable.Repeat(".........", 7).ToArray();
+            rows[6] = "......55.";
+            rows[5] = "........5";
+            var gf = TestGame.Board(rows);
+            Assert.Contains("board 9x7", Player.Execute("look"));
+            Assert.Empty(Engine.errors);
+            Assert.Equal(5, gf.field.GetType(gf.field.IndexToItr(new Index { i = 8, j = 5 })));
+            Player.Execute("swap 8 5 8 6");
+            Player.Execute("wait 3");
+            Assert.True(Score() >= 90);
+            AssertSettled(gf);
+
+            Fx.FxManager.DiagonalSelectFX(gf);
+            var lit = gf.transform.Cast<Transform>().Where(t => t.name == "endSelect").Select(t => (Vector2)t.localPosition).ToList();
+            var cells = Enumerable.Range(0, gf.field.numCells).Select(itr => gf.IndexToWorldPoint(gf.field.ItrToIndex(itr)));
+            Assert.Equal(cells.OrderBy(p => p.x).ThenBy(p => p.y), lit.OrderBy(p => p.x).ThenBy(p => p.y));
+        }
+
+        [Fact]
         public void PiecesSlideDiagonallyPastABlock()
         {
             var rows = (string[])Tiled.Clone();

@@ -161,6 +161,18 @@ namespace Game.Tests
 			Assert.True(ItemManager.inst.IsLock(ItemManager.ItemType.Del));
 		}
 
+		// ---------- delayed calls ----------
+
+		[Fact]
+		public void Delay_ACallThatClearsTheQueueKeepsWhatItSchedulesNext()
+		{
+			NewGame();
+			bool fired = false;
+			ProcessDelay.Cell(() => { ProcessDelay.Clear(); ProcessDelay.Cell(() => fired = true, 0f); }, 0f);
+			TestGame.Do("wait 0.1");
+			Assert.True(fired);
+		}
+
 		// ---------- controller ----------
 
 		[Fact]

@@ -114,6 +114,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AContainerRunsItsChildrenOnceAndDoneEndsTheChildrenItQueues()
+		{
+			var go = NewObject();
+			var proc = FxManager.GetEffectProc(go);
+			int runs = 0;
+			// Its time ends within a frame, not on one.
+			var box = new FxContainer(go, 0.45f);
+			box.list.Add(new FxMove(go, 0.2f) { to = Vector3.one, onComplete = () => runs++ });
+			proc.AddEffect(box);
+			Player.Run(1.5f);
+			Assert.Equal(1, runs);
+			Assert.False(proc.haveFx);
+
+			// A container not started yet, behind another effect: Done starts it, and its children end as well.
+			box = new FxContainer(go, 0.5f);
+			box.list.Add(new FxMove(go, 0.2f) { to = Vector3.one * 2, onComplete = () => runs++ });
+			proc.AddEffect(new FxMove(go, 1f));
+			proc.AddEffect(box);
+			proc.DoneEffects();
+			Assert.Equal(2, runs);
+			Assert.Equal(2f, go.transform.position.x);
+		}
+
+		[Fact]
+		public void AShiverKeepsTheObjectsDepth()
+		{
+			var go = NewObject();
+			go.transform.localPosition = new Vector3(1, 2, 5);
+			FxManager.GetEffectProc(go).AddEffect(new FxShiver(go, 1f));
+			Player.Run(0.25f);
+			Assert.Equal(5f, go.transform.localPosition.z);
+		}
+
+		[Fact]
 		public void PingPongComesBack()
 		{
 			var go = NewObject();

@@ -44,27 +44,29 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Level 0 on the Game scene, laid out from rows of the board as text: '.' keeps the tiling, a digit is that type,
-		/// '#' a block cell; level changes the rest of the level before the scene loads.
+		/// Level 0 on the Game scene, laid out from rows of the board as text (its size too): '.' keeps the tiling, a digit
+		/// is that type, '#' a block cell; level changes the rest of the level before the scene loads.
 		/// </summary>
 		public static GameField Board(string[] rows, string bonuses = "", Func<int, int, CellFlag> flags = null, Action<LevelManager.LevelData> level = null)
 		{
 			NewSave();
 			Player.Start(1, "Game", 0);
 			var data = LevelManager.inst.selectLevelData;
-			data.field.rows = data.field.cols = 9;
-			var types = new string[81];
-			var cellFlags = new string[81];
-			for (int i = 0; i < 9; i++)
-				for (int j = 0; j < 9; j++)
+			int n = rows.Length, cols = rows[0].Length;
+			data.field.rows = n;
+			data.field.cols = cols;
+			var types = new string[cols * n];
+			var cellFlags = new string[cols * n];
+			for (int i = 0; i < cols; i++)
+				for (int j = 0; j < n; j++)
 				{
 					char c = rows[j][i];
 					var flag = flags == null ? CellFlag.None : flags(i, j);
 					if (c == '#')
 						flag |= CellFlag.Block;
 					int type = c == '.' ? Tile(i, j) : c == '#' ? -1 : c - '0';
-					types[i * 9 + j] = (type + 1).ToString();
-					cellFlags[i * 9 + j] = ((int)flag).ToString();
+					types[i * n + j] = (type + 1).ToString();
+					cellFlags[i * n + j] = ((int)flag).ToString();
 				}
 			data.field.types = string.Join(" ", types);
 			data.field.flags = string.Join(" ", cellFlags);
