@@ -216,9 +216,15 @@ public class ADManager : MonoBehaviour {
 			InvokeLoadInterstitialAd (20f);
 	}
 
+	/// <summary>
+	/// The error does not say which format failed, so both are asked again after twenty seconds, as
+	/// for no fill; a held ad skips its request.
+	/// </summary>
 	private void OnRequestFail(RequestError error)
 	{
 		Debug.LogError("AdManager.OnRequestError: " + error.Description);
+		InvokeLoadRewardedVideoAd (20f);
+		InvokeLoadInterstitialAd (20f);
 	}
 
 	public bool HasInterstitial()  { return _interstitialAd != null; }

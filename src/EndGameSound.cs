@@ -44,6 +44,20 @@ public class EndGameSound : MonoBehaviour
         }
     }
 
+    void OnDisable()
+    {
+        if (Level.current)
+        {
+            Level.current.OnCompleteAllReq -= OnPreLevelComplete;
+            var m3 = Level.current.m3Logic;
+            if (m3)
+            {
+                m3.EndGameEvent -= OnTurnsOut;
+                m3.ResumeGameEvent -= OnResumeGame;
+            }
+        }
+    }
+
     void OnPreLevelComplete()
     {
         GameSfx.LevelCompletePhase1();

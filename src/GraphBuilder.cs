@@ -113,9 +113,9 @@ public class GraphBuilder : MonoBehaviour
         var curve = Curve.CreateCurve(dataList);
         _curves.Add(curve);
 
-        // A curve that is all zero is still added to _curves but is not drawn. A non-zero curve
-        // with max 0 or less would divide by zero.
-        if (curve.min == curve.max && curve.min == 0)
+        // A curve with no points, or whose peak is zero, is still added to _curves but is not
+        // drawn: it would divide by zero.
+        if (curve == null || curve.max == 0)
             return;
 
         bool bigMarkerY = false;
@@ -134,7 +134,7 @@ public class GraphBuilder : MonoBehaviour
             else
                 _maxAxisYRight = max;
 
-            DrawAxisY(tex, color, (int)max, Mathf.Clamp((int)(max / 5), 1, 1000), _axisCountY == 0);
+            DrawAxisY(tex, color, max, Mathf.Clamp((int)(max / 5), 1, 1000), _axisCountY == 0);
             _axisCountY++;
         }
         else
@@ -213,9 +213,9 @@ public class GraphBuilder : MonoBehaviour
         }
     }
 
-    void DrawAxisY(Texture2D tex, Color color, int dimY, int bigMarkerY, bool left)
+    void DrawAxisY(Texture2D tex, Color color, float dimY, int bigMarkerY, bool left)
     {
-        float pixPerDimY = (float)GetGraphHeight() / (float)dimY;
+        float pixPerDimY = (float)GetGraphHeight() / dimY;
 
         int x = left ? startCLX : tex.width - startCLX;
         DrawLine(tex, color, x, startCLY, x, tex.height - deadZone);

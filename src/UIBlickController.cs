@@ -61,8 +61,8 @@ public class UIBlickController : MonoBehaviour
 				active = false,
 			});
 			proc.UpdateEffects(0f);
-			// Activation is chained on the parent's processor with isNext, so the random start
-			// delays add up one after another.
+			// Activation is queued on the parent's processor with isNext, so each runs its own
+			// random start delay alongside the others.
 			fxProc.AddEffect(new Fx.FxTurnActive(blick.gameObject, Random.value * delay)
 			{
 				active = true,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
@@ -54,9 +55,9 @@ public class UIBonusHuntPanel : UIBasePanel
         _chestAnimator = ches.GetComponent<Animator>();
 
         var date = GameSave.GetData(kTimerKey, string.Empty);
-        // The stored time was written with DateTime.ToString, so it is parsed back with the
-        // current culture.
-        if (!string.IsNullOrEmpty(date)) _unlockDataTime = DateTime.Parse(date);
+        // The stored time is written in the round-trip format of the invariant culture, so it reads
+        // back the same whatever the device's culture.
+        if (!string.IsNullOrEmpty(date)) _unlockDataTime = DateTime.Parse(date, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
     }
 
     protected override void OnShow()
@@ -124,7 +125,7 @@ public class UIBonusHuntPanel : UIBasePanel
         if (countLock == 1)
         {
             _unlockDataTime = GameController.timeNow.AddMinutes(Params.inst.chestTimeSpawnFree);
-            GameSave.SetData(kTimerKey, _unlockDataTime.ToString());
+            GameSave.SetData(kTimerKey, _unlockDataTime.ToString("o", CultureInfo.InvariantCulture));
         }
         Sounds.inst.TakePrize();
 

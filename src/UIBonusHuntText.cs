@@ -29,9 +29,8 @@ public class UIBonusHuntText : MonoBehaviour
 
     private void Refresh()
     {
-        // && binds tighter than ||: the label also hides whenever the chest panel is missing, even
-        // in roulette mode.
-        if (isRoulette && UIRoulettePanel.current == null || UIBonusHuntPanel.current == null)
+        // Each label hides while its own panel is missing.
+        if (isRoulette ? UIRoulettePanel.current == null : UIBonusHuntPanel.current == null)
         {
             if (container != null) container.SetActive(false);
             return;

@@ -164,10 +164,10 @@ public class UIChangeUserPanel : UIBasePanel
             UIUserNameItem item = users.GetChild(i).GetComponent<UIUserNameItem>();
             if (item.textName.text == _selectUser)
             {
-                // The first three rows stay at the top; later ones scroll, e.g. row 5 of 10 gives
-                // 1 - 6/10 = 0.4.
+                // The first three rows stay at the top; later ones scroll, e.g. row 5 of 10 players
+                // gives 1 - 6/10 = 0.4 (hidden rows left by a deleted player do not count).
                 if (i < 3) scroll.verticalNormalizedPosition = 1f;
-                else scroll.verticalNormalizedPosition = 1f - (i+1) / (float)users.childCount;
+                else scroll.verticalNormalizedPosition = 1f - (i+1) / (float)UsersController.GetUsersList().Count;
                 break;
             }
         }

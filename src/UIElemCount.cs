@@ -19,10 +19,15 @@ public class UIElemCount : MonoBehaviour {
         text = GetComponent<Text>();
         if (flag != CellFlag.None)
         {
-            // Only flagged counters subscribe, and nothing here unsubscribes, so the handler stays
-            // on the GameField.
+            // Only flagged counters subscribe; OnDestroy takes the handler off the GameField.
             gf.OnRefreshTile += RefreshTextTile;
         }
+    }
+
+    void OnDestroy()
+    {
+        if (flag != CellFlag.None && gf)
+            gf.OnRefreshTile -= RefreshTextTile;
     }
 
     public void Refresh()

@@ -103,10 +103,10 @@ public class UIGameTaskItem : MonoBehaviour {
 
         if(progress){
             if(_data.isStatTask){
+                progress.gameObject.SetActive(true);
                 progress.text = string.Format("{0}/{1}", _data.curValue, _data.needValue);
             }else{
-                // Non-stat tasks hide the progress text and never show it again, since nothing
-                // here reactivates it.
+                // Non-stat tasks hide the progress text; a stat task shows it again.
                 progress.gameObject.SetActive(false);
             }
         }

@@ -11,10 +11,9 @@ public class UIGotLifeTime : MonoBehaviour {
 	
 	void LateUpdate () {
 		if(GameSave.inst.IsUnlimitLife()){
-			// The unlimited-life timer shows only minutes and seconds, so hours are dropped: 1 h 5
-			// min shows as 05:00.
+			// The unlimited-life timer reads as the next-life one: 1 h 5 min shows as 1:05:00.
 			var dt = GameSave.inst.unlimTimeLife - GameController.timeNow;
-			target.text = string.Format("{0:d2}:{1:d2}", dt.Minutes, dt.Seconds);
+			target.text = msToTime((int)dt.TotalMilliseconds);
 		}else{
 			if(GameSave.inst.timeNextLife > 0){
 				int ms = (int)(GameSave.inst.timeNextLife - GameSave.GetRealTime());

@@ -55,6 +55,7 @@ public class UILevelResultWin : UIBasePanel {
 
 		if(stars != null){
 			int numStars = LevelManager.inst.selectLevelData.GetStarsByScore(sc);
+			curStar = 0;
 			// Every star starts hidden; star i appears after showStarsDelay + i ×
 			// showStarBetweenDelay, e.g. 0, 0.5 and 1.0 s for three stars with no initial delay.
 			for(int i = 0; i < stars.childCount; ++i){
@@ -80,7 +81,7 @@ public class UILevelResultWin : UIBasePanel {
 
 	private void ShowStar(){
 		GameSfx.GetStar();
-		// curStar is never reset, so showing the panel again continues from the previous count.
+		// curStar starts from 0 at each OnShow.
 		stars.GetChild(curStar).gameObject.SetActive(true);
 		curStar++;
 	}

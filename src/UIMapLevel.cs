@@ -35,6 +35,8 @@ public class UIMapLevel : MonoBehaviour
 			SocialManager.inst.OnLogin -= RefreshSocial;
 			SocialManager.inst.OnLogout -= RefreshSocial;
 		}
+		if( MapUI.current )
+			MapUI.current.OnNewLevelTriger -= OnNewLevel;
 	}
 
 	private void RefreshSocial()
@@ -147,8 +149,9 @@ public class UIMapLevel : MonoBehaviour
 
         if (GameSave.inst.newLevelIndex == index)
         {
-            // Only the newly unlocked level listens for the trigger; the handler is never removed
-            // here.
+            // Only the newly unlocked level listens for the trigger, once however often it is set
+            // up; OnDestroy takes the handler off.
+            MapUI.current.OnNewLevelTriger -= OnNewLevel;
             MapUI.current.OnNewLevelTriger += OnNewLevel;
         }
 

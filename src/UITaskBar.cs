@@ -85,6 +85,7 @@ public class UITaskBar : MonoBehaviour
                     continue;
                 AddItem(req.stat, req.need, false);
             }
+            StartCoroutine(Govnokod());
         }
     }
 

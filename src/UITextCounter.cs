@@ -8,7 +8,7 @@ public class UITextCounter : MonoBehaviour
 
     public float timeFx = 0.2f;
 
-    private int curValue;
+    private int curValue = -1;
 
     /// <summary>
     /// Added at runtime when missing, so Update can always queue the counting effect.
@@ -60,18 +60,18 @@ public class UITextCounter : MonoBehaviour
     }
 
     /// <summary>
-    /// A value of zero or less is never animated; zero also means nothing is pending.
+    /// A negative value is never animated; -1 means nothing is pending, so a change to zero is shown.
     /// </summary>
     void Update()
     {
-        if (curValue > 0)
+        if (curValue >= 0)
         {
             effects.ClearEffects();
             // Only the latest value in a frame is animated, and earlier effects are cleared first.
             var f = new UICounterFx(label, timeFx, curValue);
             f.transitionFunction = Fx.Transitions.easeOut;
             effects.AddEffect(f);
-            curValue = 0;
+            curValue = -1;
         }
     }
 

@@ -145,11 +145,35 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheGraphWithNoStatisticsYetDrawsItsEmptyAxis()
+        public void TheGraphWithNoStatisticsYetOrAPassOfNoLevelsDrawsItsEmptyAxis()
         {
             TestGame.Start("BotGraph");
             Assert.Contains("image Canvas/Graph: 640x400", TestGame.Do("look"));
             Assert.Empty(Engine.errors);
+
+            // A pass over an empty range, stopped, is stored with no levels.
+            StartBot(1, 50);
+            TestGame.Do("type Canvas/From 3", "type Canvas/To 1", "tap Canvas/StartPass", "wait 0.5", "tap Canvas/Stop");
+            Assert.Empty(Pass(0).levelsRecord);
+            SceneManager.LoadScene("BotGraph");
+            TestGame.Do("wait 0.01");
+            Engine.errors.Clear();
+            Assert.Contains("image Canvas/Graph: 640x400", TestGame.Do("wait 0.1", "look"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void AnAxisTickStandsWhereItsCurveDrawsThatValue()
+        {
+            TestGame.Start("BotGraph");
+            var graph = UnityEngine.Object.FindObjectOfType<GraphBuilder>();
+            var blue = new Color(0, 0, 1, 1);
+            graph.Clear(2, 0);
+            graph.DrawCurve(blue, new List<float> { 10f, 10.6f }, 0);
+            var tex = graph.GetComponent<Image>().sprite.texture;
+            // The curve starts at x 320 with the value 10; the left axis stands at x 40, its big ticks 4 wide each side.
+            int y = Enumerable.Range(0, tex.height).First(row => tex.GetPixel(320, row).Equals(blue));
+            Assert.Equal(blue, tex.GetPixel(43, y));
         }
 
         [Fact]

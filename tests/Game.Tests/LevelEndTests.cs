@@ -80,6 +80,15 @@ namespace Game.Tests
             Assert.Equal(150, GameSave.inst.prem);
             Assert.Equal(AwardManager.Type.Cookie, AwardManager.newAward);
 
+            // Shown once more, the panel lights its stars from the first again.
+            var win = UnityEngine.Object.FindObjectOfType<UILevelResultWin>();
+            win.Hide();
+            TestGame.Do("wait 1");
+            Engine.errors.Clear();
+            win.Show();
+            Assert.Contains("text Canvas/Summary/Win/Stars/Star2", TestGame.Do("wait 2", "look"));
+            Assert.Empty(Engine.errors);
+
             // The back key closes the win panel as its Close does.
             TestGame.Do("key Escape");
             Assert.Contains("scene: Map", TestGame.Do("look"));

@@ -165,6 +165,19 @@ namespace Game.Tests
 			screen = Do("tap " + Panels + "ChestPanel/Unlock", "tap " + Panels + "ChestPanel/Take", "look");
 			Assert.True(Save.prem <= coins - 5 + 5);
 			Assert.Contains("ChestPanel/Unlock/Cost: 10", screen);
+
+			// The cooldown's end reads back the same on a device set to another culture.
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				GameController.GotoMap();
+				Assert.Matches(@"Bar/Chest/Timer: 0[34]:\d\d:\d\d", Do("wait 0.3", "look"));
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
@@ -249,6 +262,10 @@ namespace Game.Tests
 			Assert.True(ADManager.inst.HasRewardedVideo());
 			UnlockMobile.ShowInterstitialAd();
 			Assert.DoesNotContain("heard/seen: ad INTERSTITIAL", Do("look"));
+
+			// A request that fails is asked again later.
+			FyberCallback.RequestFail(new RequestError());
+			Assert.True(ADManager.inst.IsInvoking("LoadRewardedVideoAd"));
 		}
 	}
 }
