@@ -167,7 +167,7 @@ public class UIChangeUserPanel : UIBasePanel
                 // The first three rows stay at the top; later ones scroll, e.g. row 5 of 10 players
                 // gives 1 - 6/10 = 0.4 (hidden rows left by a deleted player do not count).
                 if (i < 3) scroll.verticalNormalizedPosition = 1f;
-                else scroll.verticalNormalizedPosition = 1f - (i+1) / (float)UsersController.GetUsersList().Count;
+                else scroll.verticalNormalizedPosition = 1f - (i+1) / (float)UsersController.usersCount;
                 break;
             }
         }
