@@ -42,29 +42,25 @@ namespace Exp
         public void Load()
         {
 
-            var l = _stats.Values;
-            foreach (var s in l)
+            foreach (var s in _stats.Values)
                 s.Load();
         }
 
         public void Save()
         {
-            var l = _stats.Values;
-            foreach (var s in l)
+            foreach (var s in _stats.Values)
                 s.Save();
         }
 
         public void Reset()
         {
-            var l = _stats.Values;
-            foreach (var s in l)
+            foreach (var s in _stats.Values)
                 s.Reset();           
         }
 
         public void Clear()
         {
-            var l = _stats.Values;
-            foreach (var s in l)
+            foreach (var s in _stats.Values)
                 s.Clear();
 
         }
