@@ -42,11 +42,11 @@ public class GameAnalytics : MonoBehaviour {
 		parameters.Add("TryCount", tryCount);
 		SendEvent(eventName, parameters);
 
-		var eventName2 = "LEVEL_DAY";
-		var parameters2 =  new Dictionary<string, object>();
-		parameters2.Add("Level", levelNum);
-		parameters2.Add("Day", day);
-		SendEvent(eventName2, parameters2);
+		var dayEventName = "LEVEL_DAY";
+		var dayParameters =  new Dictionary<string, object>();
+		dayParameters.Add("Level", levelNum);
+		dayParameters.Add("Day", day);
+		SendEvent(dayEventName, dayParameters);
 	}
 
 	public static void SendQuitLevel(int levelNum, int tryCount, int stepsCount, int countMovesBuy) {
@@ -203,11 +203,11 @@ public class GameAnalytics : MonoBehaviour {
 		parameters.Add("Sound", Sound);
 		SendEvent(eventName, parameters);
 
-		var eventName2 = "IOS_NOTIFICATION_FIRST";
-		var parameters2 =  new Dictionary<string, object>();
+		var firstEventName = "IOS_NOTIFICATION_FIRST";
+		var firstParameters =  new Dictionary<string, object>();
 		// True when any of the three flags is nonzero, for example Alert 0, Badge 2, Sound 0.
-		parameters2.Add("enabled", Alert != 0 || Badge != 0 || Sound != 0);
-		SendEvent(eventName2, parameters2);
+		firstParameters.Add("enabled", Alert != 0 || Badge != 0 || Sound != 0);
+		SendEvent(firstEventName, firstParameters);
 	}
 
 	public static void SendIOSNotificationSecond(bool enabled) {
