@@ -197,9 +197,9 @@ public class GameField : MonoBehaviour {
         // throws; listTypes ends up sorted by type id.
         string[] types_chance = levelData.typesChance.Split(';');
         for (int i = 0, n = types_chance.Length; i < n; i++) {
-            string[] u = types_chance[i].Split(':');
-            int chance = int.Parse(u[1]);
-            int type = int.Parse(u[0]);
+            string[] parts = types_chance[i].Split(':');
+            int chance = int.Parse(parts[1]);
+            int type = int.Parse(parts[0]);
             algorithm.typeGenerator.Add(type, chance);
             listTypes.Add(type);
         }
@@ -441,11 +441,11 @@ public class GameField : MonoBehaviour {
 
 	private Vector3 CalcFieldPosition(int rows, int cols, ScreenOrient orientation) {
 	    if (orientation == ScreenOrient.Portrait || orientation == ScreenOrient.iPadPortrait) {
-            Vector3 b = new Vector3(0, -1.4f, 0);
+            Vector3 pos = new Vector3(0, -1.4f, 0);
             if (rows == 9) {
-                b.y = -1f;
+                pos.y = -1f;
             }
-            return b;
+            return pos;
 		} else if (orientation == ScreenOrient.iPadLandscape) {
             if (rows == 9) {
                 return new Vector3(0, -0.56f, 0);
@@ -667,13 +667,13 @@ public class GameField : MonoBehaviour {
         // starts in world y. The loop has no bounds check, so it relies on algorithm.IsCellBlank
         // ending before the column runs out.
         float p = 0;
-        Index i = index.Clone();
-        i.j = 0;
+        Index cur = index.Clone();
+        cur.j = 0;
         while(true) {
-            if (!algorithm.IsCellBlank(i)) {
+            if (!algorithm.IsCellBlank(cur)) {
                 break;
             }
-            i.j++;
+            cur.j++;
             p += QUAD_SIZE;
         }
         return worldOffset.y * -1f - p;
@@ -801,10 +801,10 @@ public class GameField : MonoBehaviour {
     }
     
     private bool CanUseIndex (Index index) {
-        JewelID jewelId = field.IndexToItr(index);
+        JewelID itr = field.IndexToItr(index);
         // An empty canUseIters list means every cell may be used; otherwise only the listed
         // iterations, for example tutorial cells, respond to input.
-        if (canUseIters.Count > 0 && canUseIters.IndexOf(jewelId) == -1) {
+        if (canUseIters.Count > 0 && canUseIters.IndexOf(itr) == -1) {
             return false;
         }
         return true;
@@ -899,9 +899,9 @@ public class GameField : MonoBehaviour {
             if (field.IsBlank(itr) || field.IsState(itr, CellFlag.Bailer)) {
                 ClearFieldCell(itr);
             } else if (GetJewel(itr) != null) {
-                bool lsj = GetJewel(itr).type == jewelType;
+                bool isSameType = GetJewel(itr).type == jewelType;
                 RemoveJewel(itr);
-                if (lsj) {
+                if (isSameType) {
                     return;
                 }
             }
