@@ -94,8 +94,7 @@ namespace Match3 {
             return typeJewel > JEWEL_BRICK_TYPE - 1 && typeJewel < JEWEL_BRICK3_TYPE +1;
         }
         public bool IsJewelBrick( int itr ) {
-            int t = field.GetType( itr );
-            return IsJewelBrickType( t );
+            return IsJewelBrickType( field.GetType( itr ) );
         }
         public bool IsJewelBrick( Index index ) {
             if( field.IsValidIndex( index ) ) {
@@ -292,8 +291,7 @@ namespace Match3 {
             return field.IsState( itr, CellFlag.Block )|| field.IsBox( itr )||field.IsFreeze(itr);
         }
         public bool IsSkipCell( Index index ) {
-            bool f = IsCellBlank( index );
-            return f && !field.IsState( index, CellFlag.Box );
+            return IsCellBlank( index ) && !field.IsState( index, CellFlag.Box );
         }
         /// <summary>
         /// True when a matchable cell has a Bailer directly below and an empty cell under that one.

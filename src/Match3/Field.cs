@@ -638,8 +638,7 @@ namespace Match3
             for (int i = 0; i < numCells; i++)
             {
                 // 1 marks a blank cell and 0 marks every other cell, in itr order.
-                var value = IsBlank(i) ? 1 : 0;
-                result[i] = value;
+                result[i] = IsBlank(i) ? 1 : 0;
             }
             return result;
         }
