@@ -27,7 +27,7 @@ public class UIFraps : MonoBehaviour
 		{
 			// Deactivating here stops Update and OnGUI until enabled; Start runs only on first
 			// activation.
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
 		prevFps = Application.targetFrameRate;
 	}
@@ -53,9 +53,8 @@ public class UIFraps : MonoBehaviour
 
 	private void OnGUI()
 	{
-		Rect position = new Rect(0f, 0f, 50f, 20f);
 		// Green from 30 FPS up, red below.
-		GUI.color = ((prevFps >= 30) ? Color.green : Color.red);
-		GUI.Box(position, $"{prevFps} / {Application.targetFrameRate}");
+		GUI.color = prevFps >= 30 ? Color.green : Color.red;
+		GUI.Box(new Rect(0f, 0f, 50f, 20f), $"{prevFps} / {Application.targetFrameRate}");
 	}
 }
