@@ -29,10 +29,10 @@ public struct VersionIncrementor
 		VersionIncrementor result = default(VersionIncrementor);
 		try
 		{
-			string[] array = str.Split('.');
-			result.major = int.Parse(array[0]);
-			result.minor = int.Parse(array[1]);
-			result.build = int.Parse(array[2]);
+			string[] parts = str.Split('.');
+			result.major = int.Parse(parts[0]);
+			result.minor = int.Parse(parts[1]);
+			result.build = int.Parse(parts[2]);
 			return result;
 		}
 		catch
