@@ -35,7 +35,7 @@ public class UIConfirmPanel : UIBasePanel
 			Hide();
 	}
 
-	public void SetBody(params object[] obj)
+	public void SetBody(params object[] args)
 	{
 		if(textBody)
 		{
@@ -48,7 +48,7 @@ public class UIConfirmPanel : UIBasePanel
 				string curText = I2.Loc.ScriptLocalization.Get(loc.Term);
 				// The translated term must contain placeholders like {0} for the arguments, or
 				// Format throws.
-				string resultText = string.Format(curText, obj);
+				string resultText = string.Format(curText, args);
 				textBody.text = resultText;
 			}
 		}
