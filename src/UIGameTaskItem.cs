@@ -52,14 +52,14 @@ public class UIGameTaskItem : MonoBehaviour {
             Animator ani = completeState.GetComponent<Animator>();
             if(ani){
                 ani.Play("anim");
-                var nas = ani.GetCurrentAnimatorStateInfo(0);
+                var stateInfo = ani.GetCurrentAnimatorStateInfo(0);
                 // Each manual Update advances by the largest allowed frame step until
                 // normalizedTime reaches 1; a state that never reaches 1 would keep this loop
                 // running.
                 do{
                     ani.Update(Time.maximumDeltaTime);
-                    nas = ani.GetCurrentAnimatorStateInfo(0);
-                }while(nas.normalizedTime < 1f);
+                    stateInfo = ani.GetCurrentAnimatorStateInfo(0);
+                }while(stateInfo.normalizedTime < 1f);
             }
         }
     }
