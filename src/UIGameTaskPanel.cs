@@ -71,12 +71,12 @@ public class UIGameTaskPanel : UIBasePanel {
         // Before Start the items do not exist yet; after it they are re-initialised in place only
         // when the count still matches the task list, otherwise they are left as they are.
         if(_isStarted){
-            var _items = GetComponentsInChildren<UIGameTaskItem>();
-            if(_items.Length > 0){
+            var items = GetComponentsInChildren<UIGameTaskItem>();
+            if(items.Length > 0){
                 var data = GameTaskManager.inst.GetTaskList(GameSave.inst.currentLevel);
-                if(data.Count == _items.Length){
-                    for( int i = 0; i < _items.Length; ++i ){
-                        var item = _items[i];
+                if(data.Count == items.Length){
+                    for( int i = 0; i < items.Length; ++i ){
+                        var item = items[i];
                         item.Init( data[i] );
                     }
                 }
