@@ -26,9 +26,9 @@ public class UILevelResultWin : UIBasePanel {
         base.OnShow();
 
 		// The stored cc value is one higher than the value passed to GetFirstRewardCount.
-		int score = GameSave.inst.GetResultLevelData(LevelManager.inst.selectLevel).cc - 1;
+		int earlierWins = GameSave.inst.GetResultLevelData(LevelManager.inst.selectLevel).cc - 1;
 		
-		int bonusAward = LevelManager.inst.selectLevelData.GetFirstRewardCount(score);
+		int bonusAward = LevelManager.inst.selectLevelData.GetFirstRewardCount(earlierWins);
 		if(rewardCountText){
 			// Shows either the first-time reward or the score, never both.
 			rewardCountText.transform.parent.gameObject.SetActive(bonusAward > 0);
@@ -41,20 +41,20 @@ public class UILevelResultWin : UIBasePanel {
 		
 		levelText.text = string.Format(I2.Loc.ScriptLocalization.Get(levelText.GetComponent<I2.Loc.Localize>().Term), LevelManager.inst.selectLevel + 1);
 
-		int sc = (int)GameStatistic.inst.GetStatValue("t_score");
+		int score = (int)GameStatistic.inst.GetStatValue("t_score");
 		if(scoreText && scoreText.gameObject.activeInHierarchy){
 			if(stars != null){
 				scoreText.text = "0";
 				// With stars present the score counts up from 0 over 1 second; without them it is
 				// set at once.
-				scoreText.SendMessage("AddEffect", new Fx.UICounterFx(scoreText, 1f, sc));
+				scoreText.SendMessage("AddEffect", new Fx.UICounterFx(scoreText, 1f, score));
 			}else{
-				scoreText.text = sc.ToString();
+				scoreText.text = score.ToString();
 			}
 		}
 
 		if(stars != null){
-			int numStars = LevelManager.inst.selectLevelData.GetStarsByScore(sc);
+			int numStars = LevelManager.inst.selectLevelData.GetStarsByScore(score);
 			curStar = 0;
 			// Every star starts hidden; star i appears after showStarsDelay + i ×
 			// showStarBetweenDelay, e.g. 0, 0.5 and 1.0 s for three stars with no initial delay.
