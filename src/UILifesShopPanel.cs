@@ -41,7 +41,7 @@ public class UILifesShopPanel : UIBasePanel {
 			if(GameSave.inst.TrySpendPrem(price )){
 				Hide();
 				// Tops lives up to a cap of 5.
-				int refill = 5 - GameSave.inst.numLife;
+				int refill = GameSave.MaxLife - GameSave.inst.numLife;
 				GameSave.inst.AddLife(refill);
 				GameAnalytics.SendBuyLifes(GameSave.inst.currentLevel + 1, refill, price, false);
 			}else{
