@@ -28,9 +28,9 @@ public class UIGotLifeTime : MonoBehaviour {
 	public static string msToTime(int duration)
 	{
 	    // Example: 3,725,000 ms gives 1:02:05, and 65,000 ms gives 01:05; hours wrap after 24.
-	    int seconds = (int) (duration / 1000) % 60 ;
-	    int minutes = (int) ((duration / (1000*60)) % 60);
-	    int hours   = (int) ((duration / (1000*60*60)) % 24);
+	    int seconds = (duration / 1000) % 60 ;
+	    int minutes = (duration / (1000*60)) % 60;
+	    int hours   = (duration / (1000*60*60)) % 24;
 	    
 		if(hours > 0){
 			return string.Format("{0}:{1:d2}:{2:d2}", hours, minutes,seconds);	
