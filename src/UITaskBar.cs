@@ -85,11 +85,11 @@ public class UITaskBar : MonoBehaviour
                     continue;
                 AddItem(req.stat, req.need, false);
             }
-            StartCoroutine(Govnokod());
+            StartCoroutine(ShiftThirdItem());
         }
     }
 
-    private IEnumerator Govnokod()
+    private IEnumerator ShiftThirdItem()
     {
         yield return new WaitForEndOfFrame();
         // Waits for end of frame so the grid has placed the children; with exactly three, the
