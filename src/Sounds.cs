@@ -53,18 +53,16 @@ public class Sounds : MonoBehaviour
 		{
 			audioClips[i] = ReplaceFromFile(audioClips[i]);
 		}
-		Group[] array = groups;
-		foreach (Group group in array)
+		foreach (Group group in groups)
 		{
 			for (int j = 0; j < group.audioClips.Count; j++)
 			{
 				group.audioClips[j] = ReplaceFromFile(group.audioClips[j]);
 			}
 		}
-		AudioClip[] array2 = audioClips;
-		foreach (AudioClip audioClip in array2)
+		foreach (AudioClip audioClip in audioClips)
 		{
-			if ((bool)audioClip)
+			if (audioClip)
 			{
 				// Duplicate clip names or group names make Add throw and abort the rest of Awake.
 				dicClips.Add(audioClip.name, audioClip);
@@ -72,17 +70,16 @@ public class Sounds : MonoBehaviour
 			}
 			Debug.LogError("clip == null");
 		}
-		Group[] array3 = groups;
-		foreach (Group group2 in array3)
+		foreach (Group group in groups)
 		{
-			dicGroups.Add(group2.name, group2.audioClips);
+			dicGroups.Add(group.name, group.audioClips);
 		}
 	}
 
 	public static AudioClip ReplaceFromFile(AudioClip clip)
 	{
-		string text = "file://" + Application.dataPath.Substring(0, Application.dataPath.LastIndexOf("/")) + "/Sounds/";
-		string uri = text + clip.name + ".wav";
+		string folder = "file://" + Application.dataPath.Substring(0, Application.dataPath.LastIndexOf("/")) + "/Sounds/";
+		string uri = folder + clip.name + ".wav";
 		// The request is read without waiting for it, so the file only replaces the clip if the
 		// data is already there.
 		WWW www = new WWW(uri);
@@ -108,10 +105,10 @@ public class Sounds : MonoBehaviour
 
 	private List<AudioClip> GetList(string nameClip)
 	{
-		List<AudioClip> value = null;
-		if (dicGroups.TryGetValue(nameClip, out value))
+		List<AudioClip> clips = null;
+		if (dicGroups.TryGetValue(nameClip, out clips))
 		{
-			return value;
+			return clips;
 		}
 		return null;
 	}
@@ -129,30 +126,30 @@ public class Sounds : MonoBehaviour
 			}
 			return audioClip;
 		}
-		AudioClip value = null;
-		if (dicClips.TryGetValue(clipName, out value))
+		AudioClip clip = null;
+		if (dicClips.TryGetValue(clipName, out clip))
 		{
-			return value;
+			return clip;
 		}
 		return null;
 	}
 
 	public void Play(AudioClip clip)
 	{
-		int value = 0;
-		bool num = _cachCount.TryGetValue(clip, out value);
+		int playCount = 0;
+		bool isCounted = _cachCount.TryGetValue(clip, out playCount);
 		// Repeat requests in the same frame are counted but not played.
-		if (value < 1 && (bool)audioSource)
+		if (playCount < 1 && audioSource)
 		{
 			audioSource.PlayOneShot(clip);
 		}
-		if (num)
+		if (isCounted)
 		{
-			_cachCount[clip] = ++value;
+			_cachCount[clip] = ++playCount;
 		}
 		else
 		{
-			_cachCount.Add(clip, ++value);
+			_cachCount.Add(clip, ++playCount);
 		}
 	}
 
