@@ -8,16 +8,16 @@ public class PlaySoundOnClick : MonoBehaviour
 	private void Awake()
 	{
 		// A Button takes precedence; a Toggle on the same object is then never hooked.
-		Button component = GetComponent<Button>();
-		if ((bool)component)
+		Button button = GetComponent<Button>();
+		if (button)
 		{
-			component.onClick.AddListener(OnClick);
+			button.onClick.AddListener(OnClick);
 			return;
 		}
-		Toggle component2 = GetComponent<Toggle>();
-		if ((bool)component2)
+		Toggle toggle = GetComponent<Toggle>();
+		if (toggle)
 		{
-			component2.onValueChanged.AddListener(delegate(bool v)
+			toggle.onValueChanged.AddListener(delegate(bool v)
 			{
 				// Only turning a toggle on plays a sound, so switching it off is silent.
 				if (v)
