@@ -7,6 +7,6 @@ public class QAVisible : MonoBehaviour
 	private void Awake()
 	{
 		// Note the inversion: visible hides the object, and the default false keeps it shown.
-		base.gameObject.SetActive(!visible);
+		gameObject.SetActive(!visible);
 	}
 }
