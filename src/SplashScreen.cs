@@ -30,19 +30,18 @@ public class SplashScreen : MonoBehaviour
 		{
 			return;
 		}
-		string[] files = Directory.GetFiles(path);
-		foreach (string text in files)
+		foreach (string file in Directory.GetFiles(path))
 		{
 			// Matching is by substring, so any path containing these extensions counts.
-			if (text.Contains(".png") || text.Contains(".jpg") || text.Contains(".jpeg"))
+			if (file.Contains(".png") || file.Contains(".jpg") || file.Contains(".jpeg"))
 			{
-				Texture2D texture2D = new Texture2D(2, 2, TextureFormat.ARGB32, mipChain: false, linear: true);
-				if (ImageConversion.LoadImage(texture2D, File.ReadAllBytes(text)))
+				Texture2D texture = new Texture2D(2, 2, TextureFormat.ARGB32, mipChain: false, linear: true);
+				if (ImageConversion.LoadImage(texture, File.ReadAllBytes(file)))
 				{
-					_splashes.Add(texture2D);
+					_splashes.Add(texture);
 				}
 				// Logged for every matched file, whether or not it decoded.
-				Debug.LogWarning("SCL: " + text);
+				Debug.LogWarning("SCL: " + file);
 			}
 		}
 	}
@@ -52,9 +51,9 @@ public class SplashScreen : MonoBehaviour
 		// Each slide is consumed; when none remain, scene index 1 loads.
 		if (_splashes.Count > 0)
 		{
-			Texture2D texture2D = _splashes[0];
+			Texture2D texture = _splashes[0];
 			_splashes.RemoveAt(0);
-			image.sprite = Sprite.Create(texture2D, new Rect(0f, 0f, texture2D.width, texture2D.height), Vector2.one * 0.5f);
+			image.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
 			image.SetNativeSize();
 			image.rectTransform.anchorMin = new Vector2(0f, 0.5f);
 			image.rectTransform.anchorMax = new Vector2(1f, 0.5f);
