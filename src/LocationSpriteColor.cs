@@ -7,14 +7,14 @@ public class LocationSpriteColor : MonoBehaviour
 
     void Start()
     {
-        int f = LevelManager.inst.locationBySelectLevel;
+        int location = LevelManager.inst.locationBySelectLevel;
         // Locations past the end of the colour list keep the sprite's own colour.
-        if (f < colors.Length)
+        if (location < colors.Length)
         {
             SpriteRenderer sprite = GetComponent<SpriteRenderer>();
             if (sprite)
             {
-                sprite.color = colors[f];
+                sprite.color = colors[location];
             }
         }
     }
