@@ -82,13 +82,13 @@ public class UIBonus : MonoBehaviour
 			toggle.interactable = !isLock;
 		ActiveGr.SetActive(!isLock);
 		LockGr.SetActive(isLock);
-		// Because selection is the toggle being off, isOn here means selected.
-		bool isOn = toggle ? !toggle.isOn : false;
+		// Because selection is the toggle being off, isSelected is the toggle's isOn inverted.
+		bool isSelected = toggle ? !toggle.isOn : false;
 		if (tick)
-			tick.SetActive(isOn);
+			tick.SetActive(isSelected);
 		if(count)
-			count.SetActive(numItems > 0 && !isOn);
+			count.SetActive(numItems > 0 && !isSelected);
 		if (plus)
-			plus.SetActive(numItems == 0 && !isOn);
+			plus.SetActive(numItems == 0 && !isSelected);
 	}
 }

@@ -159,10 +159,10 @@ public class UIBonusGame : MonoBehaviour
 		}
     }
 	
-	void Refresh(float value)
+	void Refresh(float itemCount)
 	{
 		// Zero shows the plus sign and hides the count; negative values hide both.
-		count.SetActive(value > 0);
-		plus.SetActive(value == 0);
+		count.SetActive(itemCount > 0);
+		plus.SetActive(itemCount == 0);
 	}
 }
