@@ -131,11 +131,11 @@ public class UIAwardPanel : MonoBehaviour
 	{
 		isDrag = true;
 
-		PointerEventData pointerEvented = ed as PointerEventData;
+		PointerEventData pointerData = ed as PointerEventData;
 
 		Vector2 newPos = panelTransform.anchoredPosition;
 		// Only vertical movement is applied to the drawer.
-		newPos.y += pointerEvented.delta.y / canvasScale;
+		newPos.y += pointerData.delta.y / canvasScale;
 		newPos.y = Mathf.Clamp(newPos.y, endPos.y, startPos.y);
 		panelTransform.anchoredPosition = newPos;
 	}

@@ -122,23 +122,23 @@ public class UIBotController : MonoBehaviour
         if (BotStaistic.inst.isPlayBot)
             return;
 
-        BotStaistic.PlayPass lastLevel = null;
+        BotStaistic.PlayPass pass = null;
         if(value > 0)
         {
             int version = int.Parse(passVerDropdown.options[value].text);
-            lastLevel = BotStaistic.inst.GetPass(version);
+            pass = BotStaistic.inst.GetPass(version);
         }
         else
         {
-            lastLevel = new BotStaistic.PlayPass();
-            lastLevel.Init(0, LevelManager.inst.countLevels - 1);
-            lastLevel.passCount = 10;
+            pass = new BotStaistic.PlayPass();
+            pass.Init(0, LevelManager.inst.countLevels - 1);
+            pass.passCount = 10;
         }
 
-        if(lastLevel != null)
+        if(pass != null)
         {
-            InitPassUI(lastLevel);
-            RefreshStatisticText(lastLevel.GetRecord(lastLevel.levelStart));
+            InitPassUI(pass);
+            RefreshStatisticText(pass.GetRecord(pass.levelStart));
         }
     }
 
