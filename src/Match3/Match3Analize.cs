@@ -30,8 +30,8 @@ namespace Match3
 		/// <summary>
 		/// Sized for types 0 to 11; CalcTypes indexes these arrays by jewel type directly.
 		/// </summary>
-		private int[] _countTypes = new int[12];
-		public List<int>[] typeIters = new List<int>[12];
+		private int[] _countTypes = new int[Algorithm.COUNT_TYPES];
+		public List<int>[] typeIters = new List<int>[Algorithm.COUNT_TYPES];
 
 		private void Awake()
 		{

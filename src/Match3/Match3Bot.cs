@@ -189,9 +189,9 @@ namespace Match3
                 else if (vr.statName.Contains("t_matchBrick"))
                 {
 
-                    _requirements.Add(new LevelReq(vr) {jewelType = 9});
-                    _requirements.Add(new LevelReq(vr) {jewelType = 10});
-                    _requirements.Add(new LevelReq(vr) {jewelType = 11});
+                    _requirements.Add(new LevelReq(vr) {jewelType = Algorithm.JEWEL_BRICK_TYPE});
+                    _requirements.Add(new LevelReq(vr) {jewelType = Algorithm.JEWEL_BRICK2_TYPE});
+                    _requirements.Add(new LevelReq(vr) {jewelType = Algorithm.JEWEL_BRICK3_TYPE});
                 }
                 else if (vr.statName.Contains("t_bag"))
                 {
@@ -203,7 +203,7 @@ namespace Match3
                 }
                 else if (vr.statName.Contains("t_downElem"))
                 {
-                    _requirements.Add(new LevelReq(vr) {jewelType = 7});
+                    _requirements.Add(new LevelReq(vr) {jewelType = Algorithm.JEWEL_DOWN_TYPE});
                 }
             }
         }

@@ -398,7 +398,7 @@ namespace Match3
                     // A Super bonus is a separate piece type (8), so the piece is replaced instead
                     // of tagged; the returned Jewel is the new object.
                     case BonusType.Super:
-                        jewel = TurnJewelToJewel(itr, 8);
+                        jewel = TurnJewelToJewel(itr, Algorithm.SUPER_BONUS_TYPE);
                         break;
                     default:
                         jewel.bonusType = bonusType;
@@ -1285,7 +1285,7 @@ namespace Match3
                 gf.SetJewel(itr, jewel);
                 // Pieces are stacked 0.76 units apart above the spawn point, so the third new
                 // piece starts 2.28 above it.
-                jewel.transform.localPosition = gf.IndexToWorldPoint(topIndex) + Vector2.up * 0.76f * count;
+                jewel.transform.localPosition = gf.IndexToWorldPoint(topIndex) + Vector2.up * GameField.QUAD_SIZE * count;
                 field.SetLock(itr, true);
                 // Each piece starts 0.05 s after the one below it: delays 0, 0.05, 0.1 for three
                 // pieces.
@@ -1300,7 +1300,7 @@ namespace Match3
             // spawn.
             if (jdLogic.CanSpawn())
             {
-                Jewel jewel = gf.GetNewJewel(7);
+                Jewel jewel = gf.GetNewJewel(Algorithm.JEWEL_DOWN_TYPE);
                 jdLogic.OnSpawn(jewel);
                 return jewel;
             }
@@ -1313,7 +1313,7 @@ namespace Match3
                     gf.analize.CalcTypes();
                     // Garbage spawns only while types 9 and 10 stay below maxPercent of all
                     // pieces: 3 of 60 gives 0.05.
-                    float count = gf.analize.GetCountByType(9) + gf.analize.GetCountByType(10);
+                    float count = gf.analize.GetCountByType(Algorithm.JEWEL_BRICK_TYPE) + gf.analize.GetCountByType(Algorithm.JEWEL_BRICK2_TYPE);
                     float percent = count / gf.analize.GetCountAllType();
                     if (percent < garbageLogic.maxPercent)
                     {
