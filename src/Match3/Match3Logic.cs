@@ -1317,8 +1317,7 @@ namespace Match3
                     float percent = count / gf.analize.GetCountAllType();
                     if (percent < garbageLogic.maxPercent)
                     {
-                        Jewel jewel = gf.GetNewJewel(garbageId);
-                        return jewel;
+                        return gf.GetNewJewel(garbageId);
                     }
                 }
             }
@@ -1450,10 +1449,10 @@ namespace Match3
 
             if (algorithm.IsJewelDown(itr2) || algorithm.IsJewelBrick(itr2)) return false; // can't use supper with inactive jewel
             
-            BonusType sdt = jewel2.bonusType; 
+            BonusType bonusType2 = jewel2.bonusType; 
             // Two Supers together: the second takes a random plain type so the Super action has a
-            // colour to clear, and the original Super type is passed on as sdt.
-            if (sdt == BonusType.Super)
+            // colour to clear, and the original Super type is passed on as bonusType2.
+            if (bonusType2 == BonusType.Super)
             {
                 jewel2.type = algorithm.GetRandomTypeJewel();
                 field.SetType(itr2, jewel2.type);
@@ -1461,7 +1460,7 @@ namespace Match3
             }
             
             GameSfx.ApplyBonus(BonusType.Super);
-            AddAction(new SuperBonusAction(gf, itr1, jewel2.type, sdt));
+            AddAction(new SuperBonusAction(gf, itr1, jewel2.type, bonusType2));
             return true;
         }
         #endregion
