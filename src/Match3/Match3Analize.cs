@@ -125,10 +125,10 @@ namespace Match3
 			outText.text = "types:\n";
 			for(int i = 0; i < _countTypes.Length; i++)
 			{
-				int num = _countTypes[i];
-				if(num > 0)
+				int count = _countTypes[i];
+				if(count > 0)
 				{
-					outText.text += string.Format("{0} : {1} \n", i, num);
+					outText.text += string.Format("{0} : {1} \n", i, count);
 				}
 			}
 			outText.text += "\ncombo: " + comboCount;
