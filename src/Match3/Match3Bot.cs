@@ -352,13 +352,13 @@ namespace Match3
                     step.benefit += 1;
                 }
 
-                var i = new Index();
+                var otherIdx = new Index();
                 foreach (var r in _reqIters)
                 {
-                    i = field.ItrToIndex(r, i);
+                    otherIdx = field.ItrToIndex(r, otherIdx);
                     // One point per pending requirement cell within the surrounding 3x3 area of
                     // this cell.
-                    if (Math.Abs(idx.i - i.i) <= 1 && Math.Abs(idx.j - i.j) <= 1)
+                    if (Math.Abs(idx.i - otherIdx.i) <= 1 && Math.Abs(idx.j - otherIdx.j) <= 1)
                     {
                         step.benefit += 1;
                     }
@@ -366,12 +366,12 @@ namespace Match3
 
                 foreach (var r in _jdIters)
                 {
-                    i = field.ItrToIndex(r, i);
-                    if (idx.i == i.i)
+                    otherIdx = field.ItrToIndex(r, otherIdx);
+                    if (idx.i == otherIdx.i)
                     {
                         // JewelDown cells sharing this row with a smaller column index add 20
                         // each.
-                        if (idx.j > i.j)
+                        if (idx.j > otherIdx.j)
                             step.benefit += 20;
                     }
                 }
