@@ -284,8 +284,7 @@ public class LevelManager : MonoBehaviour
 	{
 		get
 		{
-			int loc = GetLocationByLevel(selectLevel);
-			return loc;
+			return GetLocationByLevel(selectLevel);
 		}
 	}
 
