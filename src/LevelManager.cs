@@ -174,11 +174,11 @@ public class LevelManager : MonoBehaviour
 
 		public int GetStarsByScore(int score)
 		{
-			var mass = starsScore.Split(';');
+			var scores = starsScore.Split(';');
 			// проверяем с конца в начало т.к. могут быть ошибки
-			for (int i = mass.Length - 1; i >= 0; i--)
+			for (int i = scores.Length - 1; i >= 0; i--)
 			{
-				if (int.Parse(mass[i]) <= score)
+				if (int.Parse(scores[i]) <= score)
 					return i + 1;
 			}
 			
@@ -187,11 +187,11 @@ public class LevelManager : MonoBehaviour
 
 		public int GetScoreByStars(int stars)
 		{
-			var mass = starsScore.Split(';');
-			if (stars <= 0 || stars > mass.Length)
+			var scores = starsScore.Split(';');
+			if (stars <= 0 || stars > scores.Length)
 				return 0;
 			
-			return int.Parse(mass[stars - 1]);
+			return int.Parse(scores[stars - 1]);
 		}
 
 		// получаем константу потребления
