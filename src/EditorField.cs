@@ -160,9 +160,9 @@ public class EditorField : MonoBehaviour {
         var index = gf.WorldPointToIndex(mPos);
         int idx = gf.field.IndexToItr(index);
         gf.ClearFieldCell(idx);
-        var j = GetComponent<LadybugController>().CreateBug(selectBugType);
-        gf.SetJewel(idx, j);
-        j.transform.localPosition = gf.IndexToWorldPoint(index);
+        var jewel = GetComponent<LadybugController>().CreateBug(selectBugType);
+        gf.SetJewel(idx, jewel);
+        jewel.transform.localPosition = gf.IndexToWorldPoint(index);
     }
 
     public Text numLevelLabel;
@@ -204,16 +204,16 @@ public class EditorField : MonoBehaviour {
         gf.RefreshChanceByLevel();
         // When the board has no empty cell, every jewel is removed so that "fill" rerolls the
         // whole board. Otherwise only the gaps are filled.
-        bool b = false;
+        bool hasEmptyCell = false;
         for (int i = 0; i < gf.field.numCells; i++)
         {
             if (gf.field.IsEmpty(i))
             {
-                b = true;
+                hasEmptyCell = true;
                 break;
             }
         }
-        if (!b)
+        if (!hasEmptyCell)
         {
             for (int i = 0; i < gf.field.numCells; i++)
             {
@@ -257,7 +257,7 @@ public class EditorField : MonoBehaviour {
         level.field.cols = gf.field.cols;
         level.field.rows = gf.field.rows;
 
-        var specialIndexes = new HashSet<int>();
+        var usedTypes = new HashSet<int>();
         var fieldTypes = new string[gf.field.numCells];
         var fieldFlags = new string[gf.field.numCells];
         var bonusIndexes = new List<string>();
@@ -273,7 +273,7 @@ public class EditorField : MonoBehaviour {
             if (cell.type >= 0)
             {
                 var jewel = gf.GetJewel(i);
-                specialIndexes.Add(cell.type);
+                usedTypes.Add(cell.type);
                 if (jewel.isSpecial) specialIndexesList.Add(i.ToString());
                 if (jewel.GetComponent<Bug>() != null) bugIndexesList.Add(i.ToString());
                 // Super bonuses are not written to the bonus list. Each entry has the form
