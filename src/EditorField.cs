@@ -184,9 +184,8 @@ public class EditorField : MonoBehaviour {
 
         UISettingLevelPanel.inst.SetSettings();
 
-        var list = FindObjectsOfType<UIElemCount>();
-        foreach (var k in list)
-            k.Refresh();
+        foreach (var elemCount in FindObjectsOfType<UIElemCount>())
+            elemCount.Refresh();
     }
 
     public void PlayGame()
