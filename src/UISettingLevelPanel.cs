@@ -60,21 +60,21 @@ public class UISettingLevelPanel : MonoBehaviour
 
         inst = this;
         awardDropdown.ClearOptions();
-        var listAwards = new List<string>();
-        foreach (var k in AwardManager.typeItems)
+        var options = new List<string>();
+        foreach (var awardType in AwardManager.typeItems)
         {
-            listAwards.Add(k);
+            options.Add(awardType);
         }
-        awardDropdown.AddOptions(listAwards);
+        awardDropdown.AddOptions(options);
 
 
         levelModeDropdown.ClearOptions();
-        listAwards.Clear();
-        foreach (var k in Enum.GetNames(typeof(Match3LevelMode)))
+        options.Clear();
+        foreach (var modeName in Enum.GetNames(typeof(Match3LevelMode)))
         {
-            listAwards.Add(k);
+            options.Add(modeName);
         }
-        levelModeDropdown.AddOptions(listAwards);
+        levelModeDropdown.AddOptions(options);
 
 
 
@@ -194,18 +194,18 @@ public class UISettingLevelPanel : MonoBehaviour
             var strs = level.typesChance.Split(';');
             for (int i = 0, max = strs.Length; i < max; i++)
             {
-                var str = strs[i].Split(':');
-                dict.Add(str[0], float.Parse(str[1]));
+                var parts = strs[i].Split(':');
+                dict.Add(parts[0], float.Parse(parts[1]));
             }
 
             foreach (var slider in sliders)
             {
                 float val;
-                var res = dict.TryGetValue(slider.name, out val);
+                var isFound = dict.TryGetValue(slider.name, out val);
 
                 // A type missing from the dictionary gets 0 and an unchecked toggle.
                 slider.value = val;
-                slider.transform.parent.GetComponentInChildren<Toggle>().isOn = res;
+                slider.transform.parent.GetComponentInChildren<Toggle>().isOn = isFound;
             }
         }
         else
@@ -214,10 +214,10 @@ public class UISettingLevelPanel : MonoBehaviour
 			{
                 // Levels without saved chances default to types 0 to 4 at 100, and the other types
                 // at 0 and unchecked.
-                bool res = int.Parse(slider.name) < 5;
+                bool isDefaultType = int.Parse(slider.name) < 5;
 
-				slider.value =  res ? 100 : 0;
-				slider.transform.parent.GetComponentInChildren<Toggle>().isOn = res;
+				slider.value =  isDefaultType ? 100 : 0;
+				slider.transform.parent.GetComponentInChildren<Toggle>().isOn = isDefaultType;
 			}
 		}
 
