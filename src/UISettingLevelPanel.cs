@@ -339,6 +339,6 @@ public class UISettingLevelPanel : MonoBehaviour
     public void OnChangedLevelMode(int mode)
     {
         // The battle settings are shown only for mode value 1.
-        battleComplexity.transform.parent.gameObject.SetActive(mode == 1);
+        battleComplexity.transform.parent.gameObject.SetActive(mode == (int)Match3LevelMode.Batle);
     }
 }
