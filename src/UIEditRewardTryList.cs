@@ -26,16 +26,16 @@ public class UIEditRewardTryList : MonoBehaviour {
         }
         foreach (var elem in list.rewards)
         {
-            var li = CreateItem();
-            li.Init(elem.type, elem.count);
+            var item = CreateItem();
+            item.Init(elem.type, elem.count);
         }
     }
 
     public void AddItem()
     {
-        var list = CreateItem();
+        var item = CreateItem();
         // New items default to "coins" with a count of 0.
-        list.Init("coins", 0);
+        item.Init("coins", 0);
     }
 
     UIEditRewardItem CreateItem()
@@ -61,9 +61,9 @@ public class UIEditRewardTryList : MonoBehaviour {
         {
             var child = List.GetChild(i);
             UIEditRewardItem item = child.GetComponent<UIEditRewardItem>();
-            int c = int.Parse(item.inputCount.text);
+            int count = int.Parse(item.inputCount.text);
             string type = item.GetTypeReward();
-            list.rewards.Add(new LevelManager.RewardItemData { type = type, count = c });
+            list.rewards.Add(new LevelManager.RewardItemData { type = type, count = count });
         }
     }
 
