@@ -112,9 +112,9 @@ public class Level : MonoBehaviour
 		ScreenOrientationsController.OnChangeOrientation += OnChangeOrientation;
 	}
 
-	void OnChangeOrientation (ScreenOrient value)
+	void OnChangeOrientation (ScreenOrient orientation)
 	{
-		m3Logic.gf.Shrink (value);
+		m3Logic.gf.Shrink (orientation);
 	}
 
 	void Start () 									    
