@@ -205,10 +205,10 @@ namespace Match3
 
 		public	Jewel CreateBug(int typeJewel)
 		{
-			GameObject bJewel = Spawner.Instantiate ("Ladybug", transform);
-			Jewel jewel = bJewel.GetComponent<Jewel>();
+			GameObject bugObject = Spawner.Instantiate ("Ladybug", transform);
+			Jewel jewel = bugObject.GetComponent<Jewel>();
 			jewel.type = typeJewel;
-			bJewel.GetComponent<Bug>().RefreshType (typeJewel);
+			bugObject.GetComponent<Bug>().RefreshType (typeJewel);
 			return jewel;
 		}
 
@@ -216,24 +216,24 @@ namespace Match3
 		{
 			if(_bugTypes.Count == 0)
 				return;
-			List<int> indexes = new List<int>();
+			List<int> columns = new List<int>();
 			// Columns 1 to 7 only, and never a column that already has a bug.
 			for(int i = 1; i < 8; i++)
 			{
-				indexes.Add (i);
+				columns.Add (i);
 			}
-			HashSet<int> hasBugs = new HashSet<int>();
+			HashSet<int> bugColumns = new HashSet<int>();
 			foreach(var bug in _bugs)
 			{
-				hasBugs.Add (gf.WorldPointToIndex(bug.transform.localPosition).i);
+				bugColumns.Add (gf.WorldPointToIndex(bug.transform.localPosition).i);
 			}
 
-			while(indexes.Count > 0)
+			while(columns.Count > 0)
 			{
-				int id = Random.Range(0, indexes.Count);
-				int i = indexes[id];
-				indexes.RemoveAt (id);
-				if(hasBugs.Contains (i))
+				int id = Random.Range(0, columns.Count);
+				int i = columns[id];
+				columns.RemoveAt (id);
+				if(bugColumns.Contains (i))
 					continue;
 				Index index = gf.algorithm.GetBottomCell(i);
 				if(gf.field.CanUseCell (index) && _CreateBug (index))
