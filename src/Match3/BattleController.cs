@@ -25,9 +25,9 @@ namespace Match3 {
             stepAction = new CompleteAction(null);
             stepGenerator.Clear();
             for(int i = 0; i < data.chance.Length; ++i) {
-                int ch = data.chance[i];
-                if(ch>0) {
-                    stepGenerator.Add(i,ch);
+                int chance = data.chance[i];
+                if(chance>0) {
+                    stepGenerator.Add(i,chance);
                 }
             }
         }
