@@ -21,20 +21,20 @@ namespace Match3
 
 			int index = _indexes[0];
 			itr = index;
-			Jewel m3Ref = gf.GetJewel(index);
+			Jewel firstJewel = gf.GetJewel(index);
 			// A ladybug sitting on the bonus cell is swapped for a plain jewel of the same type
 			// before it is reused.
-			if(m3Ref.isLadybug)
+			if(firstJewel.isLadybug)
 			{
-				m3Ref = gf.ExchangeJewel (index, m3Ref.type);
+				firstJewel = gf.ExchangeJewel (index, firstJewel.type);
 			}
-			m3Ref.bonusType = BonusType.None;
-			m3Ref.isDestroy = false;
-			m3Ref.transform.localPosition = gf.IndexToWorldPoint (gf.field.ItrToIndex(index));
+			firstJewel.bonusType = BonusType.None;
+			firstJewel.isDestroy = false;
+			firstJewel.transform.localPosition = gf.IndexToWorldPoint (gf.field.ItrToIndex(index));
 			// Captured after snapping to the cell so the other jewels fly to the cell centre, not
 			// to wherever the first jewel was drawn.
-			Vector3 tCash = m3Ref.transform.localPosition;
-			trFx = FxManager.ShowBonusBornCircle (m3Ref.transform.localPosition, gf.transform).transform;
+			Vector3 tCash = firstJewel.transform.localPosition;
+			trFx = FxManager.ShowBonusBornCircle (firstJewel.transform.localPosition, gf.transform).transform;
 			FxManager.CollectBonusJewel (_indexes, gf);
 			for(int i = 0; i < _indexes.Count; i++)
 			{
