@@ -63,9 +63,9 @@ namespace Fx
 			// not found, the target is kept.
 			if(target && !string.IsNullOrEmpty(targetName))
 			{
-				var res = Effect.FindChild(targetName, target.transform);
-				if(res)
-					target = res.gameObject;
+				var child = Effect.FindChild(targetName, target.transform);
+				if(child)
+					target = child.gameObject;
 			}
 		}
 

@@ -13,11 +13,11 @@ namespace Fx {
 
         public float timeAllFx {
             get {
-                float l = 0;
+                float total = 0;
                 foreach (Effect effect in effects) {
-                    l += effect.totalLifeTime;
+                    total += effect.totalLifeTime;
                 }
-                return l;
+                return total;
             }
         }
 

@@ -284,11 +284,11 @@ namespace Fx {
 		}
 
 		Vector3 Interp(float t) {
-			// num is the segment count. The clamp puts t = 1 at u = 1 on the last segment instead
+			// The clamp puts t = 1 at u = 1 on the last segment instead
 			// of past the array. With three points, t 0.75 gives segment 1 and u 0.5.
-			int num = pts.Length - 3;
-			int currPt = Mathf.Min(Mathf.FloorToInt(t * num), num - 1);
-			float u = t * num - currPt;
+			int segmentCount = pts.Length - 3;
+			int currPt = Mathf.Min(Mathf.FloorToInt(t * segmentCount), segmentCount - 1);
+			float u = t * segmentCount - currPt;
 
 			Vector3 a = pts[currPt];
 			Vector3 b = pts[currPt + 1];
