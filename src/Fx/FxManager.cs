@@ -548,11 +548,11 @@ namespace Fx
             go.transform.position = start;
 
             // The spline bends through a fixed world point (−2.4, 2.5) between start and end.
-            Vector3[] roadD = new Vector3[] { start, new Vector3(-2.4f, 2.5f), end };
+            Vector3[] path = new Vector3[] { start, new Vector3(-2.4f, 2.5f), end };
 
             ef.AddEffect(new Fx.FxMoveSpline(go, 0.7f)
             {
-                points = roadD,
+                points = path,
             });
 
             ef.AddEffect(new Fx.FxPartSysTurn(go, 0.5f, false));
@@ -569,14 +569,14 @@ namespace Fx
             EffectProc ef = GetEffectProc(go);
             go.transform.position = start;
 
-            Vector3[] roadD = new Vector3[] { start, new Vector3(-2.4f, 2.5f), end };
+            Vector3[] path = new Vector3[] { start, new Vector3(-2.4f, 2.5f), end };
 
             // A null target acts as a 0.5 s delay before the flight starts.
             ef.AddEffect(new Fx.Effect(null, 0.5f));
 
             ef.AddEffect(new Fx.FxMoveSpline(go, 0.7f)
             {
-                points = roadD,
+                points = path,
             });
 
             ef.AddEffect(new Fx.FxPartSysTurn(go, 0.5f, false));
@@ -788,21 +788,20 @@ namespace Fx
                 // has length 0.5 and scale 1.6. At maxDistance both fall to a push of 0 and a
                 // scale of 1.
                 float coeffDistance = Mathf.Clamp01(diff.magnitude / maxDistance);
-                float f1 = 1 - coeffDistance;
-                Vector2 dir = diff.normalized * (f1) * 0.5f;
+                Vector2 dir = diff.normalized * (1 - coeffDistance) * 0.5f;
                 float coeffScale = 1 + Mathf.Cos(1.5707964f * coeffDistance) * 0.6f;
 
                 // This overrides the cosine scale, since diff is zero at the center and its
                 // normalized direction gives no push.
                 if (centerItr == i) coeffScale = 1.75f;
 
-                var j = gf.GetJewel(i);
+                var jewel = gf.GetJewel(i);
 
                 // Pieces already marked destroyed keep their own shrink effect and are not
                 // restarted here.
-                if (!j || j.isDestroy) continue;
+                if (!jewel || jewel.isDestroy) continue;
 
-                GameObject go = j.gameObject;
+                GameObject go = jewel.gameObject;
                 EffectProc ef = GetEffectProc(go);
                 // ClearEffects, not DoneEffects, is used here. Effects queued before, such as a
                 // hint wobble, are dropped rather than finished.
@@ -1117,14 +1116,14 @@ namespace Fx
             int hp = jewel.GetComponent<Match3.HPTile>().hp;
             // A copy of the brick flies off showing the hp it had before the hit. The real jewel
             // stays in place.
-            Jewel  j = GameObject.Instantiate(jewel);
-            j.transform.SetParent(jewel.transform.parent, false);
+            Jewel  copy = GameObject.Instantiate(jewel);
+            copy.transform.SetParent(jewel.transform.parent, false);
 
             // This must run on the copy before its animation so that the debris shows the hp read
             // above.
-            j.GetComponent<Match3.HPTile>().TurnCurr(hp);
+            copy.GetComponent<Match3.HPTile>().TurnCurr(hp);
 
-            GameObject go = j.gameObject;
+            GameObject go = copy.gameObject;
 
             EffectProc ef = GetEffectProc(go);
 
@@ -1385,11 +1384,11 @@ namespace Fx
 
                 foreach (int targetIndex in iters)
                 {
-                    Vector2 tmp = gf.IndexToWorldPoint(gf.field.ItrToIndex(targetIndex, curIndex));
-                    float tDist = Vector2.Distance(tmp, pos);
+                    Vector2 targetPos = gf.IndexToWorldPoint(gf.field.ItrToIndex(targetIndex, curIndex));
+                    float tDist = Vector2.Distance(targetPos, pos);
                     if (targetDist > tDist)
                     {
-                        target = tmp;
+                        target = targetPos;
                         targetDist = tDist;
                     }
                 }
