@@ -1031,7 +1031,7 @@ namespace Fx
 
                             ef.AddEffect(new Fx.FxGravity(ch.gameObject, time)
                             {
-                                force = (Vector3)new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f)),
+                                force = new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f)),
                                 isNext = true
                             });
 
@@ -1144,7 +1144,7 @@ namespace Fx
             {
                 ef.AddEffect(new Fx.FxGravity(go, 3)
                 {
-                    force = (Vector3)new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f))
+                    force = new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f))
                 });
             }
             else
@@ -1201,7 +1201,7 @@ namespace Fx
 
                         ef.AddEffect(new Fx.FxGravity(ch.gameObject, time)
                         {
-                            force = (Vector3)new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f)),
+                            force = new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f)),
                             isNext = true
                         });
 
@@ -1241,7 +1241,7 @@ namespace Fx
 
                     ef.AddEffect(new Fx.FxGravity(go, time)
                     {
-                        force = (Vector3)new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f))
+                        force = new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 2f))
                     });
 
                     ef.AddEffect(new Fx.FxDestroy(go, 0f));
@@ -1604,7 +1604,7 @@ namespace Fx
             }
 
             ef.AddEffect(new Fx.FxGravity(go, timeFX) {
-                force = (Vector3)new Vector2(UnityEngine.Random.Range(-3f, 3f), UnityEngine.Random.Range(1f, 5f)),
+                force = new Vector2(UnityEngine.Random.Range(-3f, 3f), UnityEngine.Random.Range(1f, 5f)),
                 bounsX = offset
                 });
         }
