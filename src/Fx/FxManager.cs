@@ -1470,7 +1470,7 @@ namespace Fx
             float time = 0.35f / 2f;
             // The reach grows with the field width. For 9 columns, √(0.76·9·4)/3 = √27.36/3 ≈ 1.74
             // world units.
-            float maxDistance = Mathf.Sqrt(0.76f * gf.field.cols * 4) / 3f;
+            float maxDistance = Mathf.Sqrt(GameField.QUAD_SIZE * gf.field.cols * 4) / 3f;
             Match3.Index centerIndex = gf.field.ItrToIndex(curItr);
             Vector2 centerPos = gf.IndexToWorldPoint(centerIndex);
             // curIndex starts as the same object as centerIndex. This assumes ItrToIndex writes
