@@ -69,7 +69,7 @@ public class Spawner : MonoBehaviour
 			GameObject gameObject = UnityEngine.Object.Instantiate(Prefab);
 			// Requires Spawner.inst to be set, which Awake does before initializing pools.
 			gameObject.transform.parent = Spawner.inst.storage;
-			gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 			// The index is appended to the prefab clone name, e.g. Bullet(Clone)3.
 			gameObject.name += id;
 			objects.Add(gameObject);
@@ -114,12 +114,10 @@ public class Spawner : MonoBehaviour
 		}
 		if (storage == null)
 		{
-			storage = base.transform;
+			storage = transform;
 		}
-		int i = 0;
-		for (int num = pool.Length; i < num; i++)
+		foreach (ObjectPool objectPool in pool)
 		{
-			ObjectPool objectPool = pool[i];
 			objectPool.Initialize();
 			objectsMap.Add(objectPool.Prefab, objectPool);
 		}
@@ -186,7 +184,7 @@ public class Spawner : MonoBehaviour
 		gameObject.transform.position = Vector3.zero;
 		gameObject.transform.rotation = Quaternion.identity;
 		gameObject.transform.localScale = Vector3.one;
-		gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		gameObject.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
 		return gameObject;
 	}
@@ -217,7 +215,7 @@ public class Spawner : MonoBehaviour
 		// Pooled objects are deactivated and reparented for reuse instead of destroyed.
 		if (inst.ids.ContainsKey(obj.GetInstanceID()))
 		{
-			obj.SetActive(value: false);
+			obj.SetActive(false);
 			obj.transform.parent = inst.storage;
 		}
 		else
