@@ -47,10 +47,10 @@ public class Spawner : MonoBehaviour
 		{
 			for (int i = 0; i < size; i++)
 			{
-				GameObject gameObject = objects[i];
-				if (!gameObject.activeSelf)
+				GameObject pooled = objects[i];
+				if (!pooled.activeSelf)
 				{
-					return gameObject;
+					return pooled;
 				}
 			}
 			// A dynamic pool grows by one; a fixed pool returns an untracked copy that Destroy
@@ -66,16 +66,16 @@ public class Spawner : MonoBehaviour
 
 		private GameObject InstantiateObject(int id)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Prefab);
+			GameObject instance = UnityEngine.Object.Instantiate(Prefab);
 			// Requires Spawner.inst to be set, which Awake does before initializing pools.
-			gameObject.transform.parent = Spawner.inst.storage;
-			gameObject.SetActive(false);
+			instance.transform.parent = Spawner.inst.storage;
+			instance.SetActive(false);
 			// The index is appended to the prefab clone name, e.g. Bullet(Clone)3.
-			gameObject.name += id;
-			objects.Add(gameObject);
+			instance.name += id;
+			objects.Add(instance);
 			// ids holds every pooled object so Destroy can tell pooled from plain instances.
-			Spawner.inst.ids.Add(gameObject.GetInstanceID(), gameObject);
-			return gameObject;
+			Spawner.inst.ids.Add(instance.GetInstanceID(), instance);
+			return instance;
 		}
 	}
 
@@ -174,19 +174,19 @@ public class Spawner : MonoBehaviour
 			return UnityEngine.Object.Instantiate(Prefab);
 		}
 		ObjectPool objectPool = GetObjectPool(Prefab);
-		GameObject gameObject = objectPool.Take();
+		GameObject instance = objectPool.Take();
 		if (storage != null)
 		{
-			gameObject.transform.parent = storage;
+			instance.transform.parent = storage;
 		}
 		// The transform is reset before activation, and Reset is sent so components can
 		// reinitialize.
-		gameObject.transform.position = Vector3.zero;
-		gameObject.transform.rotation = Quaternion.identity;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.SetActive(true);
-		gameObject.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
-		return gameObject;
+		instance.transform.position = Vector3.zero;
+		instance.transform.rotation = Quaternion.identity;
+		instance.transform.localScale = Vector3.one;
+		instance.SetActive(true);
+		instance.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
+		return instance;
 	}
 
 	public static void Erase(GameObject obj)
@@ -231,28 +231,28 @@ public class Spawner : MonoBehaviour
 			Debug.LogError("Spawnner.Instantiate inst == null");
 			return null;
 		}
-		GameObject value = null;
+		GameObject found = null;
 		// An inactive pooled object counts as not found.
-		if (inst.ids.TryGetValue(id, out value) && value.activeSelf)
+		if (inst.ids.TryGetValue(id, out found) && found.activeSelf)
 		{
-			return value;
+			return found;
 		}
 		return null;
 	}
 
 	private static ObjectPool GetObjectPool(GameObject Prefab)
 	{
-		ObjectPool value = null;
-		if (objectsMap.TryGetValue(Prefab, out value))
+		ObjectPool objectPool = null;
+		if (objectsMap.TryGetValue(Prefab, out objectPool))
 		{
-			return value;
+			return objectPool;
 		}
-		value = new ObjectPool();
-		value.Prefab = Prefab;
+		objectPool = new ObjectPool();
+		objectPool.Prefab = Prefab;
 		// Unknown prefabs get a one-object dynamic pool on first use.
-		value.size = 1;
-		value.Initialize();
-		objectsMap.Add(Prefab, value);
-		return value;
+		objectPool.size = 1;
+		objectPool.Initialize();
+		objectsMap.Add(Prefab, objectPool);
+		return objectPool;
 	}
 }
