@@ -88,8 +88,8 @@ public class ProcessDelay : MonoBehaviour
 		// skipped.
 		for (int i = 0; i < _objs.Count; i++)
 		{
-			DelayObj obj = _objs[i];
-			if (obj.Proc() && i < _objs.Count && _objs[i] == obj)
+			DelayObj entry = _objs[i];
+			if (entry.Proc() && i < _objs.Count && _objs[i] == entry)
 			{
 				_objs.RemoveAt(i--);
 			}
