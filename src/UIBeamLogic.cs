@@ -64,7 +64,7 @@ public class UIBeamLogic : MonoBehaviour
 			targetName = "spark",
 			isNext = true,
 		};
-		FxMoveTo fxReturn = new FxMoveTo(saw, 1f)
+		FxMoveTo fxDrop = new FxMoveTo(saw, 1f)
 		{
 			to = targetPos + Vector3.down * 2,
 			transitionFunction = Transitions.easeIn,
@@ -84,7 +84,7 @@ public class UIBeamLogic : MonoBehaviour
 		fxProc.AddEffect(fxMove);
 		fxProc.AddEffect(fxSnip);
 		fxProc.AddEffect(fxSparkOff);
-		fxProc.AddEffect(fxReturn);
+		fxProc.AddEffect(fxDrop);
 		fxProc.AddEffect(fxMoveReset);
 		fxProc.AddEffect(fxTurnOff);
 		fxProc.UpdateEffects(0);
