@@ -234,7 +234,7 @@ namespace Fx {
 	public class FxMoveSpline: FxTransform {
 		Vector3[] pts;
 		
-		public float tempTwo = 0;
+		public float bendOffset = 0;
 		public Vector3[] points = null;
 
 
@@ -259,9 +259,9 @@ namespace Fx {
 				Vector3 left = new Vector3(-vec.y, vec.x);
 				Vector3 right = new Vector3(vec.y, -vec.x);
 				Vector3 p = UnityEngine.Random.value > 0.5f ? left : right;
-				// The middle point sits tempTwo off the midpoint: from (0,0) to (4,0) with tempTwo
+				// The middle point sits bendOffset off the midpoint: from (0,0) to (4,0) with bendOffset
 				// 1 gives (2,1) or (2,-1).
-				points = new Vector3[3] { from, from + vec * 0.5f + p.normalized * tempTwo, to };
+				points = new Vector3[3] { from, from + vec * 0.5f + p.normalized * bendOffset, to };
 			}
 
 			// The phantom end points mirror their neighbours, so the curve passes through the

@@ -195,7 +195,7 @@ namespace Match3 {
             proc.AddEffect( new FxMoveSpline( go, 1.2f ) {
                 to = to,
                 transitionFunction = Transitions.easeOut,
-                tempTwo = UnityEngine.Random.value
+                bendOffset = UnityEngine.Random.value
             } );
             proc.AddEffect( new FxDestroySpawner( go, 0f ) );
 
@@ -210,7 +210,7 @@ namespace Match3 {
             proc.AddEffect( new FxMoveSpline( go, timeFx ) {
                 to = to,
                 transitionFunction = Transitions.easeOut,
-                tempTwo = UnityEngine.Random.value,
+                bendOffset = UnityEngine.Random.value,
                 isLocal = true
             } );
             proc.AddEffect( new FxPlayAnim( go, 0f, "idle" ) {
